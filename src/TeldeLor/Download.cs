@@ -1,0 +1,5 @@
+using System;
+
+namespace Game.Download{
+	public delegate Boolean FuncAfterDownloadDo(COneDownloadRec cownload);
+}
