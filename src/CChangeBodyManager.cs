@@ -3,7 +3,6 @@ using Game.Connect;
 using Game.Logic;
 using Game.Type;
 using Game.Data;
-using Game.Chat;
 using Game.Utility;
 
 public class CChangeBodyManager : MonoBehaviour

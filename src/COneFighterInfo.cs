@@ -1,4 +1,5 @@
 using Game.Type;
+using Role = Game.Type.Role;
 
 public class COneFighterInfo : CBaseClientObj
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.IO;
 using UnityEngine;
-using WL;
+using static WL;
 
 /// <summary>
 /// 以儲值流水號查詢的定義

@@ -9,7 +9,6 @@ using Game.Type.Role;
 using Game.Utility;
 using Game.Connect;
 using Game.Logic;
-using Game.Type.Events;
 
 using System.Text;
 

@@ -1,8 +1,6 @@
 using System;
 using Game.Const;
-using Game.Map;
 using Game.Type;
-using Game.Util;
 using UnityEngine;
 
 

@@ -276,7 +276,8 @@ namespace Game.Type {
 		NotStart = 0,		// 下載未啟動
 		NotFinish = 1,		// 未下載完成
 		Error = 2,			// 發生錯誤
-		Complete = 3		// 已經下載完成
+		Complete = 3,		// 已經下載完成
+		Unknown = 4		// 狀態不明
 	}
 	public enum E_DownloadType
 	{

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using Game.Logic.UIHandle;
+using static Game.Logic.UIHandle;
 
 using UnityEngine;
-using Game.Logic.CommonUtility;
 using Game.Utility;
 
 /// <summary>
@@ -424,7 +423,7 @@ public class COutLineExerciseForm : CBaseForm
 namespace Game.Show.UI
 {
     using Game.Logic;
-    using Game.Logic.UIHandle;
+    using static Game.Logic.UIHandle;
 
     using UnityEngine;
 

@@ -1,4 +1,4 @@
-using WL;
+using static WL;
 using Game.Data;
 using Game.Type;
 using Game.Type.Role;

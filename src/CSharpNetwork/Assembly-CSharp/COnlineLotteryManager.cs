@@ -4,7 +4,7 @@ using Game.Logic;
 using System.Collections.Generic;
 using Game.Connect;
 using Game.Data;
-using WL;
+using static WL;
 
 public class COnlineLotteryManager : CBaseManage
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using WL;
+using static WL;
 using Game.Connect;
 using Game.Logic;
 

@@ -4,7 +4,7 @@ using Game.Connect;
 using Game.Type;
 using Game.Logic;
 using Game.Data;
-using WL;
+using static WL;
 
 public class CUpgradeAbilityManage : CBaseManage
 {

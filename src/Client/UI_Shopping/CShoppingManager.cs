@@ -5,7 +5,7 @@ using Game.Type;
 using Game.Logic;
 using Game.Connect;
 using Game.Data;
-using Game.Data.DataMgrs;
+using static Game.Data.DataMgrs;
 
 public class CShoppingManager : MonoBehaviour {
 	#region 可產生getset的變數

@@ -5,13 +5,10 @@ using System.Xml.Schema;
 
 using Game;
 using Game.Data;
-using Game.Control;
 using Game.Type;
 using Game.Download;
-using Game.Calc;
 using Game.Utility;
 using Game.Utility.Data;
-using P31RestKit;
 
 using StmInt = System.Int32;
 using StmCrc = System.Int32;

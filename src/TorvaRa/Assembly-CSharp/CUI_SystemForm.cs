@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SPACE_Item;
 using Game.Utility;
 using Data = Game.Data;
 using Logic = Game.Logic;

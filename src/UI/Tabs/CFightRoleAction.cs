@@ -5,7 +5,7 @@ using Game.Type.Role;
 using Game.Utility;
 using System.Collections.Generic;
 using UnityEngine;
-using WL;
+using static WL;
 
 public class CFightRoleAction : CRoleAction
 {

@@ -1,6 +1,5 @@
 using Game.Data;
 using Game.Type;
-using Game.Logic.Prop;
 using UnityEngine;
 using Game.Type.Role;
 using Game.Utility;

@@ -7,7 +7,7 @@ using Game.Logic;
 using Game.Data;
 using Game.Utility;
 using Game.Connect;
-using Game.Logic.UIHandle;
+using static Game.Logic.UIHandle;
 
 public class CFurnitureForm : MonoBehaviour
 {

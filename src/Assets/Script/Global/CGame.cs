@@ -6,11 +6,9 @@ using System.Text;
 using System.Collections.Generic;
 using PrisaVio_DLL.DebugLog;
 using Game;
-using Game.Versions;
 using Game.Download;
 using Game.Connect;
 using Game.Logic;
-using Game.Logic.Event;
 using Game.Data;
 using Game.Utility;
 public class CGame : MonoBehaviour

@@ -4,7 +4,6 @@ using Game.Data;
 using Game.Utility;
 
 using Game.Connect;
-using Game.Net;
 
 using Game.Type;
 

@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Game.Data;
-using Game.Scene;
 using Game.Logic;
 using Game.Utility;
 using Game.Connect;
-using Game.Logic.Form;
 
 namespace Game.Type
 {

@@ -5,10 +5,7 @@ using Game.Utility;
 using Game.Type;
 using Game.Type.Role;
 using Game.Logic;
-using Game.Logic.AccessoryKit;
-using AC_shortMsgForm = Game.Logic.UIHandle.AC_shortMsgForm;
-using UI_ItemForm = Game.Logic.UIHandle.UI_ItemForm;
-using UI_HotKeyForm = Game.Logic.UIHandle.UI_HotKeyForm;
+using static Game.Logic.UIHandle;
 
 public class CFightUI : MonoBehaviour
 {

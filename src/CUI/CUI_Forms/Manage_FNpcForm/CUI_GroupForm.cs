@@ -5,14 +5,12 @@ using UnityEngine;
 using Game.Type;
 using Game.Utility;
 using Game.Data;
-using Game.Data.DataMgrs;
 using Game.Connect;
 using Game.Const;
 using Game.Type.Role;
 using Game.Logic;
-using Game.Logic.UIHandle;
+using static Game.Logic.UIHandle;
 
-using NPC_SEG = Game.Data.DataMgrs.NpcData.NpcTableSegType;
 using System.Linq;
 
 public class CUI_GroupForm : CBaseForm

@@ -7,7 +7,6 @@ using Game.Data;
 using Game.Type;
 using Game.Type.Role;
 using Game.Type.Thing;
-using Network;
 using UnityEngine;
 
 // <summary>

@@ -4,8 +4,6 @@ using Game.Type;
 using Game.Utility;
 using Game.Logic;
 using Game.Connect;
-using Game.Type.Packet.Day1500;
-using Game.Type.Detail;
 using Game.Type.Thing;
 
 namespace Game.Show.UI

@@ -1,19 +1,10 @@
 using System;
 using UnityEngine;
-using WL.Utility;
-using WL.UI;
 using Game.Utility;
-using Game.UI;
-using Game.Manager;
-using Game.Protocol;
 using Game.Const;
 using Game.Type;
 using Game.Type.Role;
-using Game.Comm;
-using WL.GameManager;
-using WL.SoundManage;
-using WL.ConstValue;
-using WL.Core;
+using static WL;
 
 public class CTrafficAction : CBaseRoleAction
 {

@@ -1,19 +1,11 @@
-using PG;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using Game.Const;
-using Game.Define;
 using Game.Logic;
-using Game.Logic.Npc;
-using Game.Map;
 using Game.Type;
-using Game.Type.Event;
-using Game.Type.Event.OnHead;
 using Game.Utility;
 using UnityEngine;
-using Game.Define.Enum;
-using Extensions;
 
 public class CBaseRoleAction : MonoBehaviour
 {

@@ -5,6 +5,7 @@ using Game.Logic;
 using Game.Type;
 using Game.Type.Role;
 using Game.Utility;
+using Game.Show.UI;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -10,13 +10,12 @@ using Game.Type;
 using Game.Connect;
 using Game.Type.Thing;
 using Game.Type.Role;
-using Game.Type.Const;
-using Game.Logic.Flags;
+using static Game.Logic.Flags;
 
 /// <summary>
 /// 玩家基本資料屬性
 /// </summary>
-public class Cplayer : CBasePlayer
+public partial class Cplayer : CBasePlayer
 {
 	#region 公用變數
 	public List<ushort> SkillIDList = new List<ushort>();

@@ -1,8 +1,6 @@
 using UnityEngine;
-using onlineNet;
 
 using Game.Type.Role;
-using Game.UI;
 
 public class COtherPlayer : CBasePlayer
 {

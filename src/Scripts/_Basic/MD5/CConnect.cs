@@ -5,10 +5,9 @@ using System.Net.Sockets;
 using System.Text;
 using Game.Type.Role;
 using Game.Data;
-using Game.Logic.UIHandle;
-using Game.Type.FightingSkill;
+using static Game.Logic.UIHandle;
 using Game.Type;
-using Game.Logic.Flags;
+using Systems = CSystemFlagManager;
 using Game.Utility;
 using GameClient.Function.NpcStore;
 

@@ -5,7 +5,6 @@ using Game;
 using Game.Data;
 using Game.Logic;
 using Game.Connect;
-using Game.Logic.ChatMsg;
 using System;
 
 public class CThingManage : MonoBehaviour

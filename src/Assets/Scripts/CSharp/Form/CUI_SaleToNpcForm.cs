@@ -6,22 +6,12 @@ using System.Diagnostics; //for Debug.Assert...
 using Game.Type;
 using Game.Utility;
 using Game.Logic;
-using Game.Logic.UIHandle;
+using static Game.Logic.UIHandle;
 using Game.Connect;
 using Game.Data;
-using Game.Manager;
-using Game.Net;
-using Game.Config;
-using Game.Template;
-using Game.Mesh;
-using Game.Input;
-using Game.Action;
-using Game.ObjPool;
-using Game.Holder;
-using Game.Motion;
 
 using Game.Type.Thing;
-using P31RestKit;
+using Game.Show.UI;
 
 public class CUI_SaleToNpcForm : CUI_ItemGridForm
 {

@@ -1,19 +1,12 @@
 using System.Collections.Generic;
 using Game.Connect;
 using Game.Type;
-using Game.Logic.NObject;
 using Game.Utility;
-using SocketCommLib;
 using UnityEngine;
 using Game.Const;
 using Game.Data;
-using Game.Data.Configuration;
-using Game.Types;
-using Game.Rule;
 using Game.Logic;
-using Game.Logic.UIHandle;
-using Game.Document;
-using Game.Record.GameObject;
+using static Game.Logic.UIHandle;
 
 public class CUI_RecommendGuildForm : CBaseForm
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using Game.Connect;
-using Game.Logic.NObject;
 using Game.Utility;
-using SocketCommLib;
 using UnityEngine;
 using Game.Const;
 using Game.Data;

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
-using Game.Logic.ErrorCode;
 using Game.Type;
 using Game.Utility;
-using Game.GUI;
 using Game.Connect;
 
 public class CUI_EmotionActionForm : CBaseForm

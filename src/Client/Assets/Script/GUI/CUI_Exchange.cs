@@ -1,8 +1,6 @@
 using System;
 using System.Security;
 using UnityEngine;
-using Game.Logic.ErrorCode;
-using Shared;
 
 public class CUI_Exchange : CBaseForm
 {

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Game;
 using Game.Utility;
+using Utility = Game.Utility;
 using Game.Logic;
 using Game.Data;
 using Game.Connect;

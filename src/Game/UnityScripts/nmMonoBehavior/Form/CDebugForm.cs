@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using Game.Logic;
-using Game.UI;
 using Game.Connect;
 using Game.Data;
 using Game.Type;

@@ -4,6 +4,7 @@ using Game.Logic;
 using Game.Type;
 using Game.Type.Thing;
 using Game.Utility;
+using Game.Show.UI;
 using System;
 using UnityEngine;
 

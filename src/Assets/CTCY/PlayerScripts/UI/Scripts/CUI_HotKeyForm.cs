@@ -2,8 +2,6 @@ using Game.Data;
 using Game.Download;
 using Game.Type;
 using Game.Type.Role;
-using Game.WLBaseTools;
-using Game.WLGameSet;
 using UnityEngine;
 using Game.Const;
 using Game.Connect;

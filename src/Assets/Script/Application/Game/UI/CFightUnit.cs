@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using Game.Data;
 using Game.Type;
 using Game.Type.Role;
-using Game.InGameObject;
 using Game.Utility;
-using WL = Wonderland;
 
 public class CFightUnit : CBaseClientObj
 {

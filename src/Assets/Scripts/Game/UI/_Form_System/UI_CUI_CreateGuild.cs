@@ -1,6 +1,6 @@
 using UnityEngine;
 using Game.Utility;
-using Game.Logic.UIHandle;
+using static Game.Logic.UIHandle;
 
 
 public class CUI_CreateGuildForm : CBaseForm 

@@ -2,9 +2,9 @@ using UnityEngine;
 using Game.Type;
 using Game.Utility;
 using System.Collections.Generic;
-using Game.Data.DataMgrs;
+using static Game.Data.DataMgrs;
 using Game.Type.Thing;
-using Game.Logic.UIHandle;
+using static Game.Logic.UIHandle;
 
 
 /// <summary>

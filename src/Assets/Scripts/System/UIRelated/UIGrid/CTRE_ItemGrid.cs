@@ -1,7 +1,7 @@
 using UnityEngine;
 using Game.Type;
 using Game.Data;
-using Game.Data.DataMgrs;
+using static Game.Data.DataMgrs;
 
 /// <summary>
 /// 服务器使用结构的类型物品信息<para></para>

@@ -1,6 +1,6 @@
 using Game.Connect;
 using Game.Logic;
-using Game.Logic.UIHandle;
+using static Game.Logic.UIHandle;
 using Game.Type;
 using Game.Type.Role;
 using Game.Utility;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Game;
 using Game.Utility;
+using Utility = Game.Utility;
 using Game.Logic;
 
 public class CUI_GoldForm : CBaseForm

@@ -2,9 +2,8 @@ using UnityEngine;
 using System;
 using Game.Type;
 using Game.Utility;
-using Game.Data.DataMgrs;
+using static Game.Data.DataMgrs;
 using Game.Logic;
-using LinqTools;
 
 /// <summary>
 /// 自动管理器 - 具体实现

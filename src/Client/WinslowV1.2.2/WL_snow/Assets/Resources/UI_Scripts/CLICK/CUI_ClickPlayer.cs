@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using Game.Type;
-using Game.Type.Flag;
 using Game.Type.Role;
-using Game.Type.Node;
 using Game.Utility;
 using Game.Data;
 using Game.Connect;

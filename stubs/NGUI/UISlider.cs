@@ -1,0 +1,4 @@
+// Stands in for NGUI's UISlider: a draggable progress bar.
+public class UISlider : UIProgressBar
+{
+}
