@@ -18,6 +18,8 @@ public class CFightManager : CBaseManage
 	private const int C_MemSkillCount = 3;
 	//每回合選擇行動的秒數
 	private const float C_ChooseTime = 30f;
+	//一個行動最多等待的秒數
+	private const float C_MaxActTime = 10f;
 	//逃跑、防禦的特技
 	private const ushort C_EscapeSkill = 60041;
 	private const ushort C_GuardSkill = 60021;
@@ -69,6 +71,8 @@ public class CFightManager : CBaseManage
 	private int m_iPlayingCount = 0;
 	//伺服器已通知戰鬥結束, 行動播完後離開
 	private bool m_bWaitOver = false;
+	//行動播放的時間, 超過時不再等待
+	private float m_fPlayingTime = 0f;
 
 	public bool IsFighting { get; private set; }
 	//選擇行動的倒數秒數
@@ -470,8 +474,14 @@ public class CFightManager : CBaseManage
 	{
 		if (CountDownTime > 0f)
 			CountDownTime = Mathf.Max(0f, CountDownTime - Time.deltaTime);
-		if (m_iPlayingCount == 0)
-			PlayNextAct();
+		if (m_iPlayingCount > 0)
+		{
+			m_fPlayingTime += Time.deltaTime;
+			if (m_fPlayingTime < C_MaxActTime)
+				return;
+			m_iPlayingCount = 0;
+		}
+		PlayNextAct();
 	}
 
 	/// <summary>
@@ -660,6 +670,7 @@ public class CFightManager : CBaseManage
 	public void AddSkillCount()
 	{
 		m_iPlayingCount++;
+		m_fPlayingTime = 0f;
 	}
 
 	/// <summary>
@@ -672,9 +683,11 @@ public class CFightManager : CBaseManage
 		PlayNextAct();
 	}
 
+	//戰鬥畫面上已產生完成的戰士
 	private CFightUnit GetUnit(byte byCol, byte byRow)
 	{
-		return (CFightUI.Instance != null) ? CFightUI.Instance.GetFighter(byCol, byRow) : null;
+		CFightUnit cUnit = (CFightUI.Instance != null) ? CFightUI.Instance.GetFighter(byCol, byRow) : null;
+		return (cUnit != null && cUnit.RoundAction != null) ? cUnit : null;
 	}
 
 	/// <summary>

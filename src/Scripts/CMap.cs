@@ -122,6 +122,11 @@ public class CMap : MonoBehaviour
 		return (E_Block)cGround.arybyTempBlock[iBlockX, iBlockY];
 	}
 
+	public static E_Block GetBlock(float fBlockX, float fBlockY)
+	{
+		return GetBlock((int)fBlockX, (int)fBlockY);
+	}
+
 	/// <summary>
 	/// 取得地圖座標所在區塊的屬性
 	/// </summary>

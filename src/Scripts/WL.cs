@@ -64,8 +64,13 @@ public static class WL
 		get { return (GameManager != null) ? GameManager.HumManage : null; }
 	}
 
+	public static CAtlasManager AtlasManager
+	{
+		get { return (GameManager != null) ? GameManager.AtlasManager : null; }
+	}
+
 	/// <summary>
-	/// 所有視窗的根物件 (跨場景保留)
+	/// 目前場景中所有視窗的根物件 (換場景時隨場景刪除)
 	/// </summary>
 	public static GameObject FormRoot
 	{
@@ -79,7 +84,6 @@ public static class WL
 					m_oFormRoot = new GameObject(C_FormRootName);
 					m_oFormRoot.AddComponent<UIRoot>();
 				}
-				UnityEngine.Object.DontDestroyOnLoad(m_oFormRoot);
 			}
 			return m_oFormRoot;
 		}

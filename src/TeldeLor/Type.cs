@@ -155,6 +155,8 @@ namespace Game.Type {
 	{
 		Organize = 1,		// 組織
 		InviteJoin = 2,		// 邀請加入
+		WarehouseView = 3,	// 查看倉庫
+		WarehouseUse = 4,	// 使用倉庫
 		EditEmblem = 5,		// 編輯會徽、攻防象徵
 	};
 	
@@ -167,7 +169,9 @@ namespace Game.Type {
 		FNpcDieLimit,//戰寵死亡上限
 		RemBrokenEquip,//破掉的裝備也記錄
 		NoneFoodLeave,//沒有料理時離線
-		Max=7
+		Max=7,
+		Battle=Fight,Eat=EndFightEat,AnyPlayerDied_LocalBack=PlayerDieLimit,FnpcDied_LocalBack=FNpcDieLimit,
+		AutoLoseBestEquip=RemBrokenEquip,NoPillPack_Back=NoneFoodLeave
 	}
 	
 	//WriteTime: XML	
@@ -195,7 +199,8 @@ namespace Game.Type {
 
 	
 	public enum E_Block:byte{
-		None=0,Land=1,Sea=2,Water=8,Sky=16
+		None=0,Land=1,Sea=2,Water=8,Sky=16,
+		Walk=Land,Pass=4
 	}
 	
 	public enum E_CareerType:byte{
@@ -500,6 +505,8 @@ namespace Game.Type {
 		StoreBox,
 		MedicalBox,
 		PotionBox,
+		Gun=12,Wand_Uni=20,//道具種類(同 E_WeaponKind)
+		Poison_Start=70,Poison_End=71,FightItem=72,
 	};
 
 	public enum E_LandType : byte {
@@ -555,6 +562,7 @@ namespace Game.Type {
 	public enum E_LoadingStatus
 	{
 		None = 0,			// None of in the process
+		NotYet = 0,
 		LoadingLevel = 1,	// In loading a new Level
 		LogicInitialize = 2,// In initilize something
 		Complete = 3
@@ -606,7 +614,8 @@ namespace Game.Type {
 		None = 0,
         Busy = 1,
         Away = 2,
-        OffLine = 3
+        OffLine = 3,
+		E_Online = 0
 	}
 	
 	public enum E_PKSign
@@ -719,7 +728,7 @@ namespace Game.Type {
 
 	public enum E_ShadowSize
 	{
-		Normal=0,Big=1,Hide=2
+		Normal=0,Big=1,Hide=2,Small=3
 	};
 	
 	//UI的新物件  顯示狀態用

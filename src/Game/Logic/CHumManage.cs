@@ -15,12 +15,15 @@ namespace Game.Logic
 	public class CHumManage : CBaseManage
 	{
 		private const string C_RolePrefab = "Prefabs/Role";
+		//登入時等待角色進入遊戲的讀取畫面 (進入遊戲場景後移除)
+		private const string C_LoginWaitKey = "WaitingCharacterSelect";
 		//未塗色的色碼
 		private const byte C_NoColor = 4;
 		//色盤中每一部位的顏色數(A,B,C)
 		private const int C_ColorPerPart = 3;
 
 		private Cplayer m_cInGamePlayer = null;
+		private int m_iLastUpdateFrame = -1;
 		//戰鬥中才出現的玩家 (假玩家PK)
 		private Dictionary<int, CBasePlayer> m_tFightNPC = new Dictionary<int, CBasePlayer>();
 
@@ -194,13 +197,20 @@ namespace Game.Logic
 				return;
 			foreach (COtherPlayer cPlayer in OtherPlayers.Values)
 			{
-				if (cPlayer == null || !cPlayer.Used)
-					continue;
-				if (IsInMyScene(cPlayer) && gGameRuleFunc.CanShowThisPlayer(cPlayer))
-					PutOnMap(cPlayer);
-				else if (cPlayer.Role != null)
-					g_Func.SetGOActive(cPlayer.Role.gameObject, false);
+				if (cPlayer != null && cPlayer.Used)
+					ShowOtherPlayer(cPlayer);
 			}
+		}
+
+		/// <summary>
+		/// 同場景且可以顯示(隊友、好友、同組織)的玩家放上地圖, 其他隱藏
+		/// </summary>
+		private void ShowOtherPlayer(COtherPlayer cPlayer)
+		{
+			if (WL.GameManager.InGame && IsInMyScene(cPlayer) && gGameRuleFunc.CanShowThisPlayer(cPlayer))
+				PutOnMap(cPlayer);
+			else if (cPlayer.Role != null)
+				g_Func.SetGOActive(cPlayer.Role.gameObject, false);
 		}
 
 		/// <summary>
@@ -233,8 +243,10 @@ namespace Game.Logic
 		#region 每幀更新
 		public void Update()
 		{
-			if (m_cInGamePlayer == null)
+			//CGame 也會呼叫, 每幀只做一次
+			if (m_cInGamePlayer == null || m_iLastUpdateFrame == Time.frameCount)
 				return;
+			m_iLastUpdateFrame = Time.frameCount;
 			m_cInGamePlayer.DoUpdate(m_cInGamePlayer);
 			for (int i = 0; i < OtherPlayersID.Count; i++)
 			{
@@ -284,6 +296,13 @@ namespace Game.Logic
 			cMain.SceneNum = wSceneNum;
 			if (bNewScene)
 			{
+				//舊場景的其他玩家不再顯示
+				for (int i = OtherPlayersID.Count - 1; i >= 0; i--)
+				{
+					COtherPlayer cPlayer;
+					if (OtherPlayers.TryGetValue(OtherPlayersID[i], out cPlayer) && cPlayer != null && cPlayer.SceneNum != wSceneNum)
+						DelOtherPlayer(OtherPlayersID[i]);
+				}
 				if (!WL.GameManager.IsPreparingNextScene)
 					WL.GameManager.StartChangePlayerGameScene(E_ChangePlrSceneNeed.MapData);
 			}
@@ -323,8 +342,8 @@ namespace Game.Logic
 				DelOtherPlayer(iPID);
 				RefreshPlayerList();
 			}
-			else if (WL.GameManager.InGame)
-				PutOnMap(cPlayer);
+			else
+				ShowOtherPlayer(cPlayer);
 		}
 		#endregion
 
@@ -368,6 +387,7 @@ namespace Game.Logic
 
 			if (WL.GameManager.MissionGuide)
 				WL.GameManager.MissionGuide.OnCompleteRecvOne(E_PlayerInfoGot.Base);
+			WL.GameManager.mRemoveNowLoading_On_Login = C_LoginWaitKey;
 			DoChangeScene(wScene, wX, wY);
 		}
 
@@ -439,8 +459,8 @@ namespace Game.Logic
 			}
 			if (cPlayer.Role != null)
 				cPlayer.DoRefreshBodyOff();
-			else if (byKind == 1 && WL.GameManager.InGame && IsInMyScene(cPlayer))
-				PutOnMap(cPlayer);
+			if (byKind == 1)
+				ShowOtherPlayer(cPlayer);
 			RefreshPlayerList();
 		}
 

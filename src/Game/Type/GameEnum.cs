@@ -273,9 +273,9 @@ namespace Game.Type {
 		Cane = 8,
 		Magic = 9,
 		Bow = 10,
-		Gun = 11,
-		Bazooka = 12,
-		WPK_PK = 13,	//一般武器種類上限
+		Bazooka = 11,
+		Gun = 12,
+		WPK_PK = 12,	//一般武器種類上限
 		WPK_OrgWP = 20,	//公會武器
 	}
 

@@ -13,6 +13,12 @@ namespace Game.Utility
 		// 上一次釋放記憶體的幀
 		private static int m_iLastReleaseFrame = -1;
 
+		// 是否為家具系統(帳篷/儲物櫃)的場景
+		public static bool IsFurSysSceneNum(this ushort wSceneNum)
+		{
+			return gGameRuleFunc.IsFurSysSceneNum(wSceneNum);
+		}
+
 		#region 物件顯示
 		public static void SetGOActive(GameObject go, bool bActive = true)
 		{

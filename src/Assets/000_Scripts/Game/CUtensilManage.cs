@@ -13,7 +13,7 @@ using Game.Utility;
 using UnityEngine;
 using static WL;
 
-public class CUtensilManage : MonoBehaviour
+public partial class CUtensilManage : MonoBehaviour
 {
     public static CUtensilManage Instance = null;
 

@@ -10,6 +10,7 @@ using Game.Const;
 using Game.Type.Role;
 using Game.Logic;
 using static Game.Logic.UIHandle;
+using static WL;
 
 using System.Linq;
 

@@ -1178,8 +1178,8 @@ namespace Game.Show.UI
                     CTCY_EquipImage.HandleCreate(ref HotKeyImg[i], E_FormType.Equip, HotFormObj
                         , i
                         , E_Itemkind.HotKey
-                        , preciseBackTrigger: true
-                        , showSelectionSprite: true
+                        , true
+                        , true
                     );
 
                     HotKeyImg[i].CtrlDragDrop.SetItemInfo(i, HotKeyImg[i], E_FormType.Equip);
@@ -1397,8 +1397,8 @@ namespace Game.Show.UI
         {
             CTCY_EquipImage.HandleCreate(ref BodyEquipImg[EquipStyle], E_FormType.Equip, tf.gameObject, EquipStyle
                     , E_Itemkind.Equip
-                    , preciseBackTrigger: false
-                    , showSelectionSprite: true
+                    , false
+                    , true
                     );
 
             if (BodyEquipImg[EquipStyle].CtrlDragDrop != null)

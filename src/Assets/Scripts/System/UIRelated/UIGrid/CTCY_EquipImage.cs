@@ -13,7 +13,7 @@ using static Game.Logic.UIHandle;
 /// 其他穿戴任何装备的客户端对象<para></para>
 /// CTGA_EG 的前身
 /// </summary>
-public class CTCY_EquipImage : CBaseClientObj
+public partial class CTCY_EquipImage : CBaseClientObj
 {
     /// <summary> 物品类型 </summary>
     private E_Itemkind mItemKind;

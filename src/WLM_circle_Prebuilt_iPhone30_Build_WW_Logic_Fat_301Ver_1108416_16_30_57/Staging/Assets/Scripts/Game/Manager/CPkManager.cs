@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Game.Type;
 using Game.Type.Role;
+using Role = Game.Type.Role;
 using Game.Utility;
 using Game.Connect;
 using Game.Logic;

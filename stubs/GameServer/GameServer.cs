@@ -1,0 +1,163 @@
+// 遊戲伺服器的替身：不是遊戲伺服器，只在 127.0.0.1 上說 GameSocket 的封包格式，
+// 印出收到的每個封包（大類、小類、位元組），送出輸入或腳本檔中寫的封包。
+//
+// 用法：GameServer [--port N] [腳本檔]
+// 每一行（輸入或腳本）：
+//   send 大類 小類 欄位…   欄位：b:數字(1 byte) w:數字(2) i:數字(4) f:數字(float) s:文字(長度 1 byte + Big5) z:文字(Big5，無長度)
+//   on 大類 小類           等到收到這一類封包，再往下執行
+//   wait 毫秒
+//   quit
+// 腳本跑完後改讀標準輸入。
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+public static class GameServer
+{
+	static readonly object s_oLock = new object();
+	static readonly List<string> s_RevList = new List<string>();	// 收到的 "大類 小類"
+	static NetworkStream s_Stream;
+	static Encoding s_Big5;
+
+	public static int Main(string[] args)
+	{
+		Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+		s_Big5 = Encoding.GetEncoding(950);
+		int iPort = 7000;
+		string strScript = null;
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--port") iPort = int.Parse(args[++i]);
+			else strScript = args[i];
+		}
+		TcpListener listener = new TcpListener(IPAddress.Loopback, iPort);
+		listener.Start();
+		Console.WriteLine("listening 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+		TcpClient client = listener.AcceptTcpClient();
+		s_Stream = client.GetStream();
+		Console.WriteLine("client connected");
+		new Thread(ReadLoop) { IsBackground = true }.Start();
+
+		if (strScript != null)
+		{
+			foreach (string line in File.ReadAllLines(strScript))
+			{
+				if (!RunLine(line)) return 0;
+			}
+		}
+		string strLine;
+		while ((strLine = Console.ReadLine()) != null)
+		{
+			if (!RunLine(strLine)) break;
+		}
+		return 0;
+	}
+
+	static void ReadLoop()
+	{
+		try
+		{
+			byte[] head = new byte[2];
+			while (true)
+			{
+				ReadAll(head);
+				byte[] body = new byte[head[0] | (head[1] << 8)];
+				ReadAll(body);
+				if (body.Length == 0) continue;
+				int iKind = body.Length > 1 ? body[1] : 0;
+				string strBytes = body.Length > 2 ? BitConverter.ToString(body, 2).Replace('-', ' ') : "";
+				Console.WriteLine("recv type=" + body[0] + " kind=" + iKind + " bytes=" + strBytes);
+				lock (s_oLock)
+				{
+					s_RevList.Add(body[0] + " " + iKind);
+					Monitor.PulseAll(s_oLock);
+				}
+			}
+		}
+		catch (Exception)
+		{
+			Console.WriteLine("client disconnected");
+			lock (s_oLock)
+			{
+				s_RevList.Add("closed");
+				Monitor.PulseAll(s_oLock);
+			}
+		}
+	}
+
+	static void ReadAll(byte[] buf)
+	{
+		int iPos = 0;
+		while (iPos < buf.Length)
+		{
+			int n = s_Stream.Read(buf, iPos, buf.Length - iPos);
+			if (n <= 0) throw new IOException("closed");
+			iPos += n;
+		}
+	}
+
+	static bool RunLine(string strLine)
+	{
+		string[] words = strLine.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#")) return true;
+		switch (words[0])
+		{
+		case "quit":
+			return false;
+		case "wait":
+			Thread.Sleep(int.Parse(words[1]));
+			return true;
+		case "on":
+			string strWant = int.Parse(words[1]) + " " + int.Parse(words[2]);
+			lock (s_oLock)
+			{
+				while (!s_RevList.Remove(strWant))
+				{
+					if (s_RevList.Contains("closed")) return false;
+					Monitor.Wait(s_oLock);
+				}
+			}
+			return true;
+		case "send":
+			Send(words);
+			return true;
+		}
+		Console.WriteLine("unknown: " + strLine);
+		return true;
+	}
+
+	static void Send(string[] words)
+	{
+		List<byte> body = new List<byte> { byte.Parse(words[1]), byte.Parse(words[2]) };
+		for (int i = 3; i < words.Length; i++)
+		{
+			string strVal = words[i].Substring(2);
+			switch (words[i][0])
+			{
+			case 'b': body.Add((byte)int.Parse(strVal)); break;
+			case 'w': body.AddRange(BitConverter.GetBytes((ushort)int.Parse(strVal))); break;
+			case 'i': body.AddRange(BitConverter.GetBytes(int.Parse(strVal))); break;
+			case 'f': body.AddRange(BitConverter.GetBytes(float.Parse(strVal))); break;
+			case 's':
+				byte[] str = s_Big5.GetBytes(strVal);
+				body.Add((byte)str.Length);
+				body.AddRange(str);
+				break;
+			case 'z': body.AddRange(s_Big5.GetBytes(strVal)); break;
+			}
+		}
+		byte[] packet = new byte[body.Count + 2];
+		packet[0] = (byte)body.Count;
+		packet[1] = (byte)(body.Count >> 8);
+		body.CopyTo(packet, 2);
+		lock (s_Stream)
+		{
+			s_Stream.Write(packet, 0, packet.Length);
+		}
+		Console.WriteLine("sent type=" + words[1] + " kind=" + words[2]);
+	}
+}
