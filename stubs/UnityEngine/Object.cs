@@ -60,6 +60,15 @@ namespace UnityEngine
 			return null;
 		}
 
+		// 找場景中作用中物件上所有該型別元件
+		public static T[] FindObjectsOfType<T>()
+		{
+			List<T> list = new List<T>();
+			foreach (GameObject go in GameObject.s_Live)
+				if (go.activeInHierarchy) list.AddRange(go.GetComponents<T>());
+			return list.ToArray();
+		}
+
 		#region Instantiate
 		public static Object Instantiate(Object original) { return Instantiate(original, null); }
 		// 複製到 parent 底下（保留區域座標），再對作用中的物件呼叫 Awake、OnEnable

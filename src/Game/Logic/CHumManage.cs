@@ -157,7 +157,12 @@ namespace Game.Logic
 			if (cPlayer == null || cPlayer.Role != null)
 				return;
 			GameObject goPrefab = Resources.Load(C_RolePrefab) as GameObject;
-			GameObject goRole = (goPrefab != null) ? Instantiate(goPrefab) as GameObject : new GameObject();
+			if (goPrefab == null)
+			{
+				WL.DebugLog.AddWarningLog("找不到角色物件 " + C_RolePrefab);
+				return;
+			}
+			GameObject goRole = Instantiate(goPrefab) as GameObject;
 			goRole.name = "Role" + cPlayer.ID;
 			CRoleAction cRole = goRole.GetComponent<CRoleAction>();
 			if (cRole == null)
@@ -176,6 +181,8 @@ namespace Game.Logic
 			if (cMap == null || cPlayer == null)
 				return;
 			CheckCreateRole(cPlayer);
+			if (cPlayer.Role == null)
+				return;
 			cPlayer.Role.transform.parent = cMap.transform;
 			cPlayer.Role.transform.localScale = Vector3.one;
 			g_Func.SetGOActive(cPlayer.Role.gameObject, true);
