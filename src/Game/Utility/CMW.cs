@@ -43,7 +43,7 @@ namespace Game.Utility
 			m_bWatching = false;
 		}
 
-		// 記下目前用量
+		// 記下目前用量, bShowLog: 開啟記憶體訊息時也印出
 		public static void ListLogMem(bool bShowLog)
 		{
 			rMemRec rRec = new rMemRec();
@@ -52,7 +52,7 @@ namespace Game.Utility
 			rRec.Before = GC.GetTotalMemory(false);
 			rRec.After = rRec.Before;
 			m_RecList.Add(rRec);
-			if (bShowLog)
+			if (bShowLog && WL.LogMemoryMsg)
 				Debug.Log("Memory: " + (rRec.Before / 1024) + " KB");
 		}
 
