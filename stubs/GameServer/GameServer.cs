@@ -7,7 +7,7 @@
 //   on 大類 小類           等到收到這一類封包，再往下執行
 //   wait 毫秒
 //   quit
-// 腳本跑完後改讀標準輸入。
+// 腳本跑完後改讀標準輸入；輸入結束時等用戶端離線再結束。
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,7 +52,12 @@ public static class GameServer
 		string strLine;
 		while ((strLine = Console.ReadLine()) != null)
 		{
-			if (!RunLine(strLine)) break;
+			if (!RunLine(strLine)) return 0;
+		}
+		// 輸入結束 (例如 < /dev/null)：等用戶端離線再結束
+		lock (s_oLock)
+		{
+			while (!s_RevList.Contains("closed")) Monitor.Wait(s_oLock);
 		}
 		return 0;
 	}
