@@ -32,6 +32,8 @@ public abstract class CBaseForm : MonoBehaviour
 	private bool m_bVisible = false;
 	// 下載完成後要顯示
 	private bool m_bWaitAppear = false;
+	// 已建立連結 (OnCreateDo)
+	private bool m_bLinked = false;
 
 	/// <summary>
 	/// 視窗物件名稱, 也是下載的檔名
@@ -92,6 +94,7 @@ public abstract class CBaseForm : MonoBehaviour
 		{
 			g_Func.DestroyAndGC(m_oShow, false);
 			m_oShow = null;
+			m_bLinked = false;
 		}
 	}
 
@@ -134,12 +137,14 @@ public abstract class CBaseForm : MonoBehaviour
 	/// </summary>
 	private bool LoadShowObj(COneDownloadRec cDown)
 	{
-		if (m_oShow != null)
+		if (m_oShow != null && m_bLinked)
 			return true;
-		if (!TryLoadShowObj(cDown) || m_oShow == null)
+		// 視窗物件可能已先取得(TryLoadShowObj)但還沒建立連結
+		if (m_oShow == null && (!TryLoadShowObj(cDown) || m_oShow == null))
 			return false;
 
 		g_Func.SetGOActive(m_oShow, false);
+		m_bLinked = true;
 		OnCreateDo();
 		return true;
 	}

@@ -51,7 +51,7 @@ public class CHouseManager: MonoBehaviour {
         
         Instance = this;
 
-        GameObject tempGameObj = GameObject.Find("UI Root_Form");
+        GameObject tempGameObj = GameObject.Find("UI Root");
         m_UIForm = tempGameObj.GetComponent<UIRoot>();
 
         GameObject PopMenu = Game.Utility.g_Func.LoadPrefabFormResources("Prefabs/Form_House", m_UIForm.transform);

@@ -122,6 +122,8 @@ public class CMainForm : CBaseForm
 		LinkBtn("Btn_Lottery", "OnClickLottery");
 		LinkBtn("Btn_PK", "OnClickPK");
 		LinkBtn("Btn_PopClose", "PopInfoClose");
+		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_ADtoShop", UIHandle.UI_ADToShopForm, "TriggerAppear", true);
+		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_Gold", UIHandle.UI_GoldForm, "TriggerAppear", true);
 
 		RefreshPowerUpListBtn();
 		RefreshAllPlayerInfo();

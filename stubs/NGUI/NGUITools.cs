@@ -11,10 +11,10 @@ public static class NGUITools
 		return go;
 	}
 
-	/// <summary>複製 prefab 放到 parent 下（同圖層，位置歸零）</summary>
+	/// <summary>複製 prefab (先不掛父物件, 作用中的複本立即 Awake) 再放到 parent 下（同圖層，位置歸零）</summary>
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = Object.Instantiate(prefab, (parent != null) ? parent.transform : null) as GameObject;
+		GameObject go = Object.Instantiate(prefab) as GameObject;
 		Attach(parent, go);
 		return go;
 	}

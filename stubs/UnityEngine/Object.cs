@@ -159,11 +159,18 @@ namespace UnityEngine
 			if (map.TryGetValue(v, out mapped)) return mapped;
 			if (v is Object) return v;
 			Type t = v.GetType();
-			if (v is Array arr)
+			if (v is Array arr && arr.Rank > 1)
 			{
-				Array na = Array.CreateInstance(t.GetElementType(), arr.Length);
+				// 多維陣列不序列化：新物件拿到同大小的空陣列
+				int[] aryLen = new int[arr.Rank];
+				for (int r = 0; r < arr.Rank; r++) aryLen[r] = arr.GetLength(r);
+				return Array.CreateInstance(t.GetElementType(), aryLen);
+			}
+			if (v is Array)
+			{
+				Array arr1 = (Array)v, na = Array.CreateInstance(t.GetElementType(), arr1.Length);
 				map[v] = na;
-				for (int i = 0; i < arr.Length; i++) na.SetValue(CopyValue(arr.GetValue(i), map), i);
+				for (int i = 0; i < arr1.Length; i++) na.SetValue(CopyValue(arr1.GetValue(i), map), i);
 				return na;
 			}
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))

@@ -4,12 +4,24 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Game.Logic;
 using UnityEngine;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("StartFirstOrderer", "Game.Tests")]
+
+// 登入的測試先跑 (它看的是剛進入遊戲時的狀態)，其他的依名稱
+public sealed class StartFirstOrderer : ITestCollectionOrderer
+{
+	public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+	{
+		return testCollections.OrderBy(c => c.DisplayName.Contains("StartTests") ? 0 : 1).ThenBy(c => c.DisplayName);
+	}
+}
 
 public sealed class GameSession
 {

@@ -43,7 +43,7 @@ namespace Game.Connect
 
 		#region 讀取
 		/// <summary>
-		/// 依型別讀一個欄位，iLen 只用於 string (字元數)
+		/// 依型別讀一個欄位，iLen 只用於 string (字元數) 與 byte[] (byte 數)
 		/// </summary>
 		public static T PacketReadOne<T>(string strPacket, ref int iPos, int iLen = 0)
 		{
@@ -63,6 +63,8 @@ namespace Game.Connect
 				oValue = PacketReadOne(strPacket, E_PacketReadType.eFloat, ref iPos);
 			else if (tType == typeof(double))
 				oValue = PacketReadOne(strPacket, E_PacketReadType.eDouble, ref iPos);
+			else if (tType == typeof(byte[]))
+				oValue = ReadBytes(strPacket, ref iPos, iLen);
 			else if (tType == typeof(string))
 			{
 				CheckLength(strPacket, iPos, iLen);

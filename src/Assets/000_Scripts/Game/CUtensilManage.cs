@@ -532,7 +532,7 @@ public partial class CUtensilManage : MonoBehaviour
     {
         if (UtensilAry[0] == null)
         {
-            GameObject gameObject = GameObject.Find("UI Root/House/Furniture");
+            GameObject gameObject = GameObject.Find("GameRoot/House/Furniture");
             UtensilAry[0] = gameObject.AddComponent<TGdUtensil>();
         }
         ushort result = 0;

@@ -791,6 +791,7 @@ public class CGame : MonoBehaviour
 	public void DoLoadLevel(E_GameScene eTarget)
 	{
 		string strSceneName = gGameRuleFunc.PlayStatusEnumToSceneName(eTarget);
+		if (eTarget == E_GameScene.GameScene && WL.InGamePlayer != null && gGameRuleFunc.IsFurSysSceneNum(WL.InGamePlayer.SceneNum)) strSceneName = gGameRuleFunc.PlayStatusEnumToSceneName(E_GameScene.InHouse);
 		if (string.IsNullOrEmpty(strSceneName))
 		{
 			if (WL.IsDebug) WL.DebugLog.AddWarningLog("無效的Scene目標:" + eTarget.ToString());

@@ -398,7 +398,7 @@ namespace Game.Download
                 if (FEnuList.Current.Value == null) { continue; } //物件為空則不處理
                 if (FEnuList.Current.Value.Deleted) { continue; }
                 //完成不處理,錯誤不處理
-                if (FEnuList.Current.Value.DownloadStatus == E_DownloadStatus.Complete || FEnuList.Current.Value.DownloadStatus == E_DownloadStatus.Error) { continue; }
+                if (FEnuList.Current.Value.DownloadStatus == E_DownloadStatus.Complete || FEnuList.Current.Value.DownloadStatus == E_DownloadStatus.Error) { m_tTempRecList.Add(FEnuList.Current.Key); continue; }
 
                 E_DownloadStatus eOldStatus = FEnuList.Current.Value.DownloadStatus;
 

@@ -208,7 +208,7 @@ public class CUI_SaleToNpcForm : CUI_ItemGridForm
         if (iCheckInt != 0)
             return;
 
-        switch (ItemImage[iSele].SelectedKind)
+        switch (UI_ItemForm.ItemImage[iSele].SelectedKind)
         {
             case 0:
                 UI_ItemForm.ItemImage[iSele].SelectedKind = 3;
@@ -232,7 +232,7 @@ public class CUI_SaleToNpcForm : CUI_ItemGridForm
             if (ItemImage[i] == null || ItemImage[i].ID <= 0)
                 continue;
 
-            if (ItemImage[i].SelectedKind != 3)
+            if (UI_ItemForm.ItemImage[i].SelectedKind != 3)
                 continue;
 
             COneItemData tmpAssistData = DataMgrs.ItemData.GetOneItem(ItemImage[i].ID);

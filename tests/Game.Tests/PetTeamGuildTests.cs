@@ -1,0 +1,130 @@
+// 議題 9：寵物與隊伍視窗、隊伍、好友、公會、PK 與加入戰鬥
+using System.Text;
+using Game.Logic;
+using Game.Type.Role;
+using Xunit;
+
+public class PetTeamGuildTests
+{
+	readonly GameSession s = GameSession.Shared;
+	readonly Cplayer me = WL.InGamePlayer;
+
+	// 15-8 一隻隨從的完整資料：欄位 名字 等級 生命 法力 能力 技能 六件裝備
+	static string InitPet(int iIdx, int iNpcID, string strName)
+	{
+		StringBuilder sb = new StringBuilder("send 15 8 b:" + iIdx + " w:" + iNpcID + " i:100 b:3 i:50 w:20 w:5 w:6 w:7 w:8 w:9 b:0 b:80 b:1 w:0 s:" + strName);
+		for (int i = 0; i < 3; i++) sb.Append(" b:0 i:0");
+		for (int i = 0; i < 6; i++) sb.Append(" w:0 b:0 b:0 b:0 w:0 f:0 b:0 b:0 w:0");
+		return sb.Append(" b:0 b:0 b:0 b:0").ToString();
+	}
+
+	// 1. 伺服器送來的寵物：初始化、加入、改名、出戰、騎乘、屬性改變、刪除
+	[Fact]
+	public void PetsFromServer()
+	{
+		s.ServerInput(InitPet(2, 301, "小白"));
+		Assert.True(s.StepUntil(() => me.Npc[2] != null && me.Npc[2].ID == 301));
+		Assert.Equal(new object[] { "小白", (byte)3, (ushort)5 }, new object[] { me.Npc[2].Name, me.Npc[2].Lv, me.Npc[2].Int });
+		// 15-1 加入：能力 等級 經驗 三個技能 忠誠 裝備 運動經驗 轉生 潛能
+		s.ServerInput("send 15 1 i:1001 i:302 b:1 w:11 w:12 w:13 w:14 w:15 b:7 i:0 b:0 i:0 b:0 i:0 b:0 i:0 b:70 w:0 b:0 b:0 b:0");
+		Assert.True(s.StepUntil(() => CFNpcManager.GetPlayerFNpc(302) != null && CFNpcManager.GetPlayerFNpc(302).Lv == 7));
+		Assert.Equal((ushort)13, CFNpcManager.GetPlayerFNpc(302).Int);
+		s.ServerInput("send 15 9 i:1001 b:2 z:阿白");
+		Assert.True(s.StepUntil(() => me.Npc[2].Name == "阿白"));
+		s.ServerInput("send 19 1 i:301");
+		Assert.True(s.StepUntil(() => me.GoFightNpc == me.Npc[2]));
+		s.ServerInput("send 15 16 b:2 i:1001 i:301");
+		Assert.True(s.StepUntil(() => me.FHorse == me.Npc[2]));
+		s.ServerInput("send 15 17 i:1001");
+		Assert.True(s.StepUntil(() => me.FHorse == null));
+		s.ServerInput("send 8 2 b:4 w:2 b:35 b:1 i:99 i:0");
+		Assert.True(s.StepUntil(() => me.Npc[2].Lv == 99));
+		s.ServerInput("send 15 2 i:1001 b:2");
+		Assert.True(s.StepUntil(() => me.Npc[2] == null || me.Npc[2].ID == 0));
+		Assert.Null(me.GoFightNpc);
+	}
+
+	const string Group = "UI Root/Form_Group/", Pet1 = Group + "Grid_Status/FNpc_CtrlState_1/";
+
+	// 從主畫面的隊伍按鈕打開隊伍視窗
+	void OpenGroup()
+	{
+		if (!UIHandle.UI_GroupForm.Visible) s.Run("click UI Root/Form_Main/Menu/Btn_Team");
+		Assert.True(s.StepUntil(() => UIHandle.UI_GroupForm.Visible));
+	}
+
+	// 2. 隊伍視窗的寵物頁：出戰、騎乘、休息、改名、放逐 (確認後)
+	[Fact]
+	public void GroupFormPets()
+	{
+		s.ServerInput(InitPet(1, 303, "小花"));
+		Assert.True(s.StepUntil(() => me.Npc[1] != null && me.Npc[1].ID == 303));
+		OpenGroup();
+		Assert.Equal("小花", GameSession.LabelText(Pet1 + "_NpcName"));
+		s.Run("click " + Pet1 + "Btn_ModifyState");
+		s.Run("click " + Pet1 + "PetStatus/Btn_AssignFight");
+		Assert.NotNull(s.WaitServerRecv("recv type=19 kind=1 bytes=2F 01 00 00"));
+		Assert.False(UIHandle.UI_GroupForm.Visible);
+		OpenGroup();
+		s.Run("click " + Pet1 + "Btn_ModifyState");
+		s.Run("click " + Pet1 + "PetStatus/Btn_AssignRide");
+		Assert.NotNull(s.WaitServerRecv("recv type=15 kind=16 bytes=01 2F 01 00 00"));
+		OpenGroup();
+		s.Run("type " + Pet1 + "_NpcName 阿白");
+		s.Run("click UI Root/Form_Main/Menu/Btn_Team");
+		Assert.NotNull(s.WaitServerRecv("recv type=15 kind=9 bytes=01 AA FC A5 D5"));
+		OpenGroup();
+		s.Run("click " + Pet1 + "Btn_AssignLeave");
+		Assert.Equal("確定要放逐小花?", GameSession.LabelText("UI Root/Form_TalkMsg/Label_Msg"));
+		s.Run("click UI Root/Form_TalkMsg/Btn_Yes");
+		Assert.NotNull(s.WaitServerRecv("recv type=15 kind=2 bytes=01"));
+	}
+
+	// 3. 隊伍視窗的隊員頁：隊員的名字等級血條，換隊長、踢人、解散，當隊員時離隊
+	[Fact]
+	public void GroupFormTeam()
+	{
+		const string Team = Group + "Panel_Players/", Mate = Team + "Grid_PlayerGroup/Player_CtrlState_1/";
+		s.ServerInput("send 5 1 i:2002 s:阿明 b:1 b:1 b:8 w:1 w:7 w:5 b:2");
+		s.ServerInput("send 13 13 i:1001 b:1 i:2002");
+		Assert.True(s.StepUntil(() => me.TeamStatus == E_TeamStatus.Leader));
+		OpenGroup();
+		s.Run("click " + Group + "Buttons/PlayerGroup_1");
+		Assert.Equal("阿明", GameSession.LabelText(Mate + "Player_Name"));
+		Assert.Equal("Lv 8", GameSession.LabelText(Mate + "Player_Lv"));
+		s.Run("click " + Mate + "Btn_Leader");
+		Assert.NotNull(s.WaitServerRecv("recv type=13 kind=5 bytes=01 D2 07 00 00"));
+		s.Run("click " + Mate + "Btn_AssugnLeave");
+		Assert.NotNull(s.WaitServerRecv("recv type=13 kind=4 bytes=D2 07 00 00"));
+		s.Run("click " + Team + "Btn_Disband");
+		Assert.NotNull(s.WaitServerRecv("recv type=13 kind=3 bytes=E9 03 00 00"));
+		s.ServerInput("send 13 13 i:2002 b:1 i:1001");
+		Assert.True(s.StepUntil(() => GameSession.Find(Team + "Btn_Leave") != null));
+		Assert.Null(GameSession.Find(Team + "Btn_Disband"));
+		s.Run("click " + Team + "Btn_Leave");
+		Assert.NotNull(s.WaitServerRecv("recv type=13 kind=3 bytes=D2 07 00 00"));
+		s.ServerInput("send 13 4");
+		Assert.True(s.StepUntil(() => me.TeamStatus == E_TeamStatus.None));
+		Assert.Null(GameSession.Find(Team + "Btn_Leave"));
+	}
+
+	// 4. 好友：14-2 詢問是否結交 → 同意送 14-2；14-3 加入清單、14-4 刪除，好友視窗跟著變
+	[Fact]
+	public void Friends()
+	{
+		const string Row = "UI Root/Form_Friend/List/Friend_1/";
+		s.ServerInput("send 5 1 i:2003 s:小美 b:2 b:1 b:9 w:1 w:8 w:5 b:2");
+		s.ServerInput("send 14 2 i:2003");
+		Assert.True(s.StepUntil(() => GameSession.LabelText("UI Root/Form_TalkMsg/Label_Msg") == "我有這個榮幸,可以與你結交好友嗎?"));
+		s.Run("click UI Root/Form_TalkMsg/Btn_Yes");
+		Assert.NotNull(s.WaitServerRecv("recv type=14 kind=2 bytes=D3 07 00 00 01"));
+		s.Run("click UI Root/Form_Main/Menu/Btn_Friend");
+		Assert.True(s.StepUntil(() => UIHandle.UI_FriendForm.Visible));
+		s.ServerInput("send 14 3 i:2003 b:1");
+		Assert.True(s.StepUntil(() => GameSession.LabelText(Row + "Label_Name") == "小美"));
+		Assert.Equal("9", GameSession.LabelText(Row + "Label_Lv"));
+		s.ServerInput("send 14 4 i:2003");
+		Assert.True(s.StepUntil(() => GameSession.Find(Row + "Label_Name") == null));
+		Assert.Equal(0, WL.GameManager.FriendManager.CurrentFriendNum);
+	}
+}
