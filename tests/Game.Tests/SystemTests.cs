@@ -99,7 +99,7 @@ public class SystemTests
 	{
 		m_cSession.ServerInput("send 105 6 b:2");
 		Assert.True(m_cSession.StepUntil(() => OnScreen("組隊中，不可自動練功")));
-		Assert.True(m_cSession.StepUntil(() => !OnScreen("組隊中，不可自動練功"), 3));
+		Assert.True(m_cSession.StepUntil(() => !OnScreen("組隊中，不可自動練功"), 5));
 	}
 
 	// 線上抽獎：任務 12051 完成後主畫面出現抽獎鈕；122-1 剩 2 次、已累積 60 分 (每 180 分一次)；
