@@ -309,6 +309,15 @@ public class CFightManager : CBaseManage
 			WL.GameManager.DoLoadLevel(E_GameScene.GameScene);
 	}
 
+	/// <summary>
+	/// 戰鬥結束回到地圖 : 主畫面隨戰鬥場景刪除, 重新顯示
+	/// </summary>
+	void OnLevelWasLoaded(int iLevel)
+	{
+		if (!IsFighting && WL.GameManager.CurrGameStatus.BeforeScene == E_GameScene.Fight && WL.GameManager.CurrGameStatus.SceneStatus == E_GameScene.GameScene)
+			UIHandle.MainForm.Appear();
+	}
+
 	private void ClearFighters()
 	{
 		for (int iCol = 1; iCol <= C_MaxColm; iCol++)

@@ -31,6 +31,7 @@ public class CMainForm : CBaseForm
 	private GameObject m_goPopInfo, m_goPopMake;
 	private UILabel m_LabPopName, m_LabPopInfo, m_LabPopMake;
 	private CTCY_EquipImage m_cPopImg;
+	private E_PopInfoShowkind m_ePopKind;
 	// 抽獎
 	private GameObject m_goLotteryBtn, m_goLotteryRedHint;
 	private UISprite m_SprLottery;
@@ -118,12 +119,19 @@ public class CMainForm : CBaseForm
 		LinkBtn("Btn_Task", "OnClickTask");
 		LinkBtn("Btn_Shop", "OnClickShop");
 		LinkBtn("Btn_System", "OnClickSystem");
+		LinkBtn("Btn_Action", "OnClickAction");
 		LinkBtn("Btn_PowerList", "OnClickPowerList");
 		LinkBtn("Btn_Lottery", "OnClickLottery");
 		LinkBtn("Btn_PK", "OnClickPK");
 		LinkBtn("Btn_PopClose", "PopInfoClose");
+		LinkBtn("Btn_Use", "OnClickUse");
+		LinkBtn("Btn_HotKey", "OnClickHotKey");
 		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_ADtoShop", UIHandle.UI_ADToShopForm, "TriggerAppear", true);
 		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_Gold", UIHandle.UI_GoldForm, "TriggerAppear", true);
+		// 觀戰、參戰、PK : 先選模式再點玩家
+		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_Watch", WL.GameManager.JoinFightMnager, "SetGuest", true);
+		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_JoinFight", WL.GameManager.JoinFightMnager, "SetJoin", true);
+		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_MapPK", WL.GameManager.JoinFightMnager, "SetPK", true);
 
 		RefreshPowerUpListBtn();
 		RefreshAllPlayerInfo();
@@ -287,6 +295,7 @@ public class CMainForm : CBaseForm
 			return;
 		}
 		m_cPopImg = cImg;
+		m_ePopKind = eKind;
 		g_Func.SetLabelShow(m_LabPopName, DataMgrs.ItemData.GetName(cImg.ID));
 		g_Func.SetLabelShow(m_LabPopInfo, (cImg.number > 1) ? "數量 " + cImg.number : string.Empty);
 		Vector3 vPos = m_goPopInfo.transform.localPosition;
@@ -434,9 +443,27 @@ public class CMainForm : CBaseForm
 	private void OnClickSkill() { UIHandle.UI_SkillForm.TriggerAppear(); }
 	private void OnClickTeam() { UIHandle.UI_GroupForm.TriggerAppear(); }
 	private void OnClickFriend() { UIHandle.UI_FriendForm.TriggerAppear(); }
-	private void OnClickGuild() { UIHandle.UI_GuildForm.TriggerAppear(); }
+	// 沒有組織時開推薦組織
+	private void OnClickGuild()
+	{
+		if (WL.GameManager.OrganManager.GetMemberCount() > 0)
+			UIHandle.UI_GuildForm.TriggerAppear();
+		else
+			UIHandle.UI_RecommendGuildForm.TriggerAppear();
+	}
 	private void OnClickTask() { UIHandle.UI_TaskViewForm.TriggerAppear(); }
 	private void OnClickShop() { UIHandle.UI_ShopForm.TriggerAppear(); }
 	private void OnClickSystem() { UIHandle.UI_SystemForm.TriggerAppear(); }
+	// 使用選定的物品 (身上的裝備則卸下)
+	private void OnClickUse()
+	{
+		if (m_ePopKind == E_PopInfoShowkind.Equip)
+			UIHandle.UI_ItemForm.TakeOffEquipment();
+		else
+			UIHandle.UI_ItemForm.UseItem();
+	}
+	// 選定的物品放到快捷列
+	private void OnClickHotKey() { UIHandle.UI_ItemForm.SetItemHotKey(); }
+	private void OnClickAction() { UIHandle.UI_EmotionActionForm.TriggerAppear(); }
 	#endregion
 }

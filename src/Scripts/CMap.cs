@@ -254,18 +254,22 @@ public class CMap : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 捲動地圖讓主角在畫面中央, 並更新可視範圍內的顯示
+	/// 攝影機跟著主角(地圖不動, 角色以世界座標行走), 並更新可視範圍內的顯示
 	/// </summary>
 	public void RefreshMap(bool bForce = true)
 	{
 		Cplayer cMain = MainPlayer;
 		if (cMain == null || cMain.Role == null || cMain.Role.transform.parent != transform)
 			return;
-		Vector3 v3Pos = cMain.Role.transform.localPosition;
-		Vector3 v3MapPos = new Vector3(-v3Pos.x * transform.localScale.x, -v3Pos.y * transform.localScale.y, transform.localPosition.z);
-		if (!bForce && v3MapPos == transform.localPosition)
-			return;
-		transform.localPosition = v3MapPos;
+		Camera cCam = WL.MainCamera;
+		if (cCam != null)
+		{
+			Vector3 v3Pos = cMain.Role.transform.position;
+			Vector3 v3CamPos = new Vector3(v3Pos.x, v3Pos.y, cCam.transform.position.z);
+			if (!bForce && v3CamPos == cCam.transform.position)
+				return;
+			cCam.transform.position = v3CamPos;
+		}
 		UpdateSeenRect();
 		NowScene.CheckMapNpcShow(PlayerSeenRect);
 	}

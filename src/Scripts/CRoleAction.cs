@@ -19,7 +19,7 @@ public class CRoleAction : CBaseRoleAction
 		/*Shadow*/		C_RoleShadowObjName,
 		/*Body*/		"ShowBodyContainer/Body",
 		/*Hair*/		"ShowBodyContainer/Hair",
-		null,
+		/*Decorative2*/	"ShowBodyContainer/Decorative2",
 		/*FitType 1*/	"ShowBodyContainer/Equip_Head",
 		/*FitType 2*/	"ShowBodyContainer/Equip_Body",
 		/*FitType 3*/	"ShowBodyContainer/Equip_Hand",

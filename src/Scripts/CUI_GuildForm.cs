@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Game.Type;
 using Game.Utility;
+using Game.Logic;
 
 /// <summary>
 /// 組織 : 組織名稱、規章、勝場、成員清單 (樣板 MemberItem) 與申請加入清單 (樣板 ApplyItem)
@@ -16,6 +17,8 @@ public class CUI_GuildForm : CBaseForm
 	// 成員列 (成員索引), 申請列 (玩家ID)
 	private Dictionary<int, GameObject> m_tMemberRows = new Dictionary<int, GameObject>();
 	private Dictionary<int, GameObject> m_tApplyRows = new Dictionary<int, GameObject>();
+	// 選取的成員 (玩家ID)
+	private int m_iSelectPID = 0;
 
 	public override string MyObjName { get { return "Form_Guild"; } }
 
@@ -39,6 +42,11 @@ public class CUI_GuildForm : CBaseForm
 		LinkBtn("Btn_Close", "Disappear");
 		LinkBtn("Btn_Declaration", "DoSendDeclaration");
 		LinkBtn("Btn_Leave", "DoLeave");
+		LinkBtn("Btn_Dismiss", "DoDismiss");
+		LinkBtn("Btn_Expel", "DoExpel");
+		LinkBtn("Btn_Deputy", "DoDeputy");
+		LinkBtn("Btn_Chief", "DoChief");
+		LinkBtn("Btn_RightInvite", "DoRightInvite");
 	}
 
 	public override void OnShowStateChange()
@@ -93,6 +101,11 @@ public class CUI_GuildForm : CBaseForm
 		FMgr.LeaveBand();
 	}
 
+	private void DoDismiss()
+	{
+		UIHandle.Se_TalkMsgFormPlus.showMsg(FMgr.DoDismissArmy, g_Func.Nothing, "確定要解散組織嗎?", true);
+	}
+
 	/// <summary>
 	/// 換場景後重新整理
 	/// </summary>
@@ -107,9 +120,56 @@ public class CUI_GuildForm : CBaseForm
 	/// </summary>
 	public void LogoutDo()
 	{
+		m_iSelectPID = 0;
 		ClearRows(m_tMemberRows);
 		ClearRows(m_tApplyRows);
 		Disappear();
+	}
+	#endregion
+
+	#region 對選取成員的操作
+	private void SelectMember(int iPID)
+	{
+		m_iSelectPID = iPID;
+		SyncAllMember();
+	}
+
+	private bool CheckSelect()
+	{
+		if (m_iSelectPID != 0 && FMgr.FindMemberIdx(m_iSelectPID) > 0 && m_iSelectPID != WL.InGamePlayer.ID)
+			return true;
+		UIHandle.AC_shortMsgForm.showMsg("請先選擇組員", 1.2f);
+		return false;
+	}
+
+	private void DoExpel()
+	{
+		if (CheckSelect())
+			FMgr.ExpelMember(m_iSelectPID);
+	}
+
+	// 副組織長 : 任用或免職
+	private void DoDeputy()
+	{
+		if (!CheckSelect())
+			return;
+		if (FMgr.IsInGeneral(m_iSelectPID))
+			FMgr.UnSetSubChief(m_iSelectPID);
+		else
+			FMgr.SetSubChief(m_iSelectPID);
+	}
+
+	private void DoChief()
+	{
+		if (CheckSelect())
+			FMgr.SendAskDoChief(m_iSelectPID);
+	}
+
+	// 邀請加入的權限 : 開或關
+	private void DoRightInvite()
+	{
+		if (CheckSelect())
+			FMgr.SendAuthority(m_iSelectPID, E_Authority.InviteJoin, (byte)(FMgr.GetMemberAuthority(m_iSelectPID).InviteJoin ? 0 : 1));
 	}
 	#endregion
 
@@ -143,7 +203,11 @@ public class CUI_GuildForm : CBaseForm
 		g_Func.SetLabelShow(g_Func.GetChildComponent<UILabel>(goRow, "Label_Donate"), tMember.DonateValue.ToString());
 		g_Func.SetLabelShow(g_Func.GetChildComponent<UILabel>(goRow, "Label_WinNum"), WL.GameManager.PkManager.GetTotalWinNum(tMember.ID).ToString());
 		g_Func.SetLabelShow(g_Func.GetChildComponent<UILabel>(goRow, "Label_State"), (tMember.OnState_Kind != 0) ? "上線" : "離線");
-		g_Func.SetGOActive(g_Func.FindObjChild(goRow, "Select"), bSelect);
+		g_Func.SetGOActive(g_Func.FindObjChild(goRow, "Select"), bSelect || tMember.ID == m_iSelectPID);
+		int iPID = tMember.ID;
+		UIButton cBtn = goRow.GetComponent<UIButton>();
+		if (cBtn != null)
+			EventDelegate.Set(cBtn.onClick, () => SelectMember(iPID));
 	}
 
 	public void DelMember(int iPID)
@@ -188,6 +252,13 @@ public class CUI_GuildForm : CBaseForm
 			return;
 		g_Func.SetLabelShow(g_Func.GetChildComponent<UILabel>(goRow, "Label_Name"), tInfo.Name);
 		g_Func.SetLabelShow(g_Func.GetChildComponent<UILabel>(goRow, "Label_Lv"), tInfo.Lv.ToString());
+		int iPID = tInfo.ID;
+		UIButton cAgree = g_Func.GetChildComponent<UIButton>(goRow, "Btn_Agree");
+		UIButton cRefuse = g_Func.GetChildComponent<UIButton>(goRow, "Btn_Refuse");
+		if (cAgree != null)
+			EventDelegate.Set(cAgree.onClick, () => FMgr.SendAgreeApplyJoinOrg(iPID, true));
+		if (cRefuse != null)
+			EventDelegate.Set(cRefuse.onClick, () => FMgr.SendAgreeApplyJoinOrg(iPID, false));
 	}
 
 	public void DelApplyInfo(int iPID)

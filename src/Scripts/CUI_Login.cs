@@ -73,6 +73,8 @@ public class CUI_Login : MonoBehaviour
 			LinkAllObjs();
 		else if (WL.GameManager != null && WL.GameManager.CheckCanDownload(C_LoginFormName))
 			WL.CallDownload(C_LoginFormName, CBaseForm.C_FormSubDir, (int)E_PrefabUseType.LoginForms);
+		else if (WL.GameManager != null && WL.GameManager.StreamManager.CheckIsContainStream(C_LoginFormName))
+			OnCompleteDownloadOne(C_LoginFormName);	// 登出回來：用已下載的
 	}
 
 	void Update()

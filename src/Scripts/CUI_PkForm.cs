@@ -65,7 +65,14 @@ public class CUI_PkForm : CBaseForm
 		m_LabReward = FindShowComp<UILabel>("Label_Reward");
 		m_TogOffLine = FindShowComp<UIToggle>("Tog_OffLine");
 		for (int i = 1; i <= C_RewardNum; i++)
+		{
 			m_arySprReward[i] = FindShowComp<UISprite>("Spr_Reward" + i);
+			// 點寶箱 : 領取或重置該格
+			byte byIdx = (byte)i;
+			UIButton cBtn = FindShowComp<UIButton>("Spr_Reward" + i);
+			if (cBtn != null)
+				EventDelegate.Set(cBtn.onClick, () => FMgr.SendGetDailyRewardOrResetTreasure(byIdx));
+		}
 		g_Func.SetGOActive(m_goRank10Item, false);
 		g_Func.SetGOActive(m_goTop100Item, false);
 

@@ -6,8 +6,9 @@
 //   send 大類 小類 欄位…   欄位：b:數字(1 byte) w:數字(2) i:數字(4) f:數字(float) s:文字(長度 1 byte + Big5) z:文字(Big5，無長度)
 //   on 大類 小類           等到收到這一類封包，再往下執行
 //   wait 毫秒
+//   close                  斷開這個用戶端 (之後等下一個連線)
 //   quit
-// 腳本跑完後改讀標準輸入；輸入結束時等用戶端離線再結束。
+// 腳本跑完後改讀標準輸入；用戶端離線後等下一個連線，對它從頭再跑一次腳本。
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +21,7 @@ public static class GameServer
 {
 	static readonly object s_oLock = new object();
 	static readonly List<string> s_RevList = new List<string>();	// 收到的 "大類 小類"
+	static readonly Queue<string> s_InputList = new Queue<string>();	// 標準輸入讀到、還沒執行的行
 	static NetworkStream s_Stream;
 	static Encoding s_Big5;
 
@@ -37,41 +39,62 @@ public static class GameServer
 		TcpListener listener = new TcpListener(IPAddress.Loopback, iPort);
 		listener.Start();
 		Console.WriteLine("listening 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-		TcpClient client = listener.AcceptTcpClient();
-		s_Stream = client.GetStream();
-		Console.WriteLine("client connected");
-		new Thread(ReadLoop) { IsBackground = true }.Start();
-
-		if (strScript != null)
+		new Thread(ReadInput) { IsBackground = true }.Start();
+		while (true)
 		{
-			foreach (string line in File.ReadAllLines(strScript))
+			TcpClient client = listener.AcceptTcpClient();
+			lock (s_oLock) s_RevList.Clear();
+			s_Stream = client.GetStream();
+			Console.WriteLine("client connected");
+			new Thread(ReadLoop) { IsBackground = true }.Start(s_Stream);
+			bool bOpen = true;
+			if (strScript != null)
 			{
-				if (!RunLine(line)) return 0;
+				foreach (string line in File.ReadAllLines(strScript))
+				{
+					if (bOpen) bOpen = RunLine(line);
+				}
 			}
+			// 執行輸入的行，直到用戶端離線
+			while (bOpen)
+			{
+				string strLine;
+				lock (s_oLock)
+				{
+					while (s_InputList.Count == 0 && !s_RevList.Contains("closed")) Monitor.Wait(s_oLock);
+					if (s_InputList.Count == 0) break;
+					strLine = s_InputList.Dequeue();
+				}
+				bOpen = RunLine(strLine);
+			}
+			client.Close();
 		}
+	}
+
+	static void ReadInput()
+	{
 		string strLine;
 		while ((strLine = Console.ReadLine()) != null)
 		{
-			if (!RunLine(strLine)) return 0;
+			lock (s_oLock)
+			{
+				s_InputList.Enqueue(strLine);
+				Monitor.PulseAll(s_oLock);
+			}
 		}
-		// 輸入結束 (例如 < /dev/null)：等用戶端離線再結束
-		lock (s_oLock)
-		{
-			while (!s_RevList.Contains("closed")) Monitor.Wait(s_oLock);
-		}
-		return 0;
 	}
 
-	static void ReadLoop()
+	static void ReadLoop(object oStream)
 	{
+		NetworkStream stream = (NetworkStream)oStream;
 		try
 		{
 			byte[] head = new byte[2];
 			while (true)
 			{
-				ReadAll(head);
+				ReadAll(stream, head);
 				byte[] body = new byte[head[0] | (head[1] << 8)];
-				ReadAll(body);
+				ReadAll(stream, body);
 				if (body.Length == 0) continue;
 				int iKind = body.Length > 1 ? body[1] : 0;
 				string strBytes = body.Length > 2 ? BitConverter.ToString(body, 2).Replace('-', ' ') : "";
@@ -94,12 +117,12 @@ public static class GameServer
 		}
 	}
 
-	static void ReadAll(byte[] buf)
+	static void ReadAll(NetworkStream stream, byte[] buf)
 	{
 		int iPos = 0;
 		while (iPos < buf.Length)
 		{
-			int n = s_Stream.Read(buf, iPos, buf.Length - iPos);
+			int n = stream.Read(buf, iPos, buf.Length - iPos);
 			if (n <= 0) throw new IOException("closed");
 			iPos += n;
 		}
@@ -112,6 +135,9 @@ public static class GameServer
 		switch (words[0])
 		{
 		case "quit":
+			Environment.Exit(0);
+			return false;
+		case "close":
 			return false;
 		case "wait":
 			Thread.Sleep(int.Parse(words[1]));
@@ -128,7 +154,8 @@ public static class GameServer
 			}
 			return true;
 		case "send":
-			Send(words);
+			try { Send(words); }
+			catch (IOException) { return false; }
 			return true;
 		}
 		Console.WriteLine("unknown: " + strLine);

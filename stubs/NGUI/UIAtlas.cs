@@ -19,6 +19,16 @@ public class UIAtlas : MonoBehaviour
 		get { return mSprites; }
 	}
 
+	/// <summary>版面用：以逗號列出圖名，加入只有名字的圖</summary>
+	public string spriteNames
+	{
+		set
+		{
+			foreach (string name in value.Split(','))
+				mSprites.Add(new UISpriteData { name = name });
+		}
+	}
+
 	public UISpriteData GetSprite(string name)
 	{
 		if (string.IsNullOrEmpty(name))

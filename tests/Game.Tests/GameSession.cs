@@ -69,7 +69,7 @@ public sealed class GameSession
 			try { m_Server.Kill(); Directory.Delete(strTemp, true); } catch (Exception) { }
 		};
 		CopyDir(Path.Combine(strAssets, "Download"), Path.Combine(strTemp, "Download"));
-		File.WriteAllText(Path.Combine(strTemp, "Download/Android/Data/ServerIp.txt"), "DBNo\tDBName\tName\tIP\tPort\n1\t本機\t一線\t127.0.0.1\t" + Port + "\n");
+		File.WriteAllText(Path.Combine(strTemp, "Download/Android/Data/ServerIp.txt"), "DBNo\tDBName\tName\tIP\tPort\n1\t本機\t一線\t127.0.0.1\t" + Port + "\n1\t本機\t二線\t127.0.0.1\t" + Port + "\n");
 		Environment.SetEnvironmentVariable("WL_DOWNLOAD_URL", new Uri(Path.Combine(strTemp, "Download") + "/").AbsoluteUri);
 		Application.persistentDataPath = Path.Combine(strTemp, "Data");
 		Player.Boot(strAssets);

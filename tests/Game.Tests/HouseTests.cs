@@ -16,15 +16,17 @@ public class HouseTests : System.IDisposable
 
 	static string Repeat(string s, int n) { return string.Concat(System.Linq.Enumerable.Repeat(s, n)); }
 
-	// 主角在住宅場景中 (自己的家)，已放好一張木桌 (器具索引 3)
+	// 主角在住宅場景中 (自己的家，家具記錄 62-4 有一張木桌)
 	static GameSession InHouse()
 	{
 		GameSession cSession = GameSession.Shared;
 		if (GameSession.Find(C_House) == null)
 		{
+			Assert.True(cSession.StepUntil(() => Game.Data.DataMgrs.ItemData.IsLoaded));
 			cSession.ServerInput("send 7 0 i:1001 w:63501 w:5 w:5 b:2");
+			Assert.True(cSession.StepUntil(() => GameSession.Find(C_House + "/Floor/Floor_30,40") != null));
 			cSession.ServerInput("send 62 4 i:1001 w:3 " + Fur(39001, 30, 40));
-			Assert.True(cSession.StepUntil(() => GameSession.Find(C_House + "/Floor/Floor_30,40") != null && CUtensilManage.Instance.FindUtensilIdx(3) != 0));
+			Assert.True(cSession.StepUntil(() => CUtensilManage.Instance.isOwner() && CUtensilManage.Instance.FurnitureAry[3].ID == 39001));
 		}
 		return cSession;
 	}
@@ -37,7 +39,7 @@ public class HouseTests : System.IDisposable
 		Assert.True(GameSession.Shared.StepUntil(() => GameSession.Find(C_House) == null && GameSession.Find("Map/Role1001") != null));
 	}
 
-	// 進入住宅：地板與牆由住宅場景建好，住宅視窗載入，家具記錄 (62-4) 與新放的器具 (62-1) 放上地板
+	// 進入住宅：地板與牆由住宅場景建好，住宅視窗載入，新放的器具 (62-1) 放上地板
 	[Fact]
 	public void EnterHousePlacesFurniture()
 	{

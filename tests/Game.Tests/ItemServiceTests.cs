@@ -1,3 +1,4 @@
+using System.Linq;
 using Game.Logic;
 using Xunit;
 
@@ -14,6 +15,40 @@ public class ItemServiceTests
 		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Thing[1].ID == iID && WL.InGamePlayer.Thing[1].Quant == iQuant));
 	}
 
+	// 伺服器重送身上物品 (23-5)：依序放 (格子, ID, 數量)，其餘清空
+	void SetBag(params (int iIdx, int iID, int iQuant)[] aryItems) { SetBag(0, aryItems); }
+
+	// 同上，每件的耐久損耗為 iDam
+	void SetBag(int iDam, params (int iIdx, int iID, int iQuant)[] aryItems)
+	{
+		m_Session.ServerInput("send 23 5" + string.Concat(aryItems.Select(t => " b:" + t.iIdx + " w:" + t.iID + " b:" + t.iQuant + " b:" + iDam + " b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0")));
+		Assert.True(m_Session.StepUntil(() => aryItems.All(t => WL.InGamePlayer.Thing[t.iIdx].ID == t.iID)));
+	}
+
+	// 主畫面的物品鈕開背包，點格子、再點物品資訊的使用鈕
+	void UseItem(int iIdx)
+	{
+		if (!UIHandle.UI_ItemForm.Visible)
+			m_Session.Run("click UI Root/Form_Main/Menu/Btn_Item");
+		Assert.True(m_Session.StepUntil(() => UIHandle.UI_ItemForm.Visible, 3));
+		Assert.Null(m_Session.Run("click UI Root/Form_Equipment/Go_SetActive/Equip/" + iIdx));
+		Assert.Null(m_Session.Run("click UI Root/Form_Main/PopItemInfo/Btn_Use"));
+	}
+
+	// 等確認視窗出現並按確定
+	void Confirm()
+	{
+		const string Yes = "UI Root/Form_WarningMsg/Btn_Yes";
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Yes) != null, 3));
+		Assert.Null(m_Session.Run("click " + Yes));
+	}
+
+	// 畫面上有這段文字的標籤
+	static bool Shown(string strText)
+	{
+		return UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.text == strText);
+	}
+
 	// 29-6 開錢莊，點身上物品、存入 → 30-2；伺服器回 30-2 後寄存格子顯示
 	[Fact]
 	public void BankDepositsSelectedItem()
@@ -27,6 +62,7 @@ public class ItemServiceTests
 		m_Session.ServerInput("send 30 2 w:31001 b:3 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
 		Assert.True(m_Session.StepUntil(() => GameSession.LabelText(Bank + "/BankDown/1/quant") == "3"));
 		Assert.Equal(31001, WL.InGamePlayer.BankThing[1].ID);
+		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_Close1"));
 	}
 
 	// 27-3 開賣給商店，點物品 (總價更新)、確定 → 27-2 格子與商店種類；27-6 加金錢
@@ -45,5 +81,122 @@ public class ItemServiceTests
 		m_Session.ServerInput("send 27 6 i:30 b:1 b:3");
 		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Gold == iGold + 30));
 		Assert.Equal(0, WL.InGamePlayer.Thing[1].ID);
+		Assert.Null(m_Session.Run("click " + Sale + "/Btn_Close"));
+	}
+
+	// 使用魔晶石開合成視窗 (魔晶石已選)，點裝備、合成 → 23 種類 14；23-77 鑲嵌完成
+	[Fact]
+	public void CompoundInlaysSparIntoEquip()
+	{
+		const string Compound = "UI Root/Form_Compound/Go_SetActive/";
+		SetBag((1, 35001, 1), (2, 20001, 1));
+		UseItem(1);
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Compound + "Bg_Compound/Btn_Compound") != null, 3));
+		Assert.Null(m_Session.Run("click " + Compound + "Compound/2"));
+		Assert.Equal("1", GameSession.LabelText(Compound + "Box/Material2/quant"));
+		Assert.Null(m_Session.Run("click " + Compound + "Bg_Compound/Btn_Compound"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=14 bytes=02 01 02", 3));
+		m_Session.ServerInput("send 23 77 b:2 w:35001");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Thing[2].MagicSparId == 35001, 3));
+		Assert.True(Shown("紅魔晶石已經鑲嵌到[ 布衣 ]"));
+		Assert.Null(m_Session.Run("click " + Compound + "Bg_Compound/Btn_Close1"));
+	}
+
+	// 使用針線包開視窗 (用後面的格子：關閉後格子的選取不會清掉)，拖造型 (確認) 與數值裝備到格子、確定 (確認) → 23-105；回 23-105 設定造型
+	[Fact]
+	public void SewingKitSetsModeling()
+	{
+		const string Sewing = "UI Root/Form_SewingKit/Go_SetActive/";
+		SetBag((41, 34167, 1), (42, 20002, 1), (43, 20002, 1));
+		UseItem(41);
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Sewing + "Btn_Confirm") != null, 3));
+		UICamera.Drag(GameSession.Find(Sewing + "SewingKit/42"), GameSession.Find(Sewing + "1"));
+		Confirm();
+		UICamera.Drag(GameSession.Find(Sewing + "SewingKit/43"), GameSession.Find(Sewing + "2"));
+		Assert.Null(m_Session.Run("click " + Sewing + "Btn_Confirm"));
+		Confirm();
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=105 bytes=01 29 2B 2A", 3));
+		m_Session.ServerInput("send 23 105 b:1 b:43 w:20002");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Thing[43].Modeling == 20002, 3));
+		Assert.True(Shown("設定造型成功"));
+	}
+
+	// 使用修理天秤 (能力 130) 開修理視窗，點損壞的裝備、確定 → 23-84 裝備 ID、格子、天秤格子
+	[Fact]
+	public void RepairSendsDamagedGear()
+	{
+		const string Repair = "UI Root/Form_Repair/";
+		SetBag(5, (1, 34200, 1), (2, 20002, 1));
+		UseItem(1);
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Repair + "Btn_determine") != null, 3));
+		Assert.Equal("修理天秤", GameSession.LabelText(Repair + "Label_Title"));
+		Assert.Null(m_Session.Run("click " + Repair + "background/parent_Items/parent_Item2"));
+		Assert.Null(m_Session.Run("click " + Repair + "Btn_determine"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=84 bytes=22 4E 02 01", 3));
+		Assert.True(Shown("皮甲已修復"));
+		Assert.Null(m_Session.Run("click " + Repair + "Btn_Close"));
+	}
+
+	// 使用混沌結晶石開強化視窗 (顯示數量)，點裝備、確定 → 23-127 裝備與結晶石格子；23-214 顯示強化後等級
+	[Fact]
+	public void ConfuseStoneUpgradesGear()
+	{
+		const string Strengthen = "UI Root/Form_ItemStrengthen/";
+		SetBag((1, 36001, 3), (2, 20002, 1));
+		UseItem(1);
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Strengthen + "Buttons/Btn_determine") != null, 3));
+		Assert.Equal("3", GameSession.LabelText(Strengthen + "Label_crystalNumber"));
+		Assert.Null(m_Session.Run("click " + Strengthen + "background/parent_Items/parent_Item2"));
+		Assert.Null(m_Session.Run("click " + Strengthen + "Buttons/Btn_determine"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=127 bytes=02 01", 3));
+		m_Session.ServerInput("send 23 214 b:1 b:1");
+		Assert.True(m_Session.StepUntil(() => Shown("強化成功! 目前等級 1"), 3));
+		Assert.Null(m_Session.Run("click " + Strengthen + "Buttons/Btn_Close"));
+	}
+
+	// 使用潛能結晶開潛能視窗 (數量)，使用 → 23-126 結晶格子與對象；23-213 設定玩家的潛能並更新視窗
+	[Fact]
+	public void PotentialCrystalRaisesPotential()
+	{
+		const string Potential = "UI Root/Form_PotentialEnergy/";
+		SetBag((1, 34269, 2));
+		UseItem(1);
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Potential + "Btn_OK") != null, 3));
+		Assert.Equal("2", GameSession.LabelText(Potential + "Label_ItemQuant"));
+		Assert.Null(m_Session.Run("click " + Potential + "Btn_OK"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=126 bytes=01 00", 3));
+		m_Session.ServerInput("send 23 213 b:1 b:0 b:3");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.PotentialEnergy == 3, 3));
+		Assert.Equal("3/12", GameSession.LabelText(Potential + "Label_Potential"));
+		Assert.Null(m_Session.Run("click " + Potential + "Btn_Close"));
+	}
+
+	// 使用攻擊強化書 → 184-1 格子；184-2 設定能力值，184-3 顯示「ATK提升N」
+	[Fact]
+	public void AbilityUpgradeItemRaisesAttack()
+	{
+		SetBag((1, 34300, 1));
+		UseItem(1);
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=184 kind=1 bytes=01", 3));
+		m_Session.ServerInput("send 184 2 b:1 b:5");
+		m_Session.ServerInput("send 184 3 b:1 b:5");
+		Assert.True(m_Session.StepUntil(() => Shown("ATK提升5"), 3));
+		Assert.Equal(5, WL.GameManager.UpgradeAbilityManage.GetAbilityValue(Game.Type.E_AbilityKind.E_AbilityKind_ATK));
+	}
+
+	// 使用二階魔轉球開傳送視窗 (傳送點資料的按鈕)，點傳送點、確認 → 74-5 傳送點、道具格子、道具種類
+	[Fact]
+	public void TransferItemTeleportsToPoint()
+	{
+		const string Point = "UI Root/Form_Teleport/ScrollView_Transfer/Grid_BtnList/parent_Transfer01/Btn_complete";
+		SetBag((1, 34163, 1));
+		UseItem(1);
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Point) != null, 3));
+		Assert.Equal("家園", GameSession.LabelText(Point + "/Label_location"));
+		Assert.Equal("X:10 Y:20", GameSession.LabelText(Point + "/Label_point"));
+		Assert.Null(m_Session.Run("click " + Point));
+		Confirm();
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=74 kind=5 bytes=01 01 01", 3));
+		Assert.False(UIHandle.TransferForm.Visible);
 	}
 }

@@ -10,9 +10,10 @@ public class ItemTests
 	const string Stuff = Form + "StateStuffs/";
 	readonly GameSession m_Session = GameSession.Shared;
 
-	// 每個測試從空背包開始 (23-5 沒有物品)
+	// 每個測試從空背包、沒有飄浮訊息開始 (23-5 沒有物品)
 	public ItemTests()
 	{
+		WL.GameManager.FlyMsgManager.OnLogoutClear();
 		m_Session.ServerInput("send 23 5");
 		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Thing.All(t => t == null || t.ID == 0), 3));
 	}
@@ -56,15 +57,142 @@ public class ItemTests
 	}
 
 	[Fact]
-	public void TrashCanSends23_3()
+	public void ServerItemFillsGridAndShowsMessage()
+	{
+		OpenItemForm();
+		int iIdx = GiveItem(30001, 3);
+		Assert.Equal(3, WL.InGamePlayer.Thing[iIdx].Quant);
+		Assert.Equal("3", GameSession.LabelText(Form + "Equip/" + iIdx + "/quant"));
+		Assert.True(m_Session.StepUntil(() => Shown("得到 3 個 藥水"), 3));
+		m_Session.ServerInput("send 23 9 b:" + iIdx + " b:3");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Thing[iIdx].ID == 0, 3));
+		Assert.Equal("", GameSession.LabelText(Form + "Equip/" + iIdx + "/quant"));
+	}
+
+	[Fact]
+	public void SellButtonConfirmsAndSends27_3()
+	{
+		OpenItemForm();
+		int iIdx = GiveItem(31001, 2);
+		m_Session.Run("click " + Form + "Equip/" + iIdx);
+		m_Session.Run("click " + Form + "Bg_Equipment/Btn_Sale");
+		Assert.True(m_Session.StepUntil(() => GameSession.LabelText("UI Root/Form_WarningMsg/Label_Msg") != null, 3));
+		Assert.Contains("販賣後可獲得[FF0000]20金幣", GameSession.LabelText("UI Root/Form_WarningMsg/Label_Msg"));
+		m_Session.Run("click UI Root/Form_WarningMsg/Btn_Yes");
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=27 kind=3 bytes=" + iIdx.ToString("X2"), 3));
+		m_Session.ServerInput("send 23 9 b:" + iIdx + " b:2");
+	}
+
+	// 背包的衣服按使用 → 23-11；伺服器 23-17 穿上；點身上的衣服按使用 (卸下) → 23-12；伺服器 23-16 放回背包
+	[Fact]
+	public void EquipAndTakeOffSends23_11And23_12()
+	{
+		const string Pop = "UI Root/Form_Main/PopItemInfo/";
+		OpenItemForm();
+		int iIdx = GiveItem(20001, 1);
+		m_Session.Run("click " + Form + "Equip/" + iIdx);
+		m_Session.Run("click " + Pop + "Btn_Use");
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=11 bytes=" + iIdx.ToString("X2"), 3));
+		m_Session.ServerInput("send 23 17 b:" + iIdx + " b:2");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Equip[2].ID == 20001, 3));
+		Assert.Equal(0, WL.InGamePlayer.Thing[iIdx].ID);
+		m_Session.Run("click " + Stuff + "Equipments/Body");
+		Assert.Equal("布衣", GameSession.LabelText(Pop + "Label_PopName"));
+		m_Session.Run("click " + Pop + "Btn_Use");
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=12 bytes=02 01", 3));
+		m_Session.ServerInput("send 23 16 b:2 b:1");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Equip[2].ID == 0 && WL.InGamePlayer.Thing[1].ID == 20001, 3));
+	}
+
+	// 40-1 放進快捷列第 1 格, 點該格使用 → 23-15；背包物品按快捷鈕 → 40-1 (種類 ID 頁 格)
+	[Fact]
+	public void HotKeyFilledBy40_1UsesAndAssigns()
+	{
+		const string Hot = "UI Root/Form_Main/Form_HotKey/Bg_HotKey/HotKeyGridParent/";
+		OpenItemForm();
+		int iIdx = GiveItem(30001, 3);
+		m_Session.ServerInput("send 40 1 b:1 w:30001 b:1 b:1");
+		Assert.True(m_Session.StepUntil(() => UIHandle.UI_HotKeyForm.GetHotKeyAry(1).ID == 30001, 3));
+		Assert.Equal("30001", GameSession.Find(Hot + "1/PicPanel/Pic").GetComponent<UISprite>().spriteName);
+		m_Session.Run("click " + Hot + "1");
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=15 bytes=" + iIdx.ToString("X2") + " 01 00 00", 3));
+		int iIdx2 = GiveItem(31001, 1);
+		m_Session.Run("click " + Form + "Equip/" + iIdx2);
+		m_Session.Run("click UI Root/Form_Main/PopItemInfo/Btn_HotKey");
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=40 kind=1 bytes=01 19 79 01 02", 3));
+		Assert.Equal(31001, UIHandle.UI_HotKeyForm.GetHotKeyAry(2).ID);
+	}
+
+	// 有屬性點 (5-3 種類 38) 時開視窗：加點鈕開大加點介面, 力量 +1, 確定 → 8-1 (0 項數 種類 28 點數)
+	[Fact]
+	public void AddStrPointSends8_1()
+	{
+		const string Points = Stuff + "Abilities/";
+		m_Session.ServerInput("send 5 3 b:38 i:2");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.AttrPot == 2, 3));
+		if (UIHandle.UI_ItemForm.Visible)
+			m_Session.Run("click " + Form + "Bg_Equipment/Btn_Close1");
+		OpenItemForm();
+		m_Session.Run("click " + Points + "Points/Btns/Btn1_AddStr");
+		m_Session.Run("click " + Points + "LargePoints/Btns/Btn1_AddStr");
+		Assert.Equal("1", GameSession.LabelText(Points + "LargePoints/Labels/Lab_AddStr"));
+		Assert.Equal("1", GameSession.LabelText(Points + "LargePoints/Ability_Labels/Label_Point"));
+		m_Session.Run("click " + Points + "LargePoints/Btn_Confirm");
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=8 kind=1 bytes=00 01 1C 01 00 00 00", 3));
+		Assert.Equal(1, WL.InGamePlayer.AttrPot);
+	}
+
+	// 金錢 (26-1 加、26-2 減)、錢莊金錢 (29-4 設定、29-1 存、29-2 領)、任務 (24-1 加、24-2 減)
+	[Fact]
+	public void ServerGoldBankGoldAndMissionsUpdatePlayer()
+	{
+		OpenItemForm();
+		Cplayer player = WL.InGamePlayer;
+		int iGold = player.Gold;
+		m_Session.ServerInput("send 26 1 i:100");
+		Assert.True(m_Session.StepUntil(() => player.Gold == iGold + 100, 3));
+		Assert.Equal((iGold + 100).ToString(), GameSession.LabelText("UI Root/Form_Main/Status/Label_Gold"));
+		Assert.Equal((iGold + 100).ToString(), GameSession.LabelText(Stuff + "Label_Gold"));
+		Assert.True(m_Session.StepUntil(() => Shown("獲得 100金"), 3));
+		m_Session.ServerInput("send 26 2 i:40");
+		m_Session.ServerInput("send 29 4 i:70");
+		m_Session.ServerInput("send 29 1 i:30");
+		m_Session.ServerInput("send 29 2 i:10");
+		Assert.True(m_Session.StepUntil(() => player.Gold == iGold + 60 && player.BankGold == 90, 3));
+		m_Session.ServerInput("send 24 1 w:12345 b:2");
+		Assert.True(m_Session.StepUntil(() => player.FindMission(12345) != 0, 3));
+		Assert.Equal(2, player.Mission[player.FindMission(12345)].Quantity);
+		m_Session.ServerInput("send 24 2 w:12345 b:2");
+		Assert.True(m_Session.StepUntil(() => player.FindMission(12345) == 0, 3));
+	}
+
+	// 點背包格顯示物品資訊，主畫面的使用鈕 → 23-15 (格子 數量 對象 種類)
+	[Fact]
+	public void UseButtonSends23_15()
+	{
+		OpenItemForm();
+		int iIdx = GiveItem(30001, 3);
+		m_Session.Run("click " + Form + "Equip/" + iIdx);
+		Assert.Equal("藥水", GameSession.LabelText("UI Root/Form_Main/PopItemInfo/Label_PopName"));
+		m_Session.Run("click UI Root/Form_Main/PopItemInfo/Btn_Use");
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=15 bytes=" + iIdx.ToString("X2") + " 01 00 00", 3));
+	}
+
+	[Fact]
+	public void TrashCanSends23_3AndConfirms23_124()
 	{
 		OpenItemForm();
 		int iIdx = GiveItem(20001, 1);
 		m_Session.Run("click " + Form + "Bg_Equipment/Btn_TrashCan");
-		Assert.True(Shown(" 未選定物品或指定快捷 !! "));
+		Assert.True(m_Session.StepUntil(() => Shown(" 未選定物品或指定快捷 !! "), 3));
 		m_Session.Run("click " + Form + "Equip/" + iIdx);
 		m_Session.Run("click " + Form + "Bg_Equipment/Btn_TrashCan");
 		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=3 bytes=" + iIdx.ToString("X2") + " 01 01", 3));
+		// 伺服器要再確認 (23-212)：警告訊息, 確定 → 23-124
+		m_Session.ServerInput("send 23 212 b:0 b:" + iIdx + " w:20001 b:0");
+		Assert.True(m_Session.StepUntil(() => (GameSession.LabelText("UI Root/Form_WarningMsg/Label_Msg") ?? "").Contains("布衣 1個"), 3));
+		m_Session.Run("click UI Root/Form_WarningMsg/Btn_Yes");
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=124 bytes=" + iIdx.ToString("X2") + " 01 02", 3));
 		m_Session.ServerInput("send 23 9 b:" + iIdx + " b:1");
 	}
 }

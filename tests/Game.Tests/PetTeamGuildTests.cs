@@ -1,6 +1,8 @@
 // 議題 9：寵物與隊伍視窗、隊伍、好友、公會、PK 與加入戰鬥
+using System.Linq;
 using System.Text;
 using Game.Logic;
+using Game.Type;
 using Game.Type.Role;
 using Xunit;
 
@@ -127,4 +129,134 @@ public class PetTeamGuildTests
 		Assert.True(s.StepUntil(() => GameSession.Find(Row + "Label_Name") == null));
 		Assert.Equal(0, WL.GameManager.FriendManager.CurrentFriendNum);
 	}
+
+	// 飄浮的短訊息中有這一句
+	static bool FlyMsg(string strMsg)
+	{
+		return UnityEngine.Object.FindObjectsOfType<UILabel>().Any(lb => lb.name.StartsWith("FlyMsgLabel") && lb.text == strMsg);
+	}
+
+	// 39-2 組織的一位成員：ID 名字 等級 職業 階級 屬性 性別 髮型 兩個調色 暱稱 貢獻 五個權限 與五個略過的字
+	static string OrgMember(int iPID, string strName) { return " i:" + iPID + " s:" + strName + " b:12 b:1 b:0 b:1 b:1 b:1 i:0 i:0 s:- i:30 b:1 b:1 b:0 b:0 b:0 i:0 b:0"; }
+
+	// 5. 組織：39-2 組織與成員 → 組織視窗；選副組織長免職、開除；邀請加入 (是)；解散 (確認後) 與 39-10 的回覆
+	[Fact]
+	public void Guild()
+	{
+		const string Form = "UI Root/Form_Guild/", Row = Form + "Members/MemberItem_2/";
+		s.ServerInput("send 39 2 s:義勇軍 b:1 b:2" + OrgMember(me.ID, me.Name) + OrgMember(2005, "阿強") + " s:守規矩 f:0 f:0 b:0");
+		Assert.True(s.StepUntil(() => WL.GameManager.OrganManager.GetMemberCount() == 2));
+		s.Run("click UI Root/Form_Main/Menu/Btn_Guild");
+		Assert.True(s.StepUntil(() => UIHandle.UI_GuildForm.Visible));
+		Assert.Equal("義勇軍", GameSession.LabelText(Form + "Label_OrgName"));
+		Assert.Equal("阿強", GameSession.LabelText(Row + "Label_Name"));
+		s.Run("click " + Row.TrimEnd('/'));
+		s.Run("click " + Form + "Btn_Deputy");
+		Assert.NotNull(s.WaitServerRecv("recv type=39 kind=13 bytes=D5 07 00 00"));
+		s.Run("click " + Form + "Btn_Expel");
+		Assert.NotNull(s.WaitServerRecv("recv type=39 kind=6 bytes=D5 07 00 00"));
+		s.ServerInput("send 5 1 i:2006 s:小龍 b:1 b:1 b:8 w:1 w:7 w:5 b:2");
+		s.ServerInput("send 39 3 i:2006");
+		Assert.True(s.StepUntil(() => GameSession.LabelText("UI Root/Form_TalkMsg/Label_Msg") == "請你加入我的組織吧"));
+		s.Run("click UI Root/Form_TalkMsg/Btn_Yes");
+		Assert.NotNull(s.WaitServerRecv("recv type=39 kind=3 bytes=D6 07 00 00 01"));
+		s.Run("click " + Form + "Btn_Dismiss");
+		Assert.Equal("確定要解散組織嗎?", GameSession.LabelText("UI Root/Form_TalkMsg/Label_Msg"));
+		s.Run("click UI Root/Form_TalkMsg/Btn_Yes");
+		Assert.NotNull(s.WaitServerRecv("recv type=39 kind=10 bytes="));
+		s.ServerInput("send 39 10 b:0");
+		Assert.True(s.StepUntil(() => !UIHandle.UI_GuildForm.Visible && FlyMsg("組織已解散")));
+		Assert.Equal(0, WL.GameManager.OrganManager.GetMemberCount());
+	}
+
+	// 6. 沒有組織時主畫面的組織按鈕開推薦組織：顯示時送 39-55，39-64 填清單，申請送 39-66，39-65 顯示回覆
+	[Fact]
+	public void RecommendGuild()
+	{
+		const string Row = "UI Root/Form_RecommendGuild/List/Grid_Info/OneInfo(Clone)/";
+		s.ServerInput("send 39 10 b:0");
+		Assert.True(s.StepUntil(() => WL.GameManager.OrganManager.GetMemberCount() == 0));
+		if (UIHandle.UI_GuildForm.Visible) UIHandle.UI_GuildForm.Disappear();
+		s.Run("click UI Root/Form_Main/Menu/Btn_Guild");
+		Assert.NotNull(s.WaitServerRecv("recv type=39 kind=55 bytes=E9 03 00 00"));
+		s.ServerInput("send 39 64 i:1 i:77 i:6 z:天龍會 i:25 b:3 i:4 z:阿福");
+		Assert.True(s.StepUntil(() => GameSession.LabelText(Row + "Label_OrgName") == "天龍會"));
+		Assert.Equal(new[] { "25", "3", "阿福" }, new[] { GameSession.LabelText(Row + "Label_OrgMemberCount"), GameSession.LabelText(Row + "Label_OrgLv"), GameSession.LabelText(Row + "Label_ChiefName") });
+		s.Run("click " + Row + "Btn_ApplyFor");
+		Assert.NotNull(s.WaitServerRecv("recv type=39 kind=66 bytes=4D 00 00 00 E9 03 00 00"));
+		Assert.NotNull(GameSession.Find(Row + "Label_WaitAns"));
+		s.ServerInput("send 39 65 i:77 b:1");
+		Assert.True(s.StepUntil(() => FlyMsg("已送出申請")));
+		s.Run("click UI Root/Form_RecommendGuild/Btn_X_Close");
+		Assert.False(UIHandle.UI_RecommendGuildForm.Visible);
+	}
+
+	// 7. 39-40 打開創立組織：名稱太長給訊息，合法的名稱以 39-1 送出
+	[Fact]
+	public void CreateGuild()
+	{
+		const string Form = "UI Root/Form_createguild/";
+		s.ServerInput("send 39 40");
+		Assert.True(s.StepUntil(() => UIHandle.UI_CreateGuildForm.Visible));
+		s.Run("type " + Form + "Label_ENTERNAME 一二三四五六七八");
+		s.Run("click " + Form + "Btn_determine");
+		Assert.True(s.StepUntil(() => FlyMsg("名稱超過限制字數")));
+		Assert.True(UIHandle.UI_CreateGuildForm.Visible);
+		s.Run("type " + Form + "Label_ENTERNAME 天龍");
+		s.Run("click " + Form + "Btn_determine");
+		Assert.NotNull(s.WaitServerRecv("recv type=39 kind=1 bytes=A4 D1 C0 73"));
+		Assert.False(UIHandle.UI_CreateGuildForm.Visible);
+	}
+
+	// 8. 世界PK：主畫面的 PK 鈕開 PK 視窗；活力、報名與取消配對 (183-1、183-2)、排行、領寶箱
+	[Fact]
+	public void WorldPk()
+	{
+		const string Form = "UI Root/Form_Pk/";
+		s.ServerInput("send 13 4");
+		Assert.True(s.StepUntil(() => me.TeamStatus == E_TeamStatus.None));
+		if (UIHandle.UI_PkForm.Visible) UIHandle.UI_PkForm.Disappear();
+		s.Run("click UI Root/Form_Main/Menu/Btn_PK");
+		Assert.True(s.StepUntil(() => UIHandle.UI_PkForm.Visible));
+		s.ServerInput("send 183 12 b:1 b:5");
+		Assert.True(s.StepUntil(() => GameSession.LabelText(Form + "Label_Energy") == "5"));
+		s.Run("click " + Form + "Btn_Join");
+		Assert.NotNull(s.WaitServerRecv("recv type=183 kind=1 bytes=E9 03 00 00"));
+		s.ServerInput("send 183 1 i:1001");
+		Assert.True(s.StepUntil(() => WL.GameManager.PkManager.IsInPkQueue && GameSession.Find("UI Root/Form_Main/Menu/Btn_PK/SearchingPK") != null));
+		s.Run("click " + Form + "Btn_Quit");
+		Assert.NotNull(s.WaitServerRecv("recv type=183 kind=2 bytes=E9 03 00 00"));
+		s.ServerInput("send 183 2 i:1001");
+		Assert.True(s.StepUntil(() => GameSession.Find(Form + "Btn_Join") != null));
+		Assert.False(WL.GameManager.PkManager.IsInPkQueue);
+		s.ServerInput("send 183 7 b:1 i:1001 i:5 w:1 i:2005 i:30 b:1 b:1 i:0 i:0 b:4 b:12 z:阿強");
+		Assert.True(s.StepUntil(() => GameSession.LabelText(Form + "Top10Info/Top100Item_0") == "1. 阿強 Lv12 勝 30"));
+		Assert.Equal("5", GameSession.LabelText(Form + "Label_MyRank"));
+		s.ServerInput("send 183 11 b:5 b:1 w:100 b:0 w:0 b:0 w:0");
+		Assert.True(s.StepUntil(() => WL.GameManager.PkManager.PkRewards[1] == 1));
+		s.Run("click " + Form + "Spr_Reward1");
+		Assert.NotNull(s.WaitServerRecv("recv type=183 kind=11 bytes=01"));
+	}
+
+	// 9. 主畫面選 PK 模式 (飄出提示) 再點場景中的玩家 (好友才顯示在地圖上；33-2 打開自己的 PK 開關) → 11-2 帶模式 2 與對方 ID；再按一次取消
+	[Fact]
+	public void JoinFightPk()
+	{
+		s.ServerInput("send 13 4");
+		s.ServerInput("send 5 1 i:2007 s:阿虎 b:1 b:1 b:8 w:1 w:7 w:5 b:2");
+		s.ServerInput("send 14 3 i:2007 b:1");
+		s.ServerInput("send 33 2 b:1 b:1");
+		Assert.True(s.StepUntil(() => me.TeamStatus == E_TeamStatus.None && Flags.Systems.SwitchFlagAry[1] == 1 && WL.GameManager.HumManage.FindPlayer(2007) != null && WL.GameManager.HumManage.FindPlayer(2007).Role != null));
+		WL.GameManager.JoinFightMnager.ClearSelect();
+		s.Run("click UI Root/Form_Main/Menu/Btn_MapPK");
+		Assert.Equal(E_WarType.War_PkMapNPC, WL.GameManager.JoinFightMnager.JoinType);
+		Assert.True(s.StepUntil(() => FlyMsg("請選擇PK對象")));
+		UICamera.Click(WL.GameManager.HumManage.FindPlayer(2007).Role.gameObject);
+		Assert.NotNull(s.WaitServerRecv("recv type=11 kind=2 bytes=02 D7 07 00 00 00 00"));
+		s.Run("click UI Root/Form_Main/Menu/Btn_MapPK");
+		Assert.Equal(E_WarType.War_None, WL.GameManager.JoinFightMnager.JoinType);
+		s.ServerInput("send 33 2 b:1 b:2");
+		Assert.True(s.StepUntil(() => Flags.Systems.SwitchFlagAry[1] == 2));
+	}
 }
+

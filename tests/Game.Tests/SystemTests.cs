@@ -8,22 +8,60 @@ public class SystemTests
 	const string Root = "UI Root/";
 	readonly GameSession m_cSession = GameSession.Shared;
 
-	// 伺服器在登入後送 1-9 (分流編號 101、名稱)
-	public SystemTests()
-	{
-		if (WL.GameManager.ServerID == 0)
-		{
-			m_cSession.ServerInput("send 1 9 w:101 b:0 z:本機");
-			Assert.True(m_cSession.StepUntil(() => WL.GameManager.ServerID == 101));
-		}
-	}
-
 	bool Shown(string strPath) { return GameSession.Find(Root + strPath) != null; }
 
 	void Click(string strPath)
 	{
 		Assert.True(m_cSession.StepUntil(() => Shown(strPath)), "沒有 " + strPath);
 		Assert.Null(m_cSession.Run("click " + Root + strPath));
+	}
+
+	// 確認後回到登入畫面 (伺服器看到斷線、等下一個連線)，再登入回來
+	void ConfirmBackToLogin(string strForm, string strMsg)
+	{
+		Assert.True(m_cSession.StepUntil(() => GameSession.LabelText(Root + strForm + "/Label_Msg") == strMsg), "沒有 " + strMsg);
+		Click(strForm + "/Btn_Yes");
+		Assert.NotNull(m_cSession.WaitServerRecv("client disconnected"));
+		m_cSession.LogIn();
+	}
+
+	// 系統視窗的登出：問過後斷線回到登入畫面
+	[Fact]
+	public void LogOutReturnsToLoginScreen()
+	{
+		Click("Form_Main/Menu/Btn_System");
+		Click("Form_System/Btn_LogOut");
+		ConfirmBackToLogin("Form_WarningMsg", "確定要登出遊戲?");
+	}
+
+	// 換分流：清單標出目前的分流，選二線確定後回到登入畫面並選好二線
+	[Fact]
+	public void ChangeServerReturnsToLoginWithIt()
+	{
+		const string Grid = "Form_System/ChangeServer/Scroll View/Grid/";
+		Click("Form_Main/Menu/Btn_System");
+		Click("Form_System/Btn_ChangeServer");
+		Assert.Equal("目前 本機-一線", GameSession.LabelText(Root + Grid + "0/Lable_Server"));
+		Click(Grid + "1");
+		Click("AC_ShorMsgForm/Btn_Yes");
+		Assert.True(m_cSession.StepUntil(() => GameSession.LabelText(GameSession.LoginForm + "/AccountPart/Label_Server") == "本機-二線"));
+		m_cSession.LogIn();
+	}
+
+	// 伺服器送 0-4 (踢下線)：顯示原因，確定後回到登入畫面
+	[Fact]
+	public void DisconnectReasonReturnsToLogin()
+	{
+		m_cSession.ServerInput("send 0 4");
+		ConfirmBackToLogin("Form_WarningMsg", "被Server踢下線");
+	}
+
+	// 伺服器斷線：顯示「與Server連線中斷」，確定後回到登入畫面
+	[Fact]
+	public void LostConnectionReturnsToLogin()
+	{
+		m_cSession.ServerInput("close");
+		ConfirmBackToLogin("Form_WarningMsg", "與Server連線中斷");
 	}
 
 	// 主畫面的系統鈕開視窗：PK 開關送 33-2，音量減一格，選回新手海灘確定後送 33-3

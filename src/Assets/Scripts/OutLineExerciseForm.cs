@@ -475,7 +475,7 @@ namespace Game.Show.UI
 
 		private List<int> FNeedRemoveIdx = new List<int>();
 
-        private int m_iNowShowMsgNum = -1;
+        private int m_iNowShowMsgNum = 0;
 
         protected int NowShowMsgNum
         {

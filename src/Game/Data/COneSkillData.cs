@@ -3,7 +3,7 @@ namespace Game.Data
 	//---------------------------------------------
 	// 技能資料 : 一筆 (SkillData.txt 一列)
 	//---------------------------------------------
-	public class COneSkillData : IGameDataStruct
+	public struct COneSkillData : IGameDataStruct
 	{
 		public ushort	ID;
 		public string	Name = string.Empty;

@@ -120,6 +120,9 @@ namespace Game.Logic
 			{
 				m_cInGamePlayer = ScriptableObject.CreateInstance<Cplayer>();
 				m_cInGamePlayer.Used = true;
+				// 裝備格的部位 (同索引)
+				for (byte i = 0; i < m_cInGamePlayer.Equip.Length; i++)
+					m_cInGamePlayer.Equip[i].DoEquipInit(i);
 			}
 			return m_cInGamePlayer;
 		}

@@ -74,6 +74,7 @@ namespace Game.Logic
 		private static CUI_BattleSkill m_BattleSkillForm;
 		private static CUI_RecommendGuildForm m_UI_RecommendGuildForm;
 		private static CUI_CreateGuildForm m_UI_CreateGuildForm;
+		private static CUI_EmotionActionForm m_UI_EmotionActionForm;
 		private static CUI_ADToShopForm m_UI_ADToShopForm;
 		private static CUI_GoldForm m_UI_GoldForm;
 
@@ -133,6 +134,7 @@ namespace Game.Logic
 		public static CUI_BattleSkill BattleSkillForm { get { return GetForm(ref m_BattleSkillForm); } }
 		public static CUI_RecommendGuildForm UI_RecommendGuildForm { get { return GetForm(ref m_UI_RecommendGuildForm); } }
 		public static CUI_CreateGuildForm UI_CreateGuildForm { get { return GetForm(ref m_UI_CreateGuildForm); } }
+		public static CUI_EmotionActionForm UI_EmotionActionForm { get { return GetForm(ref m_UI_EmotionActionForm); } }
 		public static CUI_ADToShopForm UI_ADToShopForm { get { return GetForm(ref m_UI_ADToShopForm); } }
 		public static CUI_GoldForm UI_GoldForm { get { return GetForm(ref m_UI_GoldForm); } }
 

@@ -91,7 +91,7 @@ namespace Game.Type {
 		ItemSpecial_CallFNPC = 15,
 		ItemSpecial_ReserveExpLv = 16,
 		ItemSpecial_CanOpenItem = 17,
-		Repair = 18,						//修理天秤
+		Repair = 130,						//修理天秤
 	}
 
 	//物品種類上限 (修理檢查用)

@@ -243,6 +243,9 @@ namespace Game.Show.UI
 				case E_Itemkind.Bank:
 					UIHandle.UI_BankForm.SendBagDropToBank(bySrc, (byte)TargetItem.iTag);
 					break;
+				case E_Itemkind.SewingItem:
+					UIHandle.SewingKitForm.DropToSewingKitForm(bySrc, TargetItem.iTag);
+					break;
 			}
 		}
 		#endregion

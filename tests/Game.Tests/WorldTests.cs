@@ -1,0 +1,135 @@
+using Game.Logic;
+using Game.Type;
+using UnityEngine;
+using Xunit;
+
+// 世界：其他玩家、點玩家、地圖 Npc、地上物品、交通工具、動作表情、泡溫泉、迷宮
+public class WorldTests
+{
+	const string C_ClickForm = "UI Root/Form_ClickPlayer";
+	readonly GameSession m_cSession = GameSession.Shared;
+
+	// 伺服器送來的封包，等到條件成立
+	void Send(string strLine, System.Func<bool> fnDone)
+	{
+		m_cSession.ServerInput(strLine);
+		Assert.True(m_cSession.StepUntil(fnDone, 5), strLine);
+	}
+
+	// 5-1 其他玩家進入 : ID 名字 性別 髮型 等級 場景 X Y 方向
+	void AddOther(int iPID, string strName, int iX)
+	{
+		Send("send 5 1 i:" + iPID + " s:" + strName + " b:1 b:1 b:9 w:1 w:" + iX + " w:10 b:2", () => WL.GameManager.HumManage.OtherPlayers.ContainsKey(iPID));
+	}
+
+	// 本測試開始後伺服器收到以 strStart 開頭的封包 (找過的行之後)
+	int m_iSeen = GameSession.Shared.ServerLines.Length;
+	bool Recv(string strStart)
+	{
+		return m_cSession.StepUntil(delegate
+		{
+			int iIdx = System.Array.FindIndex(m_cSession.ServerLines, m_iSeen, s => s.StartsWith(strStart));
+			if (iIdx >= 0)
+				m_iSeen = iIdx + 1;
+			return iIdx >= 0;
+		}, 3);
+	}
+
+	// 其他玩家 (好友才顯示) 由 5-1 進入、6-1 走動、1-1 離線
+	[Fact]
+	public void OtherPlayerEntersWalksAndLeaves()
+	{
+		Send("send 14 3 i:2001 b:1", () => WL.GameManager.FriendManager.IsFriend(2001));
+		AddOther(2001, "路人", 10);
+		Assert.NotNull(GameSession.Find("Map/Role2001"));
+		COtherPlayer cOther = WL.GameManager.HumManage.OtherPlayers[2001];
+		Assert.Equal("[00FFFFFF]路人", GameSession.LabelText("Map/Role2001/Label"));
+		Assert.Equal(new Vector3(10, -10, 0), cOther.Role.transform.localPosition);
+		Send("send 6 1 i:2001 w:40 w:10", () => cOther.Role.IsWalking);
+		Assert.Equal(E_Pose.Walk, cOther.Role.CurrPose);
+		Assert.True(m_cSession.StepUntil(() => !cOther.Role.IsWalking, 3));
+		Assert.Equal(40f, cOther.Role.transform.localPosition.x, 1);
+		Send("send 1 1 i:2001", () => GameSession.Find("Map/Role2001") == null);
+		Assert.False(WL.GameManager.HumManage.OtherPlayers.ContainsKey(2001));
+	}
+
+	// 點隊友 : 點玩家視窗顯示等級與名字，加好友送出 14-2
+	[Fact]
+	public void ClickPlayerAddsFriend()
+	{
+		AddOther(2002, "隊友", 20);
+		Assert.Null(GameSession.Find("Map/Role2002"));
+		Send("send 13 13 i:1001 b:1 i:2002", () => GameSession.Find("Map/Role2002") != null);
+		Assert.Null(m_cSession.Run("click Map/Role2002"));
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_ClickForm) != null, 3));
+		Assert.Equal("Lv 9", GameSession.LabelText(C_ClickForm + "/Label_PlayerLv"));
+		Assert.Equal("隊友", GameSession.LabelText(C_ClickForm + "/Label_PlayerName"));
+		Assert.True(GameSession.Find(C_ClickForm + "/Grid_BtnList/Btn_Team").activeSelf);
+		Assert.Null(m_cSession.Run("click " + C_ClickForm + "/Grid_BtnList/Btn_AddFriend"));
+		Assert.True(Recv("recv type=14 kind=2 bytes=D2 07 00 00"));
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_ClickForm) == null, 1));
+	}
+
+	// 主畫面的動作鈕開動作表情視窗 : 動作送 32-2 (身體圖沒有坐姿時改站)，表情送 32-1 並在頭上播放
+	[Fact]
+	public void PoseAndEmotionButtons()
+	{
+		const string C_Form = "UI Root/Form_Action/GameObject/";
+		Assert.Null(m_cSession.Run("click UI Root/Form_Main/Menu/Btn_Action"));
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_Form + "Action/Btn_Action_13") != null, 3));
+		Assert.Null(m_cSession.Run("click " + C_Form + "Action/Btn_Action_13"));
+		Assert.Equal(E_Pose.Stand, WL.InGamePlayer.Role.CurrPose);
+		Assert.True(Recv("recv type=32 kind=2 bytes=08"));
+		Assert.Null(m_cSession.Run("click " + C_Form + "parent_SelectList/Tog_EmotionSelect"));
+		Assert.Null(m_cSession.Run("click " + C_Form + "Emotion/Btn_mood_5"));
+		Assert.True(Recv("recv type=32 kind=1 bytes=69"));
+		Assert.Equal("E105", GameSession.Find("Map/Role1001/Emotion").GetComponent<UISpriteAnimation>().namePrefix);
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find("Map/Role1001/Emotion") == null, 3));
+	}
+
+	// 地上物品 : 23-4 場景物品與 23-3 丟出的物品出現，點一下送 23-2 撿取，伺服器 23-2 移除
+	[Fact]
+	public void GroundItemShownPickedAndRemoved()
+	{
+		Game.Logic.CGroundGoodManager cGood = WL.GameManager.GoodManager;
+		Send("send 23 4 b:3 w:7 i:31001 w:40 w:30 i:0", () => cGood.GdThing[7] != null && cGood.GdThing[7].ID == 31001);
+		Send("send 23 3 w:31001 w:30 w:20 i:0", () => cGood.GdThing[1] != null && cGood.GdThing[1].ID == 31001);
+		GameObject goItem = cGood.GdThing[1].GroundThing;
+		Assert.Equal(new Vector3(30, -20, 0), goItem.transform.localPosition);
+		UICamera.Click(goItem);
+		Assert.True(Recv("recv type=23 kind=2 bytes=01 00 00 00"));
+		Send("send 23 2 w:1", () => goItem == null);
+		Assert.Equal(0, cGood.GdThing[1].ID);
+	}
+
+	// 地圖 Npc : 22-4 放上地圖，點一下送 20-1 要求該 Npc 的事件
+	[Fact]
+	public void MapNpcShownAndClickRunsEvent()
+	{
+		Send("send 22 4 w:3 w:301 w:60 w:40 b:2 b:8 b:1", () => GameSession.Find("Map/MapNpc_3") != null && GameSession.Find("Map/MapNpc_3").GetComponent<CRoleTriggerCtrl>() != null);
+		CNpcAction cNpc = NowScene.MapNpc(3).CurrentShowObj;
+		Assert.Equal(301, cNpc.NpcID);
+		Assert.Equal(new Vector3(60, -40, 0), cNpc.transform.localPosition);
+		Assert.Null(m_cSession.Run("click Map/MapNpc_3"));
+		Assert.True(Recv("recv type=20 kind=1 bytes=03 00"));
+		Assert.True(WL.GameManager.EventManage.DoingEvent);
+		Send("send 20 8", () => !WL.GameManager.EventManage.DoingEvent);
+	}
+
+	// 溫泉 : 換到溫泉場景 (5-4)，走進溫泉水域送 23-51 與泡湯動作；121 結束泡湯送 23-52；離開水域不再泡湯
+	[Fact]
+	public void HotSpringBathing()
+	{
+		Cplayer cMain = WL.InGamePlayer;
+		Send("send 7 0 i:1001 w:10110 w:30 w:30 b:2", () => cMain.SceneNum == 10110 && WL.GameManager.InGame && NowScene.CurrMap != null && cMain.Role.transform.parent == NowScene.CurrMap.transform);
+		Send("send 5 4", () => cMain.isSpringGround);
+		Send("send 7 0 i:1001 w:10110 w:150 w:150 b:2", () => cMain.isDoBathSpring);
+		Assert.True(Recv("recv type=23 kind=51"));
+		Assert.True(Recv("recv type=32 kind=2 bytes=42"));
+		Assert.Equal(E_Pose.Bath, cMain.Role.CurrPose);
+		m_cSession.ServerInput("send 121 0");
+		Assert.True(Recv("recv type=23 kind=52"));
+		Send("send 7 0 i:1001 w:10110 w:30 w:30 b:2", () => !cMain.isDoBathSpring && cMain.Role.CurrPose == E_Pose.Walk);
+		Send("send 7 0 i:1001 w:1 w:6 w:5 b:2", () => cMain.SceneNum == 1 && GameSession.Find("Map/Role1001") != null && GameSession.Find("UI Root/Form_Main/Menu/Btn_Item") != null);
+	}
+}
