@@ -98,7 +98,7 @@ public class ItemServiceTests
 		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=14 bytes=02 01 02", 3));
 		m_Session.ServerInput("send 23 77 b:2 w:35001");
 		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Thing[2].MagicSparId == 35001, 3));
-		Assert.True(Shown("紅魔晶石已經鑲嵌到[ 布衣 ]"));
+		Assert.True(m_Session.StepUntil(() => Shown("紅魔晶石已經鑲嵌到[ 布衣 ]"), 3));
 		Assert.Null(m_Session.Run("click " + Compound + "Bg_Compound/Btn_Close1"));
 	}
 
@@ -118,7 +118,7 @@ public class ItemServiceTests
 		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=105 bytes=01 29 2B 2A", 3));
 		m_Session.ServerInput("send 23 105 b:1 b:43 w:20002");
 		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Thing[43].Modeling == 20002, 3));
-		Assert.True(Shown("設定造型成功"));
+		Assert.True(m_Session.StepUntil(() => Shown("設定造型成功"), 3));
 	}
 
 	// 使用修理天秤 (能力 130) 開修理視窗，點損壞的裝備、確定 → 23-84 裝備 ID、格子、天秤格子
@@ -133,7 +133,7 @@ public class ItemServiceTests
 		Assert.Null(m_Session.Run("click " + Repair + "background/parent_Items/parent_Item2"));
 		Assert.Null(m_Session.Run("click " + Repair + "Btn_determine"));
 		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=84 bytes=22 4E 02 01", 3));
-		Assert.True(Shown("皮甲已修復"));
+		Assert.True(m_Session.StepUntil(() => Shown("皮甲已修復"), 3));
 		Assert.Null(m_Session.Run("click " + Repair + "Btn_Close"));
 	}
 
@@ -198,5 +198,56 @@ public class ItemServiceTests
 		Confirm();
 		Assert.NotNull(m_Session.WaitServerRecv("recv type=74 kind=5 bytes=01 01 01", 3));
 		Assert.False(UIHandle.TransferForm.Visible);
+	}
+
+	// 使用傳送小精靈開 GPS 視窗，定位 (確認) → 74-1；74-1 記下定位點並顯示，箭頭切換定位點，傳送 → 74-2
+	[Fact]
+	public void GPSLocatesAndDelivers()
+	{
+		const string GPS = "UI Root/Form_GPS/";
+		SetBag((1, 34195, 1));
+		UseItem(1);
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(GPS + "Btn_Locate") != null, 3));
+		Assert.Equal("傳送小精靈", GameSession.LabelText(GPS + "Label_title"));
+		Assert.Null(m_Session.Run("click " + GPS + "Btn_Locate"));
+		Confirm();
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=74 kind=1 bytes=01 01", 3));
+		m_Session.ServerInput("send 74 1 b:1 b:1 w:1 w:10 w:20");
+		Assert.True(m_Session.StepUntil(() => GameSession.LabelText(GPS + "Label_location") == "新手村", 3));
+		Assert.Equal("X：10", GameSession.LabelText(GPS + "Label_X_Point"));
+		Assert.Null(m_Session.Run("click " + GPS + "Btn_Arrow_R"));
+		Assert.Equal("", GameSession.LabelText(GPS + "Label_location"));
+		Assert.Null(m_Session.Run("click " + GPS + "Btn_Arrow_L"));
+		Assert.Null(m_Session.Run("click " + GPS + "Btn_Deliver"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=74 kind=2 bytes=01 01", 3));
+	}
+
+	// 使用藏寶圖開啟藏寶圖視窗，點一下就關閉
+	[Fact]
+	public void TreasureMapOpensAndClosesOnClick()
+	{
+		SetBag((1, 34441, 1));
+		UseItem(1);
+		Assert.True(m_Session.StepUntil(() => UIHandle.TreasureMapForm.Visible, 3));
+		Assert.Null(m_Session.Run("click UI Root/Form_TreasureMap"));
+		Assert.False(UIHandle.TreasureMapForm.Visible);
+		Assert.Null(GameSession.Find("UI Root/Form_TreasureMap"));
+	}
+
+	// 使用變身道具 (能力 66) → 23-114 [1, 格子]；23-207 設定變身狀態、顯示剩餘時間；變身中再用要確認
+	[Fact]
+	public void ChangeToolTransformsPlayer()
+	{
+		SetBag((1, 34500, 2));
+		UseItem(1);
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=114 bytes=01 01", 3));
+		m_Session.ServerInput("send 23 207 b:1 b:1");
+		m_Session.ServerInput("send 23 207 b:2 w:90");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.IsChangeStus == 1 && Shown("變身時間剩餘: 1小時30分鐘"), 3));
+		UseItem(1);
+		Confirm();
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=114 bytes=01 01", 3));
+		m_Session.ServerInput("send 23 207 b:1 b:0");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.IsChangeStus == 0, 3));
 	}
 }
