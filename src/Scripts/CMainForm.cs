@@ -119,6 +119,7 @@ public class CMainForm : CBaseForm
 		LinkBtn("Btn_Task", "OnClickTask");
 		LinkBtn("Btn_Shop", "OnClickShop");
 		LinkBtn("Btn_System", "OnClickSystem");
+		LinkBtn("Btn_Activity", "OnClickActivity");
 		LinkBtn("Btn_Action", "OnClickAction");
 		LinkBtn("Btn_PowerList", "OnClickPowerList");
 		LinkBtn("Btn_Lottery", "OnClickLottery");
@@ -454,6 +455,7 @@ public class CMainForm : CBaseForm
 	private void OnClickTask() { UIHandle.UI_TaskViewForm.TriggerAppear(); }
 	private void OnClickShop() { UIHandle.UI_ShopForm.TriggerAppear(); }
 	private void OnClickSystem() { UIHandle.UI_SystemForm.TriggerAppear(); }
+	private void OnClickActivity() { UIHandle.UI_ActivityForm.TriggerAppear(); }
 	// 使用選定的物品 (身上的裝備則卸下)
 	private void OnClickUse()
 	{

@@ -36,6 +36,7 @@ public class CMap : MonoBehaviour
 	private bool m_bHasDest = false;
 	private Vector3 m_v3Dest;
 	private bool m_bHousePress = false;
+	private bool m_bMazeDown = false;			// 已下載迷宮世界
 
 	#region 屬性
 	/// <summary> 目前地圖的區塊資料 </summary>
@@ -250,7 +251,19 @@ public class CMap : MonoBehaviour
 	{
 		AfterMapAtlasDownload();
 		SetSceneLight();
+		CallMazeDownload();
 		RefreshMap(true);
+	}
+
+	/// <summary>
+	/// 迷宮地圖 : 下載迷宮世界 (完成後由 CGroundManager 放到地圖上)
+	/// </summary>
+	private void CallMazeDownload()
+	{
+		if (m_bMazeDown || !CurrentGround.IsCompleteLoaded || CurrentGround.byMazeKind == 0)
+			return;
+		m_bMazeDown = true;
+		WL.CallDownload(CGroundManager.C_MazeWorldName + "_" + SceneNum, "Map/", (int)E_PrefabUseType.MazeWorld);
 	}
 
 	/// <summary>

@@ -39,7 +39,7 @@ namespace UnityEngine
 		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
-	// 只在 OnGUI 時才有值；這裡不畫畫面，所以 current 是 null
+	// 只在 OnGUI 時才有值 (每幀一次 Repaint)
 	public sealed class Event
 	{
 		public static Event current { get; internal set; }

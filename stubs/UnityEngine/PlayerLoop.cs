@@ -1,4 +1,4 @@
-// Stands in for Unity's player loop and UnityEngine.Time: frames, Start/Update/LateUpdate, Invoke, coroutines, end-of-frame destroys.
+// Stands in for Unity's player loop and UnityEngine.Time: frames, Start/Update/LateUpdate/OnGUI, Invoke, coroutines, end-of-frame destroys.
 //
 // A host drives the engine:
 //   PlayerLoop.Step()            one frame of PlayerLoop.FrameTime seconds (default 1/60)
@@ -46,6 +46,11 @@ namespace UnityEngine
 			RunCoroutines(false);
 			foreach (MonoBehaviour b in all)
 				if (b.m_Started && b.isActiveAndEnabled) Call(b, "LateUpdate");
+			// 畫面之後的 OnGUI (只送 Repaint，不畫)
+			Event.current = new Event { type = EventType.Repaint };
+			foreach (MonoBehaviour b in all)
+				if (b.m_Started && b.isActiveAndEnabled) Call(b, "OnGUI");
+			Event.current = null;
 			RunCoroutines(true);
 			Object[] dead = s_Destroys.ToArray();
 			s_Destroys.Clear();

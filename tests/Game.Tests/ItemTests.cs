@@ -195,4 +195,62 @@ public class ItemTests
 		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=124 bytes=" + iIdx.ToString("X2") + " 01 02", 3));
 		m_Session.ServerInput("send 23 9 b:" + iIdx + " b:1");
 	}
+
+	// 15-8 給第 1 隻寵物 小白 (等級 3、信仰 80、武器 皮甲)
+	void AddPet()
+	{
+		System.Text.StringBuilder sb = new System.Text.StringBuilder("send 15 8 b:1 w:301 i:100 b:3 i:50 w:20 w:5 w:6 w:7 w:8 w:9 b:0 b:80 b:1 w:0 s:小白");
+		for (int i = 0; i < 3; i++) sb.Append(" b:0 i:0");
+		for (int i = 1; i <= 6; i++) sb.Append(" w:" + (i == 3 ? 20002 : 0) + " b:0 b:0 b:0 w:0 f:0 b:0 b:0 w:0");
+		m_Session.ServerInput(sb.Append(" b:0 b:0 b:0 b:0").ToString());
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Npc[1] != null && WL.InGamePlayer.Npc[1].ID == 301, 3));
+	}
+
+	// 15-2 刪除第 1 隻寵物
+	void RemovePet()
+	{
+		m_Session.ServerInput("send 15 2 i:1001 b:1");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Npc[1] == null || WL.InGamePlayer.Npc[1].ID == 0, 3));
+	}
+
+	// 有寵物時右箭頭切到寵物 (名字、等級), 左箭頭切回玩家
+	[Fact]
+	public void ArrowsSwitchBetweenPlayerAndPet()
+	{
+		AddPet();
+		OpenItemForm();
+		m_Session.Run("click " + Stuff + "Btn_ChangeCharacter/Btn_RightArrow");
+		Assert.Equal("小白", GameSession.LabelText(Stuff + "PlayerInfo/Label_PlayerName"));
+		Assert.Equal("3", GameSession.LabelText(Stuff + "PlayerInfo/Label_Lv"));
+		Assert.Null(GameSession.Find(Stuff + "Label_Gold"));
+		Assert.Equal("20002", GameSession.Find(Stuff + "Equipments/Hand/ItemPic").GetComponent<UISprite>().spriteName);
+		m_Session.Run("click " + Stuff + "Btn_ChangeCharacter/Btn_LeftArrow");
+		Assert.Equal("勇者", GameSession.LabelText(Stuff + "PlayerInfo/Label_PlayerName"));
+		Assert.Equal(WL.InGamePlayer.Gold.ToString(), GameSession.LabelText(Stuff + "Label_Gold"));
+		Assert.Equal("NoColor", GameSession.Find(Stuff + "Equipments/Hand/ItemPic").GetComponent<UISprite>().spriteName);
+		RemovePet();
+	}
+
+	// 快捷列的急救包 (特殊能力 6) 點了先選目標：點自己 → 23-20 (種類 ID 0 玩家 0 0)；出戰的寵物 → 23-20 (… 寵物 1 NpcID)
+	[Fact]
+	public void HotKeyTargetItemChoosesPlayerOrPetSends23_20()
+	{
+		const string Slot = "UI Root/Form_Main/Form_HotKey/Bg_HotKey/HotKeyGridParent/1";
+		GiveItem(30002, 2);
+		m_Session.ServerInput("send 40 1 b:1 w:30002 b:1 b:1");
+		Assert.True(m_Session.StepUntil(() => UIHandle.UI_HotKeyForm.GetHotKeyAry(1).ID == 30002, 3));
+		m_Session.Run("click " + Slot);
+		Assert.Equal(Game.Type.E_HotKeyState.Choosing, UIHandle.UI_HotKeyForm.HotKeyState);
+		Assert.True(m_Session.StepUntil(() => Shown("請選擇目標"), 3));
+		m_Session.Run("click Map/Role1001");
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=20 bytes=01 32 75 00 02 00 00 00 00 00", 3));
+		Assert.Equal(Game.Type.E_HotKeyState.None, UIHandle.UI_HotKeyForm.HotKeyState);
+		AddPet();
+		m_Session.ServerInput("send 19 1 i:301");
+		Assert.True(m_Session.StepUntil(() => GameSession.Find("Map/FNpc_1001_1") != null, 3));
+		m_Session.Run("click " + Slot);
+		m_Session.Run("click Map/FNpc_1001_1");
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=20 bytes=01 32 75 00 04 01 2D 01 00 00", 3));
+		RemovePet();
+	}
 }

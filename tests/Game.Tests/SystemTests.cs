@@ -1,3 +1,7 @@
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
 using Game.Logic;
 using UnityEngine;
 using Xunit;
@@ -163,5 +167,186 @@ public class SystemTests
 		string strReward = Game.Data.DataMgrs.ItemData.GetName(34443) + " x3";
 		Assert.True(m_cSession.StepUntil(() => GameSession.LabelText(Root + "Form_Lottery/Label_Reward") == strReward));
 		Click("Form_Lottery/Btn_Close");
+	}
+
+	const string Console = "DebugForm/Console/";
+
+	// 除錯版才有除錯面板：Btn_Debug 打開主控台
+	void OpenConsole()
+	{
+		Assert.True(WL.IsDebug);
+		Click("DebugForm/Btn_Debug");
+		Assert.True(Shown(Console + "Label_NowScene"));
+	}
+
+	// 除錯面板：PK 開關送 33-2 並換字，加錢送 26-1，(1-4 給了帳號後) MyCard 序號送 1-1
+	[Fact]
+	public void DebugConsoleSendsGmCommands()
+	{
+		m_cSession.ServerInput("send 33 2 b:1 b:2");
+		Assert.True(m_cSession.StepUntil(() => Flags.Systems.GetSwitchFlagStatus(1) == 2));
+		OpenConsole();
+		Assert.Equal("打開PK", GameSession.LabelText(Root + Console + "Btn_PKSwitch/Label"));
+		Click(Console + "Btn_PKSwitch");
+		Assert.NotNull(m_cSession.WaitServerRecv("recv type=33 kind=2 bytes=01 01"));
+		Assert.Equal("關閉PK", GameSession.LabelText(Root + Console + "Btn_PKSwitch/Label"));
+		Click(Console + "Btn_Gold");
+		Assert.Null(m_cSession.Run("type " + Root + Console + "Parent_GoldForm/Input_Money 500"));
+		Click(Console + "Parent_GoldForm/Btn_AddGold");
+		Assert.NotNull(m_cSession.WaitServerRecv("recv type=26 kind=1 bytes=F4 01 00 00"));
+		Assert.False(Shown(Console + "Parent_GoldForm"));
+		m_cSession.ServerInput("send 1 4 i:1001 s:" + GameSession.Account);
+		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Account == GameSession.Account));
+		Click(Console + "Btn_OpenMyCardSerial");
+		Assert.Null(m_cSession.Run("type " + Root + Console + "Pnl_MyCardSerial/Input_Serial 1234567890"));
+		Assert.Null(m_cSession.Run("type " + Root + Console + "Pnl_MyCardSerial/Input_Password ABCDEFGHIJ"));
+		Click(Console + "Pnl_MyCardSerial/Btn_OK");
+		Assert.NotNull(m_cSession.WaitServerRecv("recv type=1 kind=1 bytes=02 00 0A 31 32 33 34 35 36 37 38 39 30 0A 41"));
+	}
+
+	// 記憶體監看：開始時讀到本機的可用記憶體；主控台改手動設成 50MB 時不下載角色圖集
+	[Fact]
+	public void MemoryWatchHoldsBackRoleAtlasWhenLow()
+	{
+		CMemoryManager cMemory = WL.GameManager.MemoryManager;
+		if (!cMemory.AutoCheck) cMemory.AutoCheck = true;
+		Assert.InRange(cMemory.FreeMemory, CAndroidPlugin.GetFreeRamSize() / 2, CAndroidPlugin.GetFreeRamSize() * 2);
+		Assert.True(cMemory.CanDownloadRoleAtlas());
+		OpenConsole();
+		Click(Console + "Grid1/Btn_SwitchCheckMemory");
+		Assert.Equal("目前手動設定記憶體", GameSession.LabelText(Root + Console + "Grid1/Btn_SwitchCheckMemory/Label"));
+		Assert.Null(m_cSession.Run("type " + Root + Console + "Grid1/Input_LastMemory 50"));
+		Click(Console + "Grid1/Btn_SetLastMemory");
+		Assert.Equal(50, cMemory.FreeMemory);
+		Assert.False(cMemory.CanDownloadRoleAtlas());
+		Assert.Null(m_cSession.Run("type " + Root + Console + "Grid1/Input_LastMemory 4000"));
+		Click(Console + "Grid1/Btn_SetLastMemory");
+		Click(Console + "Grid1/Btn_SwitchCheckMemory");
+		Assert.True(cMemory.AutoCheck && cMemory.CanDownloadRoleAtlas());
+	}
+
+	// 角色調色 (場景上的調色面板)：滑桿改變皮膚、眼睛、頭髮材質的顏色參數，頭髮跟著身體的圖
+	[Fact]
+	public void ColourSlidersSetMaterialColours()
+	{
+		GameObject go = new GameObject("ChangeMaterial");
+		CChangeMaterial cChange = go.AddComponent<CChangeMaterial>();
+		cChange.MainSprite = ColourSprite(go, "Main");
+		cChange.HairSprite = ColourSprite(go, "Hair");
+		UISlider cSkin = ColourSlider(go, cChange, "OnSkinRChanged"), cEye = ColourSlider(go, cChange, "OnEyeGChanged"), cHair = ColourSlider(go, cChange, "OnHairBChanged");
+		cChange.MainSprite.spriteName = "Stand_1";
+		m_cSession.Player.Step();
+		cSkin.value = 0.8f;
+		cEye.value = 0.5f;
+		cHair.value = 0.2f;
+		Material cMain = cChange.MainSprite.atlas.spriteMaterial;
+		Assert.Equal(0.3f, cMain.GetFloat("_SkinColorR"), 3);
+		Assert.Equal(0f, cMain.GetFloat("_EyeColorG"), 3);
+		Assert.Equal(-0.3f, cChange.HairSprite.atlas.spriteMaterial.GetFloat("_HairColorB"), 3);
+		Assert.Equal(0f, cMain.GetFloat("_HairColorB"));
+		Assert.Equal("Stand_1", cChange.HairSprite.spriteName);
+		Object.Destroy(go);
+	}
+
+	static UISprite ColourSprite(GameObject goParent, string strName)
+	{
+		GameObject go = new GameObject(strName);
+		go.transform.parent = goParent.transform;
+		UISprite cSprite = go.AddComponent<UISprite>();
+		cSprite.atlas = go.AddComponent<UIAtlas>();
+		cSprite.atlas.spriteMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
+		return cSprite;
+	}
+
+	static UISlider ColourSlider(GameObject goParent, CChangeMaterial cChange, string strMethod)
+	{
+		GameObject go = new GameObject(strMethod);
+		go.transform.parent = goParent.transform;
+		UISlider cSlider = go.AddComponent<UISlider>();
+		cSlider.onChange.Add(new EventDelegate(cChange, strMethod));
+		return cSlider;
+	}
+
+	// 主畫面的活動鈕開活動視窗，X 關閉
+	[Fact]
+	public void ActivityFormOpensAndCloses()
+	{
+		Click("Form_Main/Menu/Btn_Activity");
+		Click("Form_Activity/Btn_X_Close");
+		Assert.False(UIHandle.UI_ActivityForm.Visible);
+		Assert.False(Shown("Form_Activity/Btn_X_Close"));
+	}
+
+	// 結束遊戲會結束整個程式：另開伺服器與播放器的程序 (下載區複製一份)，登入後系統視窗的離開鈕，
+	// 確定後播放器程序自己結束 (輸入仍開著)
+	[Fact]
+	public void QuitFromSystemFormEndsTheProgram()
+	{
+		string strBin = System.AppContext.BaseDirectory, strTemp = Path.Combine(Path.GetTempPath(), "wl-quit-" + System.Guid.NewGuid().ToString("N"));
+		Process cServer = Start(Path.Combine(strBin, "GameServer.dll"), "--port", "0", Path.Combine(UnityPlayer.FindAssets(), "login.txt"));
+		Process cPlayer = null;
+		try
+		{
+			string strPort = cServer.StandardOutput.ReadLine().Split(':')[1];
+			string strDown = Path.Combine(strTemp, "Download");
+			foreach (string strFile in Directory.GetFiles(Path.Combine(UnityPlayer.FindAssets(), "Download"), "*", SearchOption.AllDirectories))
+			{
+				string strDest = Path.Combine(strDown, Path.GetRelativePath(Path.Combine(UnityPlayer.FindAssets(), "Download"), strFile));
+				Directory.CreateDirectory(Path.GetDirectoryName(strDest));
+				File.Copy(strFile, strDest);
+			}
+			File.WriteAllText(Path.Combine(strDown, "Android/Data/ServerIp.txt"), "DBNo\tDBName\tName\tIP\tPort\n1\t本機\t一線\t127.0.0.1\t" + strPort + "\n");
+			ProcessStartInfo psi = StartInfo(Path.Combine(strBin, "UnityPlayer.dll"));
+			psi.Environment["WL_DOWNLOAD_URL"] = new System.Uri(strDown + "/").AbsoluteUri;
+			psi.Environment["WL_DATA"] = Path.Combine(strTemp, "Data");
+			cPlayer = Process.Start(psi);
+			StringBuilder sbOut = new StringBuilder();
+			cPlayer.OutputDataReceived += (o, e) => { lock (sbOut) sbOut.AppendLine(e.Data); };
+			cPlayer.BeginOutputReadLine();
+			const string Login = GameSession.LoginForm + "/";
+			PlayerCommand(cPlayer, sbOut, Login + "AccountPart/Input_Account", "type " + Login + "AccountPart/Input_Account " + GameSession.Account);
+			PlayerCommand(cPlayer, sbOut, null, "type " + Login + "AccountPart/Input_Password " + GameSession.Password);
+			PlayerCommand(cPlayer, sbOut, null, "click " + Login + "AccountPart/Btn_Connect");
+			foreach (string strPath in new[] { Login + "RolePart/Btn_Enter", Root + "Form_Main/Menu/Btn_System", Root + "Form_System/Btn_Exit", Root + "Form_WarningMsg/Btn_Yes" })
+				PlayerCommand(cPlayer, sbOut, strPath, "click " + strPath);
+			Assert.True(cPlayer.WaitForExit(5000), "播放器沒有結束");
+			Assert.Equal(0, cPlayer.ExitCode);
+		}
+		finally
+		{
+			if (cPlayer != null && !cPlayer.HasExited) cPlayer.Kill();
+			cServer.Kill();
+			try { Directory.Delete(strTemp, true); } catch (IOException) { }
+		}
+	}
+
+	static ProcessStartInfo StartInfo(params string[] aryArgs)
+	{
+		ProcessStartInfo psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+		foreach (string strArg in aryArgs) psi.ArgumentList.Add(strArg);
+		return psi;
+	}
+
+	static Process Start(params string[] aryArgs) { return Process.Start(StartInfo(aryArgs)); }
+
+	// 等 show 列出 strPath (為 null 時不等)，再下指令
+	static void PlayerCommand(Process cPlayer, StringBuilder sbOut, string strPath, string strCommand)
+	{
+		Stopwatch sw = Stopwatch.StartNew();
+		while (strPath != null)
+		{
+			lock (sbOut)
+			{
+				if (sbOut.ToString().Contains(strPath + " ")) break;
+				sbOut.Clear();
+			}
+			Assert.True(sw.Elapsed.TotalSeconds < 10, "沒有 " + strPath);
+			cPlayer.StandardInput.WriteLine("show");
+			cPlayer.StandardInput.Flush();
+			Thread.Sleep(200);
+		}
+		lock (sbOut) sbOut.Clear();
+		cPlayer.StandardInput.WriteLine(strCommand);
+		cPlayer.StandardInput.Flush();
 	}
 }

@@ -132,4 +132,52 @@ public class WorldTests
 		Send("send 7 0 i:1001 w:10110 w:30 w:30 b:2", () => !cMain.isDoBathSpring && cMain.Role.CurrPose == E_Pose.Walk);
 		Send("send 7 0 i:1001 w:1 w:6 w:5 b:2", () => cMain.SceneNum == 1 && GameSession.Find("Map/Role1001") != null && GameSession.Find("UI Root/Form_Main/Menu/Btn_Item") != null);
 	}
+
+	// 交通工具 : 背包的機車按使用送 15-18，伺服器 15-18 丟出後送 15-10，15-10 騎上並在主畫面顯示，15-14 耐久度；再按使用送 15-13，伺服器 15-13 收回；23-115 騎上、15-11 下來
+	[Fact]
+	public void VehicleFromBagRideAndRecycle()
+	{
+		const string C_Bag = "UI Root/Form_Equipment/Go_SetActive/Equip/", C_Status = "UI Root/Form_Main/TrafficStatus";
+		Cplayer cMain = WL.InGamePlayer;
+		Send("send 23 6 w:48007 w:1 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0", () => WL.GameManager.ThingManage.FindIDX(48007, false) != 0);
+		int iIdx = WL.GameManager.ThingManage.FindIDX(48007, false);
+		string strIdx = iIdx.ToString("X2");
+		System.Action fnUse = delegate
+		{
+			Assert.Null(m_cSession.Run("click UI Root/Form_Main/Menu/Btn_Item"));
+			Assert.True(m_cSession.StepUntil(() => UIHandle.UI_ItemForm.Visible, 3));
+			Assert.Null(m_cSession.Run("click " + C_Bag + iIdx));
+			Assert.Null(m_cSession.Run("click UI Root/Form_Main/PopItemInfo/Btn_Use"));
+		};
+		fnUse();
+		Assert.True(Recv("recv type=15 kind=18 bytes=" + strIdx + " 87 BB"));
+		m_cSession.ServerInput("send 15 18 b:" + iIdx + " i:1001 w:48007 i:0 i:0");
+		Assert.True(Recv("recv type=15 kind=10 bytes=" + strIdx + " 87 BB"));
+		Send("send 15 10 b:" + iIdx + " i:1001 w:48007", () => cMain.isTrafficTool == E_TrafficUse.Use);
+		Assert.Equal(E_Pose.Riding, cMain.Role.CurrPose);
+		Assert.NotNull(GameSession.Find("Map/Role1001/" + CRoleAction.C_ShowTraffic));
+		Assert.True(GameSession.Find(C_Status).activeSelf);
+		UISlider cBar = GameSession.Find(C_Status + "/Bar_Duration").GetComponent<UISlider>();
+		Send("send 15 14 b:" + iIdx + " i:1001 i:900 w:0", () => cBar.value == 0.5f);
+		fnUse();
+		Assert.True(Recv("recv type=15 kind=13 bytes=" + strIdx + " 87 BB"));
+		Send("send 15 13 b:" + iIdx, () => cMain.Traffic == null);
+		Assert.False(UIHandle.MainForm.TrafficStatusContainer.activeSelf);
+		Assert.Equal(E_Pose.Stand, cMain.Role.CurrPose);
+		Send("send 23 115 i:1001 w:48007", () => cMain.TrafficID == 48007 && cMain.Role.CurrPose == E_Pose.Riding);
+		Send("send 15 11 b:1 i:1001", () => cMain.Traffic == null && cMain.Role.CurrPose == E_Pose.Stand);
+		Send("send 23 9 b:" + iIdx + " b:1", () => cMain.Thing[iIdx].ID == 0);
+	}
+
+	// 迷宮 : 換到迷宮場景 (地圖資料有迷宮) 下載迷宮世界，區塊只在畫面中時顯示；主角走遠後兩塊互換
+	[Fact]
+	public void MazeTilesShownOnlyOnScreen()
+	{
+		Cplayer cMain = WL.InGamePlayer;
+		Send("send 7 0 i:1001 w:10300 w:30 w:30 b:2", () => cMain.SceneNum == 10300 && GameSession.Find("Map/MazeWorld/Block_2") != null);
+		UISprite cNear = GameSession.Find("Map/MazeWorld/Block_1").GetComponent<UISprite>(), cFar = GameSession.Find("Map/MazeWorld/Block_2").GetComponent<UISprite>();
+		Assert.True(m_cSession.StepUntil(() => cNear.enabled && !cFar.enabled, 1));
+		Send("send 7 0 i:1001 w:10300 w:1500 w:30 b:2", () => !cNear.enabled && cFar.enabled);
+		Send("send 7 0 i:1001 w:1 w:6 w:5 b:2", () => cMain.SceneNum == 1 && GameSession.Find("Map/Role1001") != null && GameSession.Find("UI Root/Form_Main/Menu/Btn_Item") != null);
+	}
 }

@@ -9,7 +9,7 @@ namespace Game.Logic
 	/// </summary>
 	public static class CGroundManager
 	{
-		private const string C_MazeWorldName = "MazeWorld";
+		public const string C_MazeWorldName = "MazeWorld";
 
 		public static void CompleteDownloadDo(string strName, E_PrefabUseType eUse)
 		{
@@ -30,6 +30,10 @@ namespace Game.Logic
 					goWorld.transform.parent = cMap.ElementParent;
 					goWorld.transform.localPosition = Vector3.zero;
 					goWorld.transform.localScale = Vector3.one;
+					// 區塊的圖 : 是否顯示由區塊依是否在畫面中決定
+					Maze_BlockObj[] aryWorldBlock = goWorld.GetComponentsInChildren<Maze_BlockObj>(true);
+					for (int i = 0; i < aryWorldBlock.Length; i++)
+						aryWorldBlock[i].UISpriteBlock = aryWorldBlock[i].GetComponent<UISprite>();
 					break;
 				case E_PrefabUseType.MazeAtlas:
 				case E_PrefabUseType.MazeBlockAtlas:

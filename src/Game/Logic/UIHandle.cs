@@ -77,6 +77,7 @@ namespace Game.Logic
 		private static CUI_EmotionActionForm m_UI_EmotionActionForm;
 		private static CUI_ADToShopForm m_UI_ADToShopForm;
 		private static CUI_GoldForm m_UI_GoldForm;
+		private static CUI_ActivityForm m_UI_ActivityForm;
 
 		public static CShortMsgForm AC_shortMsgForm { get { return GetForm(ref m_AC_shortMsgForm); } }
 		public static CUI_ItemForm UI_ItemForm { get { return GetForm(ref m_UI_ItemForm); } }
@@ -137,6 +138,7 @@ namespace Game.Logic
 		public static CUI_EmotionActionForm UI_EmotionActionForm { get { return GetForm(ref m_UI_EmotionActionForm); } }
 		public static CUI_ADToShopForm UI_ADToShopForm { get { return GetForm(ref m_UI_ADToShopForm); } }
 		public static CUI_GoldForm UI_GoldForm { get { return GetForm(ref m_UI_GoldForm); } }
+		public static CUI_ActivityForm UI_ActivityForm { get { return GetForm(ref m_UI_ActivityForm); } }
 
 		/// <summary>
 		/// 以 視窗.Instance 取用的呼叫, 即視窗本身

@@ -169,6 +169,13 @@ public class CDebugForm : MonoBehaviour
         }
 
         g_Func.UIBtnAddClickMethod(trConsole.gameObject, "Btn_FriendForm", this, "OpenFriendForm");
+        //場景上接好的按鈕
+        g_Func.UIBtnAddClickMethod(gameObject, "Btn_Debug", this, "Appear");
+        g_Func.UIBtnAddClickMethod(trConsole.gameObject, "Btn_PKSwitch", this, "PKSwitch");
+        g_Func.UIBtnAddClickMethod(trConsole.gameObject, "Btn_Gold", this, "Debug_TriggerAppearGoldForm");
+        g_Func.UIBtnAddClickMethod(trConsole.gameObject, "Btn_AddGold", this, "AddGold", true);
+        g_Func.UIBtnAddClickMethod(trConsole.gameObject, "Btn_SwitchCheckMemory", this, "SetAutoCheckMemory", true);
+        g_Func.UIBtnAddClickMethod(trConsole.gameObject, "Btn_SetLastMemory", this, "SetLastMemory", true);
 
         CloseOtherForm(null);
         UpAllSubPanelDepth();
