@@ -264,7 +264,7 @@ public class CFightManager : CBaseManage
 		COneFighterInfo cInfo = GetFighterInfo(byCol, byRow);
 		if (cInfo == null)
 			return;
-		if (WL.InGamePlayer != null && cInfo.PID == WL.InGamePlayer.ID && cInfo.HumanKind == E_HumKind.Player)
+		if (WL.InGamePlayer != null && cInfo.PID == WL.InGamePlayer.ID && (cInfo.HumanKind == E_HumKind.Player || cInfo.HumanKind == E_HumKind.Players))
 		{
 			if (CFightUI.Instance != null)
 				CFightUI.Instance.RevFlee(byCol);
@@ -716,7 +716,7 @@ public class CFightManager : CBaseManage
 			default: return;
 		}
 		Cplayer cMain = WL.InGamePlayer;
-		if (cMain != null && cInfo.HumanKind == E_HumKind.Player && cInfo.PID == cMain.ID)
+		if (cMain != null && (cInfo.HumanKind == E_HumKind.Player || cInfo.HumanKind == E_HumKind.Players) && cInfo.PID == cMain.ID)
 			cMain.SetAttr(eKind, iValue);
 	}
 	#endregion

@@ -90,6 +90,8 @@ public class CUI_AutoPlayForm : CBaseForm
 		if (m_TogEat != null) cAuto.IsAutoEat = m_TogEat.value;
 		cAuto.Save();
 		cAuto.IsWorking = true;
+		//依開始時的最大 HP / SP 算出吃藥門檻
+		cAuto.RefreshEatCheckValue();
 		OnShowStateChange();
 	}
 

@@ -19,30 +19,29 @@ public class UIToggle : MonoBehaviour
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] bool mIsActive;
-	[SerializeField] bool mInit;
+	[System.NonSerialized] bool mStarted;
 
+	/// <summary>Start 之前設定的值只記在 startsActive，到 Start 才生效並執行 onChange</summary>
 	public bool value
 	{
-		get
+		get { return mStarted ? mIsActive : startsActive; }
+		set
 		{
-			Init();
-			return mIsActive;
+			if (mStarted)
+				Set(value, true);
+			else
+				startsActive = value;
 		}
-		set { Set(value, true); }
-	}
-
-	void Init()
-	{
-		if (mInit)
-			return;
-		mInit = true;
-		mIsActive = startsActive;
 	}
 
 	/// <summary>設定開關狀態；開啟時關掉同群組的其他開關；notify 時執行 onChange</summary>
 	public void Set(bool state, bool notify)
 	{
-		Init();
+		if (!mStarted)
+		{
+			startsActive = state;
+			return;
+		}
 		if (mIsActive == state)
 			return;
 		if (state && group != 0)
@@ -80,7 +79,11 @@ public class UIToggle : MonoBehaviour
 
 	void Start()
 	{
-		Init();
+		if (mStarted)
+			return;
+		mStarted = true;
+		mIsActive = !startsActive;
+		Set(startsActive, true);
 	}
 
 	/// <summary>點擊切換；同群組中已開著的不會被點關</summary>

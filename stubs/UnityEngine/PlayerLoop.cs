@@ -37,9 +37,7 @@ namespace UnityEngine
 			Time.Advance(deltaTime);
 			Input.BeginFrame();
 			Application.DoPendingLoad();
-			MonoBehaviour[] all = s_Behaviours.ToArray();
-			foreach (MonoBehaviour b in all)
-				if (!b.m_Started && b.isActiveAndEnabled) { b.m_Started = true; Call(b, "Start"); }
+			MonoBehaviour[] all = StartPending();
 			foreach (MonoBehaviour b in all)
 				if (b.m_Started && b.isActiveAndEnabled) Call(b, "Update");
 			RunInvokes();
@@ -57,6 +55,15 @@ namespace UnityEngine
 			foreach (Object o in dead) if (!Object.IsNull(o)) o.DoDestroy();
 			Input.EndFrame();
 			Application.SendQuit();
+		}
+
+		// 還沒 Start 的作用中元件先 Start (幀中送達的輸入也在這之後)；傳回這時的全部元件
+		public static MonoBehaviour[] StartPending()
+		{
+			MonoBehaviour[] all = s_Behaviours.ToArray();
+			foreach (MonoBehaviour b in all)
+				if (!b.m_Started && b.isActiveAndEnabled) { b.m_Started = true; Call(b, "Start"); }
+			return all;
 		}
 
 		internal static void ScheduleDestroy(Object o) { s_Destroys.Add(o); }

@@ -59,6 +59,8 @@ public class UnityPlayer
 		int iSpace = strLine.IndexOf(' ');
 		string strCmd = iSpace < 0 ? strLine : strLine.Substring(0, iSpace);
 		string strArg = iSpace < 0 ? "" : strLine.Substring(iSpace + 1).Trim();
+		// 輸入在幀的 Update 中送達，那時新出現的元件都已 Start
+		PlayerLoop.StartPending();
 		switch (strCmd)
 		{
 		case "":

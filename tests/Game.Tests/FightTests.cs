@@ -10,7 +10,7 @@ public class FightTests : System.IDisposable
 	const string C_MyRole = "Fight/RolePanel/FightNPC1001/RoleContainer/";
 	const string C_Enemy = "Fight/RolePanel/FightNPC101/RoleContainer/";
 	// 主角 (2,1) 與一隻怪物 (3,1)：格 列 種類 PID NpcID 主人 等級 五行 職業 轉生 HP MaxHP SP MaxSP
-	const string C_Player = "b:2 b:1 b:2 i:1001 w:0 i:0 b:5 b:3 b:1 b:0 i:80 i:100 w:30 w:40";
+	const string C_Player = "b:2 b:1 b:3 i:1001 w:0 i:0 b:5 b:3 b:1 b:0 i:80 i:100 w:30 w:40";
 	const string C_Monster = "b:3 b:1 b:6 i:9001 w:101 i:0 b:3 b:2 b:0 b:0 i:50 i:50 w:0 w:0";
 
 	readonly GameSession m_cSession = GameSession.Shared;
@@ -148,5 +148,30 @@ public class FightTests : System.IDisposable
 		Click("UI Root/FightStatusUI/Btn_CancelAuto");
 		Assert.False(CFightUI.Instance.IsAutoFight);
 		Assert.Null(GameSession.Find("UI Root/FightStatusUI/Btn_CancelAuto"));
+	}
+
+	// 6. 自動練功的進階設定：指定技能順序第一個 (火球術) 對敵方施展
+	[Fact]
+	public void AdvSettingPicksSkillAndTarget()
+	{
+		m_cSession.ServerInput("send 50 5 w:11001 b:1");
+		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.SkillIDList.Contains(11001)));
+		CAutoPlayManager cAuto = Flags.AutoPlay;
+		rAdvSettingInfo rInfo = cAuto.GetAdvSettingInfo(E_AdvSettingKind.Player);
+		rInfo.UseAssignSkill = true;
+		rInfo.IDList_Order[0] = new rAutoPlaySkillInfo { EIDKind = E_IDKind.SKill, ID = 11001, EToWho = E_ToWho.EnemySide };
+		cAuto.SetAdvSettingInfo(E_AdvSettingKind.Player, rInfo);
+		cAuto.IsWorking = true;
+		try
+		{
+			Click(C_Choose + "Btn_Auto");
+			Assert.NotNull(WaitRecv("recv type=50 kind=1 bytes=02 01 03 01 F9 2A"));
+			Assert.Equal(E_FightChoose.SkillAttack, Me.LastChoose);
+		}
+		finally
+		{
+			cAuto.IsWorking = false;
+			cAuto.Reset();
+		}
 	}
 }

@@ -128,10 +128,11 @@ public sealed class GameSession
 	// 照 60 幀每秒跑幀，直到條件成立；逾時傳回 false
 	public bool StepUntil(Func<bool> fnDone, double dSeconds = 10)
 	{
-		Stopwatch sw = Stopwatch.StartNew();
-		while (!fnDone())
+		// 以幀計時 (一秒 60 幀)，機器忙時不會提早逾時
+		int iFrames = (int)(dSeconds / PlayerLoop.FrameTime);
+		for (int i = 0; !fnDone(); i++)
 		{
-			if (sw.Elapsed.TotalSeconds > dSeconds) return false;
+			if (i > iFrames) return false;
 			Player.Step();
 			Thread.Sleep((int)(PlayerLoop.FrameTime * 1000));
 		}

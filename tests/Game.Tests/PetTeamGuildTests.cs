@@ -46,6 +46,26 @@ public class PetTeamGuildTests
 		Assert.Null(me.GoFightNpc);
 	}
 
+	// 1b. 資料檔 Formula.dat：伺服器送來的寵物 (等級 3、體質 7) 的最大生命照公式算出；物品視窗右箭頭切到牠時顯示 "生命 / 最大生命"
+	[Fact]
+	public void PetMaxHpFromFormula()
+	{
+		const string Stuff = "UI Root/Form_Equipment/Go_SetActive/StateStuffs/";
+		s.ServerInput(InitPet(1, 302, "阿黑"));
+		Assert.True(s.StepUntil(() => me.Npc[1] != null && me.Npc[1].ID == 302));
+		Game.Data.COneFormulaData fm = Game.Data.DataMgrs.FormulaData.Current;
+		Assert.True(me.Npc[1].MaxHp > 0);
+		Assert.Equal((int)System.Math.Round(fm.aW32 * 3 + fm.aW33 * 7 * System.Math.Pow(3, fm.aW34) + fm.aW35 * 7 + fm.aBaseHp), me.Npc[1].MaxHp);
+		if (!UIHandle.UI_ItemForm.Visible) s.Run("click UI Root/Form_Main/Menu/Btn_Item");
+		Assert.True(s.StepUntil(() => UIHandle.UI_ItemForm.Visible));
+		s.Run("click " + Stuff + "Btn_ChangeCharacter/Btn_RightArrow");
+		Assert.Equal("阿黑", GameSession.LabelText(Stuff + "PlayerInfo/Label_PlayerName"));
+		Assert.Equal(me.Npc[1].HP + " / " + me.Npc[1].MaxHp, GameSession.LabelText(Stuff + "Hp_bar/Hp_label"));
+		UIHandle.UI_ItemForm.Disappear();
+		s.ServerInput("send 15 2 i:1001 b:1");
+		Assert.True(s.StepUntil(() => me.Npc[1] == null || me.Npc[1].ID == 0));
+	}
+
 	const string Group = "UI Root/Form_Group/", Pet1 = Group + "Grid_Status/FNpc_CtrlState_1/";
 
 	// 從主畫面的隊伍按鈕打開隊伍視窗

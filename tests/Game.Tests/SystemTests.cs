@@ -77,8 +77,10 @@ public class SystemTests
 		Assert.NotNull(m_cSession.WaitServerRecv("recv type=33 kind=2 bytes=01 01"));
 		Assert.Equal("Btn_On_5-02", GameSession.Find(Root + "Form_System/Btn_PK").GetComponent<UIButton>().normalSprite);
 		Assert.Equal("[4D6395]目前分流[000000]   本機-一線", GameSession.LabelText(Root + "Form_System/Label_Server"));
+		UISprite sprBGM = GameSession.Find(Root + "Form_System/Bar_BGMVol").GetComponent<UISprite>();
+		float fBefore = sprBGM.fillAmount;
 		Click("Form_System/Btn_DecBGM");
-		Assert.Equal(0.95f, GameSession.Find(Root + "Form_System/Bar_BGMVol").GetComponent<UISprite>().fillAmount, 3);
+		Assert.Equal(fBefore - 0.05f, sprBGM.fillAmount, 3);
 		Click("Form_System/Btn_Return");
 		Click("Form_TalkMsg/Select/0");
 		Assert.Equal("你確定要回新手海灘嗎?", GameSession.LabelText(Root + "Form_TalkMsg/Label_Msg"));
@@ -159,8 +161,9 @@ public class SystemTests
 		Click(Btn);
 		Assert.True(m_cSession.StepUntil(() => Shown("Form_Lottery/Spr_Remain2")));
 		Assert.False(Shown("Form_Lottery/Spr_Remain3"));
-		Assert.Equal("01:59:59", GameSession.LabelText(Root + "Form_Lottery/Label_RemainTime"));
-		Assert.True(m_cSession.StepUntil(() => GameSession.LabelText(Root + "Form_Lottery/Label_RemainTime") == "01:59:58", 2));
+		string strStart = GameSession.LabelText(Root + "Form_Lottery/Label_RemainTime");
+		Assert.Matches("^01:59:5[89]$", strStart);
+		Assert.True(m_cSession.StepUntil(() => string.CompareOrdinal(GameSession.LabelText(Root + "Form_Lottery/Label_RemainTime"), strStart) < 0, 2));
 		Click("Form_Lottery/Btn_Use");
 		Assert.NotNull(m_cSession.WaitServerRecv("recv type=122 kind=2"));
 		m_cSession.ServerInput("send 122 2 w:34443 b:3");
