@@ -303,6 +303,8 @@ public class CFightManager : CBaseManage
 			CFightUI.Instance.ClearAllFightUnit();
 		}
 		ClearFighters();
+		if (Flags.AutoPlay != null)
+			Flags.AutoPlay.OnFightOverDo();
 		if (WL.GameManager.HumManage != null)
 			WL.GameManager.HumManage.ClearFightNPC();
 		if (WL.GameManager.CurrGameStatus.SceneStatus == E_GameScene.Fight)
@@ -745,11 +747,24 @@ public class CFightManager : CBaseManage
 		byte byCol = CBaseConnect.PacketReadOne<byte>(strPacket, ref iPos);
 		byte byRow = CBaseConnect.PacketReadOne<byte>(strPacket, ref iPos);
 		ApplyAttr(byCol, byRow, E_AttrKind.Hp, 0);
+		CountAutoPlayDie(GetFighterInfo(byCol, byRow));
 		CFightUnit cUnit = GetUnit(byCol, byRow);
 		if (cUnit == null)
 			return;
 		cUnit.SyncHP();
 		cUnit.SetPose(E_Pose.Lie);
+	}
+
+	// 自動練功中記下主角與自己寵物的死亡數
+	private void CountAutoPlayDie(COneFighterInfo cInfo)
+	{
+		CAutoPlayManager cAuto = Flags.AutoPlay;
+		if (cInfo == null || WL.InGamePlayer == null || cAuto == null || !cAuto.IsWorking)
+			return;
+		if (cInfo.PID == WL.InGamePlayer.ID && (cInfo.HumanKind == E_HumKind.Player || cInfo.HumanKind == E_HumKind.Players))
+			cAuto.PlayerDieCnt++;
+		else if (cInfo.MasterID == WL.InGamePlayer.ID && cInfo.HumanKind == E_HumKind.FNPC)
+			cAuto.FNpcDieCnt++;
 	}
 
 	/// <summary>

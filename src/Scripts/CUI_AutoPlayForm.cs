@@ -10,7 +10,8 @@ using Game.Utility;
 /// </summary>
 public class CUI_AutoPlayForm : CBaseForm
 {
-	private UIToggle m_TogFight, m_TogWalk, m_TogEat;
+	private UIToggle m_TogFight, m_TogWalk, m_TogEat, m_TogNoFood, m_TogBroken, m_TogDie;
+	private UIInput m_InputDie;
 	private GameObject m_goSelectForm;
 	private UISprite m_SprSelectPic;
 	private UILabel m_LabState;
@@ -22,6 +23,10 @@ public class CUI_AutoPlayForm : CBaseForm
 		m_TogFight = FindShowComp<UIToggle>("Tog_AutoFight");
 		m_TogWalk = FindShowComp<UIToggle>("Tog_AutoWalk");
 		m_TogEat = FindShowComp<UIToggle>("Tog_AutoEat");
+		m_TogNoFood = FindShowComp<UIToggle>("Tog_NoFoodLeave");
+		m_TogBroken = FindShowComp<UIToggle>("Tog_RemoveBroken");
+		m_TogDie = FindShowComp<UIToggle>("Tog_DieLeave");
+		m_InputDie = FindShowComp<UIInput>("Input_DieLimit");
 		m_goSelectForm = FindShowObj("SelectForm");
 		m_SprSelectPic = FindShowComp<UISprite>("Spr_SelectPic");
 		m_LabState = FindShowComp<UILabel>("Label_State");
@@ -40,6 +45,10 @@ public class CUI_AutoPlayForm : CBaseForm
 		if (m_TogFight != null) m_TogFight.value = cAuto.IsAutoFight;
 		if (m_TogWalk != null) m_TogWalk.value = cAuto.IsAutoWalk;
 		if (m_TogEat != null) m_TogEat.value = cAuto.IsAutoEat;
+		if (m_TogNoFood != null) m_TogNoFood.value = cAuto.IsNoFoodLeave;
+		if (m_TogBroken != null) m_TogBroken.value = cAuto.IsRemoveBrokenEquip;
+		if (m_TogDie != null) m_TogDie.value = cAuto.IsCheckDie_Player;
+		if (m_InputDie != null) m_InputDie.value = cAuto.MaxPlayerDie.ToString();
 		g_Func.SetLabelShow(m_LabState, cAuto.IsWorking ? "自動練功中" : "停止");
 		rAutoPlaySkillInfo rSel = cAuto.GetAdvSettingInfo(E_AdvSettingKind.Player).ID_LessThanHP;
 		if (m_SprSelectPic != null && rSel.EIDKind == E_IDKind.Item && rSel.ID != 0)
@@ -86,8 +95,15 @@ public class CUI_AutoPlayForm : CBaseForm
 		if (cAuto == null)
 			return;
 		if (m_TogFight != null) cAuto.IsAutoFight = m_TogFight.value;
-		if (m_TogWalk != null) cAuto.IsAutoWalk = m_TogWalk.value;
+		//巡邏從目前位置開始
+		if (m_TogWalk != null) cAuto.ModifyCheckFlag(E_AutoFlags.Walk, m_TogWalk.value);
 		if (m_TogEat != null) cAuto.IsAutoEat = m_TogEat.value;
+		if (m_TogNoFood != null) cAuto.IsNoFoodLeave = m_TogNoFood.value;
+		if (m_TogBroken != null) cAuto.IsRemoveBrokenEquip = m_TogBroken.value;
+		if (m_TogDie != null) cAuto.IsCheckDie_Player = cAuto.IsCheckDie_FNpc = m_TogDie.value;
+		int iDieLimit;
+		if (m_InputDie != null && int.TryParse(m_InputDie.value, out iDieLimit))
+			cAuto.MaxPlayerDie = cAuto.MaxFNpcDie = iDieLimit;
 		cAuto.Save();
 		cAuto.IsWorking = true;
 		//依開始時的最大 HP / SP 算出吃藥門檻

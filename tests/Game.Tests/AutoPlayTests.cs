@@ -3,24 +3,25 @@ using Game.Logic;
 using UnityEngine;
 using Xunit;
 
-// 自動練功：使用遙控器開視窗，設定存進 PlayerPrefs，開始後在地圖上依門檻吃藥
+// 自動練功：使用遙控器開視窗，設定存進 PlayerPrefs，開始後在地圖上吃藥、回家、卸下損壞裝備
 public class AutoPlayTests
 {
 	const string C_Form = "UI Root/Form_AutoPlay/";
+	static readonly string[] s_aryTogs = { "Tog_AutoWalk", "Tog_AutoEat", "Tog_NoFoodLeave", "Tog_RemoveBroken", "Tog_DieLeave" };
+	const string C_Bag = "send 23 5 b:1 w:34390 b:1 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0 b:2 w:30020 b:5 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0";
 	readonly GameSession m_cSession = GameSession.Shared;
 
 	// 遙控器 (34390) 在第 1 格、紅藥水 (30020, 補 HP) 在第 2 格
 	public AutoPlayTests()
 	{
-		m_cSession.ServerInput("send 23 5 b:1 w:34390 b:1 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0 b:2 w:30020 b:5 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
+		m_cSession.ServerInput(C_Bag);
 		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Thing[2].ID == 30020, 3));
 	}
 
 	void Click(string strPath) { Assert.Null(m_cSession.Run("click " + strPath)); }
 
-	// 7. 使用遙控器 (23-76) 開視窗，勾自動吃藥開始 → 設定存進 WLF_AutoPlay_1001；HP 低於 50% 時吃藥 (23-15)
-	[Fact]
-	public void AutoPlayEatsPotionUnderThreshold()
+	// 使用遙控器 (23-76) 開自動練功視窗
+	void Open()
 	{
 		if (!UIHandle.UI_ItemForm.Visible)
 			Click("UI Root/Form_Main/Menu/Btn_Item");
@@ -29,24 +30,101 @@ public class AutoPlayTests
 		Click("UI Root/Form_Main/PopItemInfo/Btn_Use");
 		Assert.NotNull(m_cSession.WaitServerRecv("recv type=23 kind=76 bytes=01", 3));
 		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_Form + "Btn_Start") != null), "自動練功視窗沒有出現");
-		Click(C_Form + "Tog_AutoEat");
+	}
+
+	// 開視窗，只勾 aryOn 裡的開關，死亡上限 1，開始自動練功
+	void Start(params string[] aryOn)
+	{
+		Open();
+		foreach (string strTog in s_aryTogs)
+			if (GameSession.Find(C_Form + strTog).GetComponent<UIToggle>().value != aryOn.Contains(strTog))
+				Click(C_Form + strTog);
+		Assert.Null(m_cSession.Run("type " + C_Form + "Input_DieLimit 1"));
 		Click(C_Form + "Btn_Start");
+		Assert.Equal("自動練功中", GameSession.LabelText(C_Form + "Label_State"));
+	}
+
+	// 停止、關視窗、清空背包，回到地圖主畫面 (戰鬥關掉的視窗再用遙控器打開)
+	void Stop()
+	{
+		if (GameSession.Find(C_Form + "Btn_Stop") == null)
+			Open();
+		Click(C_Form + "Btn_Stop");
+		Click(C_Form + "Btn_Close");
+		m_cSession.ServerInput("send 5 3 b:25 i:80");
+		m_cSession.ServerInput("send 23 5");
+		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Hp == 80 && WL.InGamePlayer.Thing.All(t => t == null || t.ID == 0), 3));
+		Assert.False(Flags.AutoPlay.IsWorking);
+		Assert.True(UIHandle.MainForm.Visible);
+	}
+
+	// 7. 勾自動吃藥開始 → 設定存進 WLF_AutoPlay_1001；HP 低於 50% 時吃藥 (23-15)
+	[Fact]
+	public void AutoPlayEatsPotionUnderThreshold()
+	{
+		Start("Tog_AutoEat");
 		try
 		{
-			Assert.Equal("自動練功中", GameSession.LabelText(C_Form + "Label_State"));
 			Assert.Equal("1,False,False,True,", PlayerPrefs.GetString("WLF_AutoPlay_1001").Substring(0, 19));
 			m_cSession.ServerInput("send 5 3 b:25 i:30");
 			Assert.NotNull(m_cSession.WaitServerRecv("recv type=23 kind=15 bytes=02 01 00 00", 3));
 		}
+		finally { Stop(); }
+	}
+
+	// 7. 沒藥回家：SP 低於門檻而背包沒有補 SP 的藥 → 回家 (6-2)
+	[Fact]
+	public void AutoPlayGoesHomeWithoutFood()
+	{
+		int iSp = WL.InGamePlayer.Sp;
+		Start("Tog_AutoEat", "Tog_NoFoodLeave");
+		try
+		{
+			m_cSession.ServerInput("send 5 3 b:26 i:1");
+			Assert.NotNull(m_cSession.WaitServerRecv("recv type=6 kind=2", 3));
+			Assert.True(Flags.AutoPlay.FisSendAutoGoBack);
+		}
 		finally
 		{
-			Click(C_Form + "Btn_Stop");
-			Click(C_Form + "Btn_Close");
-			m_cSession.ServerInput("send 5 3 b:25 i:80");
-			m_cSession.ServerInput("send 23 5");
-			Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Hp == 80 && WL.InGamePlayer.Thing.All(t => t == null || t.ID == 0), 3));
+			m_cSession.ServerInput("send 5 3 b:26 i:" + iSp);
+			Stop();
 		}
-		Assert.False(Flags.AutoPlay.IsWorking);
-		Assert.True(UIHandle.MainForm.Visible);
+	}
+
+	// 7. 死亡回家：上限 1 次，戰鬥中主角倒下 (53-2)，戰鬥結束回到地圖後回家 (6-2)
+	[Fact]
+	public void AutoPlayGoesHomeAfterDeaths()
+	{
+		Start("Tog_DieLeave");
+		try
+		{
+			m_cSession.ServerInput("send 11 250 b:1 b:1 b:0 b:2 b:2 b:1 b:3 i:1001 w:0 i:0 b:5 b:3 b:1 b:0 i:80 i:100 w:30 w:40 b:3 b:1 b:6 i:9001 w:101 i:0 b:3 b:2 b:0 b:0 i:50 i:50 w:0 w:0");
+			Assert.True(m_cSession.StepUntil(() => CFightUI.Instance != null && CFightUI.Instance.GetFighter(2, 1) != null, 3));
+			m_cSession.ServerInput("send 53 2 b:2 b:1");
+			Assert.True(m_cSession.StepUntil(() => Flags.AutoPlay.PlayerDieCnt == 1, 3));
+			m_cSession.ServerInput("send 11 0 b:0");
+			Assert.NotNull(m_cSession.WaitServerRecv("recv type=6 kind=2", 3));
+			Assert.True(m_cSession.StepUntil(() => CFightUI.Instance == null && UIHandle.MainForm.Visible, 3));
+			Assert.Equal(0, Flags.AutoPlay.PlayerDieCnt);
+		}
+		finally { Stop(); }
+	}
+
+	// 7. 卸下損壞裝備：身上布衣毀壞度 200 (23-27) → 脫到空格 (23-12)
+	[Fact]
+	public void AutoPlayTakesOffBrokenEquip()
+	{
+		m_cSession.ServerInput(C_Bag + " b:3 w:20001 b:1 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
+		m_cSession.ServerInput("send 23 17 b:3 b:2");
+		m_cSession.ServerInput("send 23 27 b:2 b:200");
+		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Equip[2].Damage == 200, 3));
+		Start("Tog_RemoveBroken");
+		try
+		{
+			Assert.NotNull(m_cSession.WaitServerRecv("recv type=23 kind=12 bytes=02 03", 3));
+			m_cSession.ServerInput("send 23 16 b:2 b:3");
+			Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Equip[2].ID == 0 && WL.InGamePlayer.Thing[3].ID == 20001, 3));
+		}
+		finally { Stop(); }
 	}
 }

@@ -142,4 +142,25 @@ public class ShopTests
 		Assert.Equal("0", GameSession.LabelText(Try + "Ability_Labels/Label_Atk"));
 		Assert.Equal(iLines, m_S.ServerLines.Length);
 	}
+
+	// 3. 鍛造：第 6 頁點身上的衣服 → 鍛造鈕 → 確認 → 75-6 (格子)；75-6 (成功) 更新鍛造等級
+	[Fact]
+	public void SmithingSendsBeatApplyAndUpdatesLevel()
+	{
+		const string Smith = Shop + "smithing/";
+		m_S.ServerInput("send 23 5 b:1 w:20001 b:1 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
+		Assert.True(m_S.StepUntil(() => WL.InGamePlayer.Thing[1].ID == 20001));
+		m_S.Run("click " + Shop + "title_botton2/Toggle_shopTab_6");
+		m_S.Run("click " + Smith + "Equip/1");
+		Assert.Equal("鍛造等級：+0", GameSession.LabelText(Smith + "Label_smithLv"));
+		Assert.Equal("      3", GameSession.LabelText(Smith + "Label_smithCost"));
+		m_S.Run("click " + Smith + "Btn_smithing");
+		Assert.True(m_S.StepUntil(() => Active("UI Root/Form_WarningMsg/Btn_Yes"), 3));
+		m_S.Run("click UI Root/Form_WarningMsg/Btn_Yes");
+		Assert.NotNull(m_S.WaitServerRecv("recv type=75 kind=6 bytes=01"));
+		m_S.ServerInput("send 75 6 b:1 b:1 b:1");
+		Assert.True(m_S.StepUntil(() => WL.InGamePlayer.Thing[1].BeatLv == 1 && GameSession.LabelText(Smith + "Label_smithLv") == "鍛造等級：+1", 3));
+		// 回到一般分頁 (重建物品列)
+		m_S.Run("click " + Shop + "title_botton2/Toggle_shopTab_5");
+	}
 }
