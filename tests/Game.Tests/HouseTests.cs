@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading;
 using Game.Logic;
 using UnityEngine;
 using Xunit;
@@ -7,6 +9,8 @@ public class HouseTests : System.IDisposable
 {
 	const string C_House = "GameRoot/House";
 	const string C_FurForm = "UI Root/Form_House/Form_Furniture";
+	const string C_MakeList = "UI Root/Form_House/Form_MakeList";
+	const string C_OwnFur = "UI Root/Form_House/Form_OwnFur";
 
 	// 一個器具記錄 rdRE_Furniture (57 bytes)：ID X Y Z 方向 容器 內容[11] 次數 費用 樓層 狀態 毀損 保留[7]
 	static string Fur(ushort wID, int iX, int iY)
@@ -16,17 +20,22 @@ public class HouseTests : System.IDisposable
 
 	static string Repeat(string s, int n) { return string.Concat(System.Linq.Enumerable.Repeat(s, n)); }
 
-	// 主角在住宅場景中 (自己的家，家具記錄 62-4 有一張木桌)
+	// 主角在住宅場景中 (自己的家，家具記錄 62-4 有一張木桌)，背包是空的
 	static GameSession InHouse()
 	{
 		GameSession cSession = GameSession.Shared;
+		cSession.ServerInput("send 23 5");
+		Assert.True(cSession.StepUntil(() => WL.InGamePlayer.Thing.All(t => t == null || t.ID == 0), 3));
 		if (GameSession.Find(C_House) == null)
 		{
 			Assert.True(cSession.StepUntil(() => Game.Data.DataMgrs.ItemData.IsLoaded));
+			int iLines = cSession.ServerLines.Length;
 			cSession.ServerInput("send 7 0 i:1001 w:63501 w:5 w:5 b:2");
-			Assert.True(cSession.StepUntil(() => GameSession.Find(C_House + "/Floor/Floor_30,40") != null));
 			cSession.ServerInput("send 62 4 i:1001 w:3 " + Fur(39001, 30, 40));
-			Assert.True(cSession.StepUntil(() => CUtensilManage.Instance.isOwner() && CUtensilManage.Instance.FurnitureAry[3].ID == 39001));
+			// 兩個封包都送出後才跑幀：像伺服器一起送來，住宅建好前已收到家具記錄
+			Assert.True(SpinWait.SpinUntil(() => cSession.ServerLines.Skip(iLines).Any(l => l.StartsWith("sent type=62 kind=4")), 3000));
+			Assert.True(cSession.StepUntil(() => GameSession.Find(C_House + "/Floor/Floor_30,40") != null && Live(3) != null));
+			cSession.Player.Step();
 		}
 		return cSession;
 	}
@@ -51,5 +60,125 @@ public class HouseTests : System.IDisposable
 		TGdUtensil cFur = CUtensilManage.Instance.UtensilAry[CUtensilManage.Instance.FindUtensilIdx(7)];
 		Assert.Equal("39001", cFur.uiSprite.spriteName);
 		Assert.Equal(cFur.Index, WL.GameManager.HouseManager.FloorUtensilIdx[36, 46, 1]);
+	}
+
+	// 放一個器具 (62-1) 並傳回它
+	static TGdUtensil Place(GameSession cSession, ushort wFurIdx, ushort wID, int iX, int iY)
+	{
+		cSession.ServerInput("send 62 1 w:" + wFurIdx + " " + Fur(wID, iX, iY));
+		Assert.True(cSession.StepUntil(() => Live(wFurIdx) != null));
+		cSession.Player.Step();
+		return Live(wFurIdx);
+	}
+
+	// 這次進住宅放上的器具 (上次進來的已刪除，仍留在器具陣列中)
+	static TGdUtensil Live(ushort wFurIdx)
+	{
+		ushort wIdx = CUtensilManage.Instance.FindUtensilIdx(wFurIdx);
+		return wIdx != 0 && CUtensilManage.Instance.UtensilAry[wIdx] != null ? CUtensilManage.Instance.UtensilAry[wIdx] : null;
+	}
+
+	// 主人點選器具：出現器具選單；旋轉送出 62-3 (新方向)，收回背包 (有空位) 送出 62-2
+	[Fact]
+	public void OwnerRotatesAndGathersFurniture()
+	{
+		GameSession cSession = InHouse();
+		TGdUtensil cFur = Place(cSession, 8, 39001, 35, 45);
+		UICamera.Click(cFur.gameObject);
+		Assert.Contains("木桌", GameSession.LabelText(C_FurForm + "/Label"));
+		Assert.Null(cSession.Run("click " + C_FurForm + "/Btn_Rotate"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=3 bytes=08 00 23 00 00 00 2D 00 00 00 01 00 00 00 01", 3));
+		Assert.Null(GameSession.Find(C_FurForm));
+		UICamera.Click(cFur.gameObject);
+		Assert.Null(cSession.Run("click " + C_FurForm + "/Btn_Gather"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=2 bytes=08 00", 3));
+	}
+
+	// 點選器具後按「使用」
+	static void Use(GameSession cSession, TGdUtensil cFur)
+	{
+		UICamera.Click(cFur.gameObject);
+		Assert.Null(cSession.Run("click " + C_FurForm + "/Btn_OK"));
+	}
+
+	// 使用器具：工作台列出 Compound2Data 中它能做的家具；坐上木椅送出 23-71 (器具, 位置 1)，伺服器的 23-75 (器具 0) 站起
+	[Fact]
+	public void UseFurnitureListsRecipesAndSits()
+	{
+		GameSession cSession = InHouse();
+		Use(cSession, Place(cSession, 9, 39002, 40, 40));
+		Assert.True(GameSession.Find(C_MakeList + "/Scroll View/Grid/1").activeInHierarchy);
+		Assert.Equal("木椅", GameSession.LabelText(C_MakeList + "/Scroll View/Grid/1/Label"));
+		Assert.Equal("10 分", GameSession.LabelText(C_MakeList + "/Scroll View/Grid/1/Label2"));
+		Use(cSession, Place(cSession, 10, 39003, 42, 36));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=23 kind=71 bytes=0A 00 01", 3));
+		Assert.Equal(10, WL.InGamePlayer.SitHomeIdx);
+		cSession.ServerInput("send 23 75 i:1001 w:0 b:0");
+		Assert.True(cSession.StepUntil(() => WL.InGamePlayer.SitHomeIdx == 0, 3));
+	}
+
+	// 伺服器給背包一個物品 (23-6)，傳回格子
+	static int GiveItem(GameSession cSession, int iId)
+	{
+		cSession.ServerInput("send 23 6 w:" + iId + " w:1 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
+		Assert.True(cSession.StepUntil(() => WL.GameManager.ThingManage.FindIDX(iId, false) != 0, 3));
+		return WL.GameManager.ThingManage.FindIDX(iId, false);
+	}
+
+	// 自己的器具頁列出背包中的木桌；拖到地板上送出 62-1 (格子, X, Y, 層 1, 不掛牆)
+	[Fact]
+	public void OwnFurDropsBagItemOnFloor()
+	{
+		GameSession cSession = InHouse();
+		int iSlot = GiveItem(cSession, 39001);
+		Assert.Null(cSession.Run("click UI Root/Form_House/Btn_OwnFur"));
+		Assert.Equal("1/1", GameSession.LabelText(C_OwnFur + "/Label"));
+		UICamera.Drag(GameSession.Find(C_OwnFur + "/Items/1"), GameSession.Find(C_House + "/Floor/Floor_38,42"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=1 bytes=" + iSlot.ToString("X2") + " 26 00 00 00 2A 00 00 00 01 00 00 00 00", 3));
+	}
+
+	// 製作：在工作台選木椅，零件表列出草藥 2/2；製作送出 64-1 (器具, 第 1 筆, 1 個, 草藥的格子與數量)；
+	// 伺服器的 64-1 (排程) 與 64-2 (開始) 讓進度條出現，64-3 (暫停) 收起
+	[Fact]
+	public void CraftSendsMaterialsAndShowsProgress()
+	{
+		GameSession cSession = InHouse();
+		cSession.ServerInput("send 23 6 w:31001 w:2 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
+		Assert.True(cSession.StepUntil(() => WL.GameManager.ThingManage.FindIDX(31001, false) != 0, 3));
+		int iSlot = WL.GameManager.ThingManage.FindIDX(31001, false);
+		Use(cSession, Place(cSession, 9, 39002, 40, 40));
+		Assert.Null(cSession.Run("click " + C_MakeList + "/Scroll View/Grid/1"));
+		string strParts = "UI Root/Form_House/Form_MakeList2/Scroll View/Grid/1/";
+		Assert.Equal("草藥", GameSession.LabelText(strParts + "Label"));
+		Assert.Equal("[00AA00FF]2[000000FF] /  2 個", GameSession.LabelText(strParts + "Label2"));
+		Assert.Null(cSession.Run("click UI Root/Form_House/Form_MakeList2/Btn_MakeUp"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=64 kind=1 bytes=09 00 01 00 01 00 00 00 00 00 00 01 " + iSlot.ToString("X2") + " 02 00 00 00 00 00 00 00 00", 3));
+		cSession.ServerInput("send 64 1 b:1 w:39003 i:0 b:1");
+		cSession.ServerInput("send 64 2 b:1");
+		Assert.True(cSession.StepUntil(() => GameSession.Find("UI Root/Form_House/TimeBar") != null, 3));
+		Assert.Equal(1, WL.InGamePlayer.MakingThingIdx);
+		cSession.ServerInput("send 64 3 b:1");
+		Assert.True(cSession.StepUntil(() => GameSession.Find("UI Root/Form_House/TimeBar") == null, 3));
+	}
+
+	// 儲藏室 (50 格)：使用後開倉庫視窗；選上方身上的草藥存入送出 62-18 (器具, 格子)；
+	// 伺服器的 62-11 放進倉庫第 1 格，選它提領送出 62-19 (器具, 1)
+	[Fact]
+	public void StoreRoomSavesAndDraws()
+	{
+		GameSession cSession = InHouse();
+		int iSlot = GiveItem(cSession, 31001);
+		Use(cSession, Place(cSession, 12, 39030, 40, 44));
+		const string C_Storage = "UI Root/Form_Storage";
+		Assert.True(cSession.StepUntil(() => GameSession.Find(C_Storage + "/StorageAbove/" + iSlot) != null, 3));
+		Assert.Equal("儲藏室(50格)", GameSession.LabelText(C_Storage + "/Label_Name"));
+		Assert.Null(cSession.Run("click " + C_Storage + "/StorageAbove/" + iSlot));
+		Assert.Null(cSession.Run("click " + C_Storage + "/Btn_ToStorage"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=18 bytes=0C 00 " + iSlot.ToString("X2"), 3));
+		cSession.ServerInput("send 62 11 w:31001 b:1 b:0 b:0 b:0 i:0 w:0 b:1 w:0 f:0 b:0 b:0 w:0 w:0 b:1");
+		Assert.True(cSession.StepUntil(() => Game.Logic.UIHandle.UI_StorageGrid50Form.ItemImage[1].ID == 31001, 3));
+		Assert.Null(cSession.Run("click " + C_Storage + "/StorageItems/Grid50/1"));
+		Assert.Null(cSession.Run("click " + C_Storage + "/Btn_ToBody"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=19 bytes=0C 00 01", 3));
 	}
 }

@@ -111,10 +111,11 @@ namespace Game.Data
 			return 0;
 		}
 
-		// 可放進家裡
+		// 放在家裡地上 : 0 可以 (器具), 1 一般物品, 2 零件 (放在工作平台中用)
 		public byte IsCanPutInHome(int iItemID)
 		{
-			return IsUtensilId(iItemID) ? (byte)E_ItemSaveKind.ToHouse : (byte)0;
+			if (IsUtensilId(iItemID))	return 0;
+			return IsComponent(iItemID) ? (byte)2 : (byte)1;
 		}
 		#endregion 交易與合成
 
