@@ -200,7 +200,7 @@ namespace Game.Type {
 	
 	public enum E_Block:byte{
 		None=0,Land=1,Sea=2,Water=8,Sky=16,
-		Walk=Land,Pass=4
+		Walk=None,Pass=4
 	}
 	
 	public enum E_CareerType:byte{

@@ -127,4 +127,22 @@ public class AutoPlayTests
 		}
 		finally { Stop(); }
 	}
+
+	// 7. 自動巡邏：勾自動行走開始 → 依巡邏路線 (gConst.BeePath) 在地圖區塊上尋路，一格一格送出走路封包 (6-1)
+	[Fact]
+	public void AutoPlayWalksBeePath()
+	{
+		Start("Tog_AutoWalk");
+		try
+		{
+			string strWalk = m_cSession.WaitServerRecv("recv type=6 kind=1 bytes=", 3);
+			Assert.NotNull(strWalk);
+			Assert.False(WL.InGamePlayer.Arrive);
+		}
+		finally
+		{
+			WL.GameManager.MapManage.RoleStopMove();
+			Stop();
+		}
+	}
 }

@@ -11,6 +11,7 @@ public class HouseTests : System.IDisposable
 	const string C_FurForm = "UI Root/Form_House/Form_Furniture";
 	const string C_MakeList = "UI Root/Form_House/Form_MakeList";
 	const string C_OwnFur = "UI Root/Form_House/Form_OwnFur";
+	const string C_Confirm = "UI Root/AC_ShorMsgForm";
 
 	// 一個器具記錄 rdRE_Furniture (57 bytes)：ID X Y Z 方向 容器 內容[11] 次數 費用 樓層 狀態 毀損 保留[7]
 	static string Fur(ushort wID, int iX, int iY)
@@ -20,8 +21,8 @@ public class HouseTests : System.IDisposable
 
 	static string Repeat(string s, int n) { return string.Concat(System.Linq.Enumerable.Repeat(s, n)); }
 
-	// 主角在住宅場景中 (自己的家，家具記錄 62-4 有一張木桌)，背包是空的
-	static GameSession InHouse()
+	// 主角在住宅場景中 (預設是自己的家，家具記錄 62-4 有一張木桌)，背包是空的
+	static GameSession InHouse(int iOwner = 1001)
 	{
 		GameSession cSession = GameSession.Shared;
 		cSession.ServerInput("send 23 5");
@@ -31,7 +32,7 @@ public class HouseTests : System.IDisposable
 			Assert.True(cSession.StepUntil(() => Game.Data.DataMgrs.ItemData.IsLoaded));
 			int iLines = cSession.ServerLines.Length;
 			cSession.ServerInput("send 7 0 i:1001 w:63501 w:5 w:5 b:2");
-			cSession.ServerInput("send 62 4 i:1001 w:3 " + Fur(39001, 30, 40));
+			cSession.ServerInput("send 62 4 i:" + iOwner + " w:3 " + Fur(39001, 30, 40));
 			// 兩個封包都送出後才跑幀：像伺服器一起送來，住宅建好前已收到家具記錄
 			Assert.True(SpinWait.SpinUntil(() => cSession.ServerLines.Skip(iLines).Any(l => l.StartsWith("sent type=62 kind=4")), 3000));
 			Assert.True(cSession.StepUntil(() => GameSession.Find(C_House + "/Floor/Floor_30,40") != null && Live(3) != null));
@@ -180,5 +181,102 @@ public class HouseTests : System.IDisposable
 		Assert.Null(cSession.Run("click " + C_Storage + "/StorageItems/Grid50/1"));
 		Assert.Null(cSession.Run("click " + C_Storage + "/Btn_ToBody"));
 		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=19 bytes=0C 00 01", 3));
+	}
+
+	// 立即完成：製作中按 Btn_CompleteMake，確認消耗綠鑽後送出 64-5 (第 1 筆)；伺服器的 64-4 (用了 4 綠鑽) 完成製作、從 10 綠鑽扣掉
+	[Fact]
+	public void CraftFinishNowForDiamonds()
+	{
+		GameSession cSession = InHouse();
+		Use(cSession, Place(cSession, 9, 39002, 40, 40));
+		Assert.Null(cSession.Run("click " + C_MakeList + "/Scroll View/Grid/1"));
+		cSession.ServerInput("send 64 1 b:1 w:39003 i:0 b:1");
+		cSession.ServerInput("send 64 2 b:1");
+		Assert.True(cSession.StepUntil(() => WL.InGamePlayer.MakingThingIdx == 1, 3));
+		Assert.Null(cSession.Run("click UI Root/Form_House/Btn_CompleteMake"));
+		Assert.True(cSession.StepUntil(() => ("" + GameSession.LabelText(C_Confirm + "/Label_Msg")).Contains("製作立即完成需消耗[FF0000FF]4綠鑽"), 3));
+		Assert.Null(cSession.Run("click " + C_Confirm + "/Btn_Yes"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=64 kind=5 bytes=01", 3));
+		cSession.ServerInput("send 35 4 i:10 b:0");
+		cSession.ServerInput("send 64 4 b:1 w:4");
+		Assert.True(cSession.StepUntil(() => WL.InGamePlayer.MakingThingIdx == 0 && GameSession.Find("UI Root/Form_House/TimeBar") == null, 3));
+		Assert.Equal(6u, WL.GameManager.ShoppingManager.SavePoint);
+	}
+	// 回收：自己的器具頁把背包的木桌拖到回收桶，確認後送出 62-5 (格子, 數量, 回收桶)；
+	// 把地上的木桌拖到回收桶，確認後送出 62-6 (器具, 回收桶)
+	[Fact]
+	public void RecycleBagItemAndFurniture()
+	{
+		GameSession cSession = InHouse();
+		int iSlot = GiveItem(cSession, 39001);
+		TGdUtensil cCan = Place(cSession, 13, 38055, 40, 44);
+		Assert.Null(cSession.Run("click UI Root/Form_House/Btn_OwnFur"));
+		UICamera.Drag(GameSession.Find(C_OwnFur + "/Items/1"), cCan.gameObject);
+		Assert.True(cSession.StepUntil(() => ("" + GameSession.LabelText(C_Confirm + "/Label_Msg")).Contains("直接銷毀"), 3));
+		Assert.Null(cSession.Run("click " + C_Confirm + "/Btn_Yes"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=5 bytes=" + iSlot.ToString("X2") + " 01 0D 00", 3));
+		TGdUtensil cFur = Place(cSession, 8, 39001, 35, 45);
+		UICamera.Drag(cFur.gameObject, GameSession.Find(C_House + "/Floor/Floor_40,44"));
+		Assert.Null(cSession.Run("click " + C_Confirm + "/Btn_Yes"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=6 bytes=08 00 0D 00", 3));
+	}
+
+	// 主人拖曳器具到別的地板：送出 62-3 (器具, 新 X, 新 Y, 層 1, 方向)
+	[Fact]
+	public void OwnerDragsFurnitureToMove()
+	{
+		GameSession cSession = InHouse();
+		TGdUtensil cFur = Place(cSession, 8, 39001, 35, 45);
+		UICamera.Drag(cFur.gameObject, GameSession.Find(C_House + "/Floor/Floor_38,42"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=3 bytes=08 00 26 00 00 00 2A 00 00 00 01 00 00 00 00", 3));
+	}
+
+	// 訪客點器具就直接使用：點木椅送出 23-71，不出現器具選單
+	[Fact]
+	public void VisitorClickUsesFurniture()
+	{
+		GameSession cSession = InHouse(2002);
+		UICamera.Click(Place(cSession, 10, 39003, 42, 36).gameObject);
+		Assert.NotNull(cSession.WaitServerRecv("recv type=23 kind=71 bytes=0A 00 01", 3));
+		Assert.Null(GameSession.Find(C_FurForm));
+		cSession.ServerInput("send 23 75 i:1001 w:0 b:0");
+		Assert.True(cSession.StepUntil(() => WL.InGamePlayer.SitHomeIdx == 0, 3));
+	}
+
+	// 使用樓梯送出 62-14 (器具)
+	[Fact]
+	public void UseStairsSendsFloorChange()
+	{
+		GameSession cSession = InHouse();
+		Use(cSession, Place(cSession, 14, 39040, 44, 40));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=14 bytes=0E 00", 3));
+	}
+
+	// 使用大水桶送出 23-55 (屋主, 器具)；伺服器的 23-73 讓主角在這個器具洗澡，23-74 洗完
+	[Fact]
+	public void UseBathTubBathes()
+	{
+		GameSession cSession = InHouse();
+		Use(cSession, Place(cSession, 15, 39005, 44, 36));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=23 kind=55 bytes=E9 03 00 00 0F 00", 3));
+		cSession.ServerInput("send 23 73 i:1001 w:15 b:1");
+		Assert.True(cSession.StepUntil(() => WL.InGamePlayer.isDoBathinHome && WL.InGamePlayer.isBathFuridx == 15, 3));
+		cSession.ServerInput("send 23 74 i:1001 b:0");
+		Assert.True(cSession.StepUntil(() => !WL.InGamePlayer.isDoBathinHome, 3));
+	}
+
+	// 使用回收桶開回收視窗：選背包的木桌按確定送出 62-5 (格子, 數量, 回收桶)
+	[Fact]
+	public void UseTrashCanRecyclesSelected()
+	{
+		GameSession cSession = InHouse();
+		int iSlot = GiveItem(cSession, 39001);
+		Use(cSession, Place(cSession, 13, 38055, 40, 44));
+		Assert.True(cSession.StepUntil(() => GameSession.Find("UI Root/Form_TrashCan/Items/Item" + iSlot) != null, 3));
+		Assert.Equal("1", GameSession.LabelText("UI Root/Form_TrashCan/Items/Item" + iSlot + "/quant"));
+		Assert.Null(cSession.Run("click UI Root/Form_TrashCan/Items/Item" + iSlot));
+		Assert.Null(cSession.Run("click UI Root/Form_TrashCan/Btn_OK"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=5 bytes=" + iSlot.ToString("X2") + " 01 0D 00", 3));
+		Assert.Null(cSession.Run("click UI Root/Form_TrashCan/Btn_Close"));
 	}
 }
