@@ -279,4 +279,82 @@ public class HouseTests : System.IDisposable
 		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=5 bytes=" + iSlot.ToString("X2") + " 01 0D 00", 3));
 		Assert.Null(cSession.Run("click UI Root/Form_TrashCan/Btn_Close"));
 	}
+
+	// 使用女僕：向伺服器要服務清單 76-1 (器具)；伺服器的清單出現在選項視窗，選第 2 項送出 76-2 (器具, 2)
+	[Fact]
+	public void UseMaidSelectsService()
+	{
+		GameSession cSession = InHouse();
+		Use(cSession, Place(cSession, 16, 39050, 40, 40));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=76 kind=1 bytes=10 00", 3));
+		cSession.ServerInput("send 76 1 b:2 s:打掃 s:煮飯");
+		Assert.True(cSession.StepUntil(() => GameSession.LabelText("UI Root/Form_TalkMsg/Label_Msg") == "女僕能為您做什麼呢?", 3));
+		Assert.Null(cSession.Run("click UI Root/Form_TalkMsg/Select/1"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=76 kind=2 bytes=10 00 02", 3));
+	}
+
+	// 使用床：點空格送出 62-43 (器具, 格 1, 隨從 1)；伺服器的 62-43 寄放後格子顯示隨從名字，
+	// 再點送出 62-44 取回，伺服器加回隨從 (15-1) 後的 62-44 把寄放的資料放回隨從並清空格子
+	[Fact]
+	public void UseBedSavesAndTakesFollower()
+	{
+		GameSession cSession = InHouse();
+		Use(cSession, Place(cSession, 17, 39060, 40, 40));
+		const string C_Bed = "UI Root/Form_House/Form_BedStorageNpc/";
+		Assert.Null(GameSession.Find(C_Bed + "Slot3"));
+		Assert.Null(cSession.Run("click " + C_Bed + "Slot1"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=43 bytes=11 00 01 01", 3));
+		int iSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(Game.Type.FNpcRdBuf));
+		cSession.ServerInput("send 62 43 w:17 b:1 b:1 w:301 z:Bobo" + Repeat(" b:0", iSize - 6));
+		Assert.True(cSession.StepUntil(() => GameSession.LabelText(C_Bed + "Slot1/Label") == "Bobo", 3));
+		Assert.Null(cSession.Run("click " + C_Bed + "Slot1"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=44 bytes=11 00 01", 3));
+		cSession.ServerInput("send 15 1 i:1001 i:301 b:1 w:11 w:12 w:13 w:14 w:15 b:7 i:0 b:0 i:0 b:0 i:0 b:0 i:0 b:70 w:0 b:0 b:0 b:0");
+		Assert.True(cSession.StepUntil(() => CFNpcManager.GetPlayerFNpc(301) != null, 3));
+		byte byIdx = CFNpcManager.GetPlayerFNpc(301).Index;
+		cSession.ServerInput("send 62 44 w:17 b:1 b:1 b:" + byIdx);
+		Assert.True(cSession.StepUntil(() => GameSession.LabelText(C_Bed + "Slot1/Label") == "", 3));
+		Assert.Equal("Bobo", WL.InGamePlayer.Npc[byIdx].Name);
+		cSession.ServerInput("send 15 2 i:1001 b:" + byIdx);
+		Assert.True(cSession.StepUntil(() => WL.InGamePlayer.Npc[byIdx] == null, 3));
+	}
+
+	// 小櫥櫃 (5 格)：使用後開倉庫視窗；選身上的草藥存入送出 62-41 (器具, 格子, 櫥櫃第 1 格)；
+	// 伺服器的 62-41 放進第 1 格，選它提領送出 62-42 (器具, 1)，伺服器的 62-42 清空
+	[Fact]
+	public void CupboardSavesAndDraws()
+	{
+		GameSession cSession = InHouse();
+		int iSlot = GiveItem(cSession, 31001);
+		Use(cSession, Place(cSession, 18, 39070, 40, 40));
+		const string C_Storage = "UI Root/Form_Storage";
+		Assert.True(cSession.StepUntil(() => GameSession.Find(C_Storage + "/StorageAbove/" + iSlot) != null, 3));
+		Assert.Null(cSession.Run("click " + C_Storage + "/StorageAbove/" + iSlot));
+		Assert.Null(cSession.Run("click " + C_Storage + "/Btn_ToStorage"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=41 bytes=12 00 " + iSlot.ToString("X2") + " 01", 3));
+		int iSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(Game.Type.rThingBuf));
+		cSession.ServerInput("send 62 41 w:18 b:1 b:3 b:0 w:31001 b:1" + Repeat(" b:0", iSize - 4));
+		Assert.True(cSession.StepUntil(() => Game.Logic.UIHandle.UI_StorageGrid5Form.ItemImage[1].ID == 31001, 3));
+		Assert.Null(cSession.Run("click " + C_Storage + "/StorageItems/Grid5/1"));
+		Assert.Null(cSession.Run("click " + C_Storage + "/Btn_ToBody"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=42 bytes=12 00 01", 3));
+		cSession.ServerInput("send 62 42 w:18 b:1 b:3");
+		Assert.True(cSession.StepUntil(() => Game.Logic.UIHandle.UI_StorageGrid5Form.ItemImage[1].ID == 0, 3));
+	}
+
+	// 儲物箱 (10 格)：使用後開倉庫視窗；伺服器的 62-57 (種類 3) 放進材料櫃第 1 格，選它提領送出 62-57 (種類 4, 器具, 1)
+	[Fact]
+	public void StoreBoxDraws()
+	{
+		GameSession cSession = InHouse();
+		Use(cSession, Place(cSession, 19, 39132, 40, 40));
+		const string C_Storage = "UI Root/Form_Storage";
+		Assert.True(cSession.StepUntil(() => GameSession.Find(C_Storage + "/StorageItems/Grid10/1") != null, 3));
+		Assert.Equal("材料櫃(10格)", GameSession.LabelText(C_Storage + "/Label_Name"));
+		cSession.ServerInput("send 62 57 b:3 b:1 w:31001 b:5");
+		Assert.True(cSession.StepUntil(() => Game.Logic.UIHandle.UI_StorageGrid10Form.ItemImage[1].ID == 31001, 3));
+		Assert.Null(cSession.Run("click " + C_Storage + "/StorageItems/Grid10/1"));
+		Assert.Null(cSession.Run("click " + C_Storage + "/Btn_ToBody"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=57 bytes=04 13 01", 3));
+	}
 }

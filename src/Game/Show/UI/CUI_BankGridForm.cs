@@ -42,21 +42,7 @@ namespace Game.Show.UI
 		/// </summary>
 		public void FirstGridInitDelg()
 		{
-			UIEventTrigger cTrigger = go_ItemGrid.GetComponent<UIEventTrigger>();
-			if (cTrigger != null)
-			{
-				EventDelegate cDel = new EventDelegate(this, "SelectItem");
-				cDel.parameters[0] = new EventDelegate.Parameter(go_ItemGrid, "gameObject");
-				cTrigger.onClick.Add(cDel);
-				cDel = new EventDelegate(this, "onDragStart");
-				cDel.parameters[0] = new EventDelegate.Parameter(go_ItemGrid, "gameObject");
-				cTrigger.onDragStart.Add(cDel);
-				cDel = new EventDelegate(this, "onDragEnd");
-				cDel.parameters[0] = new EventDelegate.Parameter(go_ItemGrid, "gameObject");
-				cTrigger.onDragEnd.Add(cDel);
-			}
-			if (ItemImage[1].GroupedToggle != null)
-				ItemImage[1].GroupedToggle.group = 104;
+			LinkFirstGridDelg(104);
 		}
 
 		/// <summary>

@@ -41,6 +41,11 @@ namespace Game.Show.UI
 		/// </summary>
 		protected virtual CBaseThing[] FRefThingAry { get { return null; } }
 
+		/// <summary>
+		/// 產生格子時用的種類 (共用的格子可依目前用途改變)
+		/// </summary>
+		protected virtual E_Itemkind GridKind(E_Itemkind eKind) { return eKind; }
+
 		protected virtual void Awake()
 		{
 			if (ItemImage == null)
@@ -123,7 +128,7 @@ namespace Game.Show.UI
 				}
 				goGrid.name = i.ToString();
 				goGrid.transform.localPosition = vStart + new Vector3(((i - 1) % iCol) * C_GridGap, -((i - 1) / iCol) * C_GridGap, 0f);
-				CTCY_EquipImage.HandleCreate(ref ItemImage[i], eFormType, goGrid, i, eKind, bFixColPos, true);
+				CTCY_EquipImage.HandleCreate(ref ItemImage[i], eFormType, goGrid, i, GridKind(eKind), bFixColPos, true);
 
 				// 第一格的事件在複製前設好
 				if (i == 1 && tFirstGridInit != null)
@@ -201,6 +206,28 @@ namespace Game.Show.UI
 		#endregion
 
 		#region 拖曳
+		/// <summary>
+		/// 第一格的事件 : 點選 (SelectItem)、拖曳, 格子的選取群組
+		/// </summary>
+		protected void LinkFirstGridDelg(int iGroup)
+		{
+			UIEventTrigger cTrigger = go_ItemGrid.GetComponent<UIEventTrigger>();
+			if (cTrigger != null)
+			{
+				EventDelegate cDel = new EventDelegate(this, "SelectItem");
+				cDel.parameters[0] = new EventDelegate.Parameter(go_ItemGrid, "gameObject");
+				cTrigger.onClick.Add(cDel);
+				cDel = new EventDelegate(this, "onDragStart");
+				cDel.parameters[0] = new EventDelegate.Parameter(go_ItemGrid, "gameObject");
+				cTrigger.onDragStart.Add(cDel);
+				cDel = new EventDelegate(this, "onDragEnd");
+				cDel.parameters[0] = new EventDelegate.Parameter(go_ItemGrid, "gameObject");
+				cTrigger.onDragEnd.Add(cDel);
+			}
+			if (ItemImage[1].GroupedToggle != null)
+				ItemImage[1].GroupedToggle.group = iGroup;
+		}
+
 		protected void onDragStart(GameObject go)
 		{
 			if (go == null)

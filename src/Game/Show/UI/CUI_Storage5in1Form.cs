@@ -40,21 +40,7 @@ namespace Game.Show.UI
 		/// </summary>
 		public void FirstGridInitDelg()
 		{
-			UIEventTrigger cTrigger = go_ItemGrid.GetComponent<UIEventTrigger>();
-			if (cTrigger != null)
-			{
-				EventDelegate cDel = new EventDelegate(this, "SelectItem");
-				cDel.parameters[0] = new EventDelegate.Parameter(go_ItemGrid, "gameObject");
-				cTrigger.onClick.Add(cDel);
-				cDel = new EventDelegate(this, "onDragStart");
-				cDel.parameters[0] = new EventDelegate.Parameter(go_ItemGrid, "gameObject");
-				cTrigger.onDragStart.Add(cDel);
-				cDel = new EventDelegate(this, "onDragEnd");
-				cDel.parameters[0] = new EventDelegate.Parameter(go_ItemGrid, "gameObject");
-				cTrigger.onDragEnd.Add(cDel);
-			}
-			if (ItemImage[1].GroupedToggle != null)
-				ItemImage[1].GroupedToggle.group = 106;
+			LinkFirstGridDelg(106);
 		}
 
 		/// <summary>
@@ -130,6 +116,18 @@ namespace Game.Show.UI
 		{
 			protected override int C_GridNum { get { return 10; } }
 			protected override E_Itemkind C_ItemKind { get { return E_Itemkind.BigCupboardSaveItem; } }
+
+			// 開著儲物箱、藥品箱、醫療箱時, 格子用箱子的種類
+			protected override E_Itemkind GridKind(E_Itemkind eKind)
+			{
+				switch (WL.GameManager.StorageManager.m_eStorageKind)
+				{
+					case E_StorageKind.StoreBox:	return E_Itemkind.StoreBox;
+					case E_StorageKind.PotionBox:	return E_Itemkind.PotionBox;
+					case E_StorageKind.MedicalBox:	return E_Itemkind.MedicalBox;
+				}
+				return eKind;
+			}
 		}
 
 		/// <summary>
