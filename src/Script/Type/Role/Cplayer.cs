@@ -1085,6 +1085,7 @@ public partial class Cplayer : CBasePlayer
 			else
 			{
 				UIHandle.AC_shortMsgForm.showMsg("身上物品己達上限,無法再新增", 2f);
+				break;
 			}
 		}
 		MainPPL.isDetectedGiveUpOver = 1;
