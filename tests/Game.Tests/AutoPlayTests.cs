@@ -3,7 +3,7 @@ using Game.Logic;
 using UnityEngine;
 using Xunit;
 
-// 自動練功：使用遙控器開視窗，設定存進 PlayerPrefs，開始後在地圖上吃藥、回家、卸下損壞裝備
+// 自動練功：使用遙控器開視窗，設定存進 PlayerPrefs，開始後在地圖上吃藥、回家、卸下損壞裝備；吸塵器自動採集
 public class AutoPlayTests
 {
 	const string C_Form = "UI Root/Form_AutoPlay/";
@@ -126,6 +126,34 @@ public class AutoPlayTests
 			Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Equip[2].ID == 0 && WL.InGamePlayer.Thing[3].ID == 20001, 3));
 		}
 		finally { Stop(); }
+	}
+
+	// 自動採集：背包的吸塵器 (29001) 按使用 → 23-11，23-17 裝到第 6 格；點地圖上的採集點 (19052) → 20-1 事件與 23-138 開始採集
+	[Fact]
+	public void VacuumStartsAutoGatherOnGatherNpc()
+	{
+		m_cSession.ServerInput(C_Bag + " b:3 w:29001 b:1 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
+		m_cSession.ServerInput("send 22 4 w:4 w:19052 w:60 w:40 b:2 b:8 b:1");
+		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Thing[3].ID == 29001 && GameSession.Find("Map/MapNpc_4") != null, 3));
+		Assert.Equal("採集點", GameSession.LabelText("Map/MapNpc_4/Label"));
+		if (!UIHandle.UI_ItemForm.Visible)
+			Click("UI Root/Form_Main/Menu/Btn_Item");
+		Assert.True(m_cSession.StepUntil(() => UIHandle.UI_ItemForm.Visible));
+		Click("UI Root/Form_Equipment/Go_SetActive/Equip/3");
+		Click("UI Root/Form_Main/PopItemInfo/Btn_Use");
+		Assert.NotNull(m_cSession.WaitServerRecv("recv type=23 kind=11 bytes=03", 3));
+		m_cSession.ServerInput("send 23 17 b:3 b:6");
+		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Equip[6].ID == 29001, 3));
+		Click("UI Root/Form_Equipment/Go_SetActive/Bg_Equipment/Btn_Close1");
+		Click("Map/MapNpc_4");
+		Assert.NotNull(m_cSession.WaitServerRecv("recv type=20 kind=1 bytes=04 00", 3));
+		Assert.NotNull(m_cSession.WaitServerRecv("recv type=23 kind=138 bytes=04 00 00 00", 3));
+		Assert.True(WL.InGamePlayer.isAutoGather);
+		// 伺服器結束事件與採集 (23-137)，吸塵器放回背包
+		m_cSession.ServerInput("send 20 8");
+		m_cSession.ServerInput("send 23 137 i:1001");
+		m_cSession.ServerInput("send 23 16 b:6 b:3");
+		Assert.True(m_cSession.StepUntil(() => !WL.InGamePlayer.isAutoGather && WL.InGamePlayer.Equip[6].ID == 0 && !WL.GameManager.EventManage.DoingEvent, 3));
 	}
 
 	// 7. 自動巡邏：勾自動行走開始 → 依巡邏路線 (gConst.BeePath) 在地圖區塊上尋路，一格一格送出走路封包 (6-1)

@@ -119,6 +119,44 @@ public class FightTests : System.IDisposable
 		Assert.Equal(E_FightChoose.SkillAttack, Me.LastChoose);
 	}
 
+	// 4. 寵物的技能選單：出戰的小白 (NPC 資料的技能 劍氣、拿著皮甲) 在戰鬥中輪到牠時，技能鈕列出牠自己的技能，選了對敵人施展
+	[Fact]
+	public void PetSkillPickerListsNpcSkills()
+	{
+		m_cSession.ServerInput("send 11 0 b:1");
+		Assert.True(m_cSession.StepUntil(() => CFightUI.Instance == null && UIHandle.MainForm.Visible), "沒有回到地圖");
+		System.Text.StringBuilder sb = new System.Text.StringBuilder("send 15 8 b:1 w:301 i:100 b:3 i:50 w:20 w:5 w:6 w:7 w:8 w:9 b:0 b:80 b:1 w:0 s:小白");
+		for (int i = 0; i < 3; i++) sb.Append(" b:0 i:0");
+		for (int i = 1; i <= 6; i++) sb.Append(" w:" + (i == 3 ? 20002 : 0) + " b:0 b:0 b:0 w:0 f:0 b:0 b:0 w:0");
+		m_cSession.ServerInput(sb.Append(" b:0 b:0 b:0 b:0").ToString());
+		m_cSession.ServerInput("send 19 1 i:301");
+		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.GoFightNpc != null && WL.InGamePlayer.GoFightNpc.ID == 301));
+		try
+		{
+			// 寵物 (2,2)：種類 4、NpcID 301、主人 1001
+			m_cSession.ServerInput("send 11 250 b:1 b:1 b:0 b:3 " + C_Player + " b:2 b:2 b:4 i:5001 w:301 i:1001 b:3 b:2 b:0 b:0 i:50 i:50 w:20 w:20 " + C_Monster);
+			Assert.True(m_cSession.StepUntil(() => CFightUI.Instance != null && CFightUI.Instance.GetFighter(2, 2) != null), "戰鬥畫面沒有出現");
+			m_cSession.ServerInput("send 52 1");
+			Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_Choose + "Btn_Gurd") != null), "沒有行動選單");
+			Click(C_Choose + "Btn_Gurd");
+			Assert.NotNull(WaitRecv("recv type=50 kind=1 bytes=02 01 00 00 75 EA"));
+			Click(C_Choose + "Btn_Skill");
+			const string C_Grid = "UI Root/Form_BattleSkill/Panel_Skills/Grid_Skill/";
+			Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_Grid + "Skill11002") != null), "寵物的技能沒有列出");
+			Assert.Equal("icon_sk12s", GameSession.Find(C_Grid + "Skill11002/Icon_Skill").GetComponent<UISprite>().spriteName);
+			Click(C_Grid + "Skill11002");
+			Click(C_Enemy + "FightRole");
+			Assert.NotNull(WaitRecv("recv type=50 kind=1 bytes=02 02 03 01 FA 2A"));
+		}
+		finally
+		{
+			m_cSession.ServerInput("send 11 0 b:1");
+			Assert.True(m_cSession.StepUntil(() => CFightUI.Instance == null && UIHandle.MainForm.Visible), "沒有回到地圖");
+			m_cSession.ServerInput("send 15 2 i:1001 b:1");
+			Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Npc[1] == null || WL.InGamePlayer.Npc[1].ID == 0));
+		}
+	}
+
 	// 5. 結果：攻擊封包播放傷害數字與血條，倒下，戰鬥結束回到地圖
 	[Fact]
 	public void RoundResultPlaysDamageAndEndsFight()

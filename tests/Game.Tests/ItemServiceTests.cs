@@ -2,7 +2,7 @@ using System.Linq;
 using Game.Logic;
 using Xunit;
 
-// 物品服務：錢莊、賣給商店、合成、針線包、修理、升級、潛力、能力提升、傳送、GPS、藏寶圖、變身
+// 物品服務：錢莊、賣給商店、合成、針線包、修理、升級、潛力、能力提升、傳送、GPS、藏寶圖、變身、木人玩偶、便攜倉庫
 public class ItemServiceTests
 {
 	const string Bank = "UI Root/Form_Bank";
@@ -198,6 +198,70 @@ public class ItemServiceTests
 		Confirm();
 		Assert.NotNull(m_Session.WaitServerRecv("recv type=74 kind=5 bytes=01 01 01", 3));
 		Assert.False(UIHandle.TransferForm.Visible);
+	}
+
+	// 使用飛天面具 (傳送種類 2) 開傳送視窗，點傳送點、確認 → 74-5 傳送點、道具格子、種類 2；
+	// 曼羅幸運箭 (種類 3) 只能去造訪過的：沒造訪過的傳送點點了顯示訊息
+	[Fact]
+	public void AlderflyAndTransferToolOpenTeleport()
+	{
+		const string Point = "UI Root/Form_Teleport/ScrollView_Transfer/Grid_BtnList/parent_Transfer01/";
+		SetBag((1, 34169, 1), (2, 34435, 1));
+		UseItem(1);
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Point + "Btn_complete") != null, 3));
+		Assert.Null(m_Session.Run("click " + Point + "Btn_complete"));
+		Confirm();
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=74 kind=5 bytes=01 01 02", 3));
+		UseItem(2);
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Point + "Btn_undone") != null, 3));
+		Assert.Null(GameSession.Find(Point + "Btn_complete"));
+		Assert.Null(m_Session.Run("click " + Point + "Btn_undone"));
+		Assert.True(m_Session.StepUntil(() => Shown("未曾造訪過該場景，無法進行傳送"), 3));
+		Assert.Null(m_Session.Run("click UI Root/Form_Teleport/Btn_Close"));
+		Assert.False(UIHandle.TransferForm.Visible);
+	}
+
+	// 使用木人玩偶 → 105-10 格子；105-9 有木人樁的傳送點時問要不要傳送，確定 → 105-9
+	[Fact]
+	public void KungDollAsksAndTransfersToWoodMan()
+	{
+		SetBag((1, 34442, 2));
+		UseItem(1);
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=105 kind=10 bytes=01", 3));
+		m_Session.ServerInput("send 105 9 b:1");
+		Assert.True(m_Session.StepUntil(() => (GameSession.LabelText("UI Root/Form_WarningMsg/Label_Msg") ?? "").Contains("家園LV0木人樁"), 3));
+		Confirm();
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=105 kind=9", 3));
+	}
+
+	// 使用便攜倉庫開錢莊 (記下倉庫的格子)，關閉後清掉
+	[Fact]
+	public void PortableWarehouseOpensBank()
+	{
+		SetBag((1, 34452, 1), (2, 31001, 3));
+		UseItem(1);
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Bank + "/Bg_Bank/Btn_ToBank") != null, 3));
+		Assert.Equal(1, UIHandle.UI_ItemForm.mbyPortableWarehouseIdx);
+		Assert.Equal("3", GameSession.LabelText(Bank + "/BankAbove/2/quant"));
+		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_Close1"));
+		Assert.Equal(0, UIHandle.UI_ItemForm.mbyPortableWarehouseIdx);
+	}
+
+	// 使用武器針線包 (34170) 開武器造型的針線包視窗，確定時問要不要用武器針線包，取消後關閉
+	[Fact]
+	public void WeaponSewingKitOpensWeaponMode()
+	{
+		const string Sewing = "UI Root/Form_SewingKit/Go_SetActive/";
+		SetBag((41, 34170, 1));
+		UseItem(41);
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Sewing + "Btn_Confirm") != null, 3));
+		Assert.Equal("造型武器", GameSession.LabelText(Sewing + "Label_ModelingItem"));
+		Assert.Equal("數值武器", GameSession.LabelText(Sewing + "Label_NumericalItem"));
+		Assert.Null(m_Session.Run("click " + Sewing + "Btn_Confirm"));
+		Assert.True(m_Session.StepUntil(() => (GameSession.LabelText("UI Root/Form_WarningMsg/Label_Msg") ?? "").EndsWith("確定使用武器針線包?"), 3));
+		Assert.Null(m_Session.Run("click UI Root/Form_WarningMsg/Btn_No"));
+		Assert.Null(m_Session.Run("click " + Sewing + "Btn_Close"));
+		Assert.False(UIHandle.SewingKitForm.Visible);
 	}
 
 	// 使用傳送小精靈開 GPS 視窗，定位 (確認) → 74-1；74-1 記下定位點並顯示，箭頭切換定位點，傳送 → 74-2

@@ -130,6 +130,17 @@ public class SystemTests
 		Assert.Equal(0, PlayerPrefs.GetInt("Hanging_1001_PKStatuc"));
 	}
 
+	// 105-1 離線掛機 (種類 2) 消耗 2 個木人玩偶 (34442)：視窗寫出物品名稱，確定關閉
+	[Fact]
+	public void OfflineHangingShowsDollsUsed()
+	{
+		m_cSession.ServerInput("send 105 1 b:2 b:20 w:75 b:1 i:300 b:0 i:0 i:2 w:0");
+		Assert.True(m_cSession.StepUntil(() => Shown("Form_OutLineExercise/Btn_Confirm")));
+		Assert.Equal("本次消耗2個木人玩偶", GameSession.LabelText(Root + "Form_OutLineExercise/Label_DecDoolNum"));
+		Click("Form_OutLineExercise/Btn_Confirm");
+		Assert.False(UIHandle.OutLineExerciseForm.Visible);
+	}
+
 	static bool OnScreen(string strText)
 	{
 		foreach (UILabel cLabel in Object.FindObjectsOfType<UILabel>())
