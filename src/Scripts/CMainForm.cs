@@ -115,6 +115,7 @@ public class CMainForm : CBaseForm
 		LinkBtn("Btn_Skill", "OnClickSkill");
 		LinkBtn("Btn_Team", "OnClickTeam");
 		LinkBtn("Btn_Friend", "OnClickFriend");
+		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_PlayerList", UIHandle.UI_PlayerListForm, "TriggerAppear", true);
 		LinkBtn("Btn_Guild", "OnClickGuild");
 		LinkBtn("Btn_Task", "OnClickTask");
 		LinkBtn("Btn_Shop", "OnClickShop");

@@ -123,23 +123,28 @@ public class ItemTests
 		Assert.Equal(31001, UIHandle.UI_HotKeyForm.GetHotKeyAry(2).ID);
 	}
 
-	// 有屬性點 (5-3 種類 38) 時開視窗：加點鈕開大加點介面, 力量 +1, 確定 → 8-1 (0 項數 種類 28 點數)
+	// 有屬性點 (5-3 種類 38) 時開視窗：大加點介面起初不顯示，加點鈕才開；五項各 +1，
+	// 確定 → 8-1 (0 項數，每項 種類 點數：力 28、體 29、智 27、精 33、敏 30)，點數用完大介面關閉
 	[Fact]
-	public void AddStrPointSends8_1()
+	public void AddPointsToFiveStatsSends8_1()
 	{
 		const string Points = Stuff + "Abilities/";
-		m_Session.ServerInput("send 5 3 b:38 i:2");
-		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.AttrPot == 2, 3));
+		m_Session.ServerInput("send 5 3 b:38 i:5");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.AttrPot == 5, 3));
 		if (UIHandle.UI_ItemForm.Visible)
 			m_Session.Run("click " + Form + "Bg_Equipment/Btn_Close1");
 		OpenItemForm();
+		Assert.Equal(WL.InGamePlayer.Agi.ToString(), GameSession.LabelText(Points + "Ability_Labels/Label_Agi"));
+		Assert.Null(GameSession.Find(Points + "LargePoints"));
 		m_Session.Run("click " + Points + "Points/Btns/Btn1_AddStr");
-		m_Session.Run("click " + Points + "LargePoints/Btns/Btn1_AddStr");
-		Assert.Equal("1", GameSession.LabelText(Points + "LargePoints/Labels/Lab_AddStr"));
-		Assert.Equal("1", GameSession.LabelText(Points + "LargePoints/Ability_Labels/Label_Point"));
+		foreach (string strBtn in new[] { "Btn1_AddStr", "Btn2_AddCon", "Btn3_AddInt", "Btn4_AddWis", "Btn5_AddAgi" })
+			Assert.Null(m_Session.Run("click " + Points + "LargePoints/Btns/" + strBtn));
+		Assert.Equal("1", GameSession.LabelText(Points + "LargePoints/Labels/Lab_AddWis"));
+		Assert.Equal("1", GameSession.LabelText(Points + "Points/Labels/Lab_AddAgi"));
+		Assert.Equal("0", GameSession.LabelText(Points + "LargePoints/Ability_Labels/Label_Point"));
 		m_Session.Run("click " + Points + "LargePoints/Btn_Confirm");
-		Assert.NotNull(m_Session.WaitServerRecv("recv type=8 kind=1 bytes=00 01 1C 01 00 00 00", 3));
-		Assert.Equal(1, WL.InGamePlayer.AttrPot);
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=8 kind=1 bytes=00 05 1C 01 00 00 00 1D 01 00 00 00 1B 01 00 00 00 21 01 00 00 00 1E 01 00 00 00", 3));
+		Assert.Null(GameSession.Find(Points + "LargePoints"));
 	}
 
 	// 金錢 (26-1 加、26-2 減)、錢莊金錢 (29-4 設定、29-1 存、29-2 領)、任務 (24-1 加、24-2 減)
@@ -164,6 +169,43 @@ public class ItemTests
 		Assert.Equal(2, player.Mission[player.FindMission(12345)].Quantity);
 		m_Session.ServerInput("send 24 2 w:12345 b:2");
 		Assert.True(m_Session.StepUntil(() => player.FindMission(12345) == 0, 3));
+	}
+
+	// 29-5 開錢莊存款：身上與錢莊的金錢，打金額按存 → 29-1；伺服器 26-2 與 29-1 後兩邊更新
+	[Fact]
+	public void MoneyBankSavesGold()
+	{
+		const string Bank = "UI Root/Form_MoneyBank/";
+		Cplayer player = WL.InGamePlayer;
+		int iGold = player.Gold;
+		m_Session.ServerInput("send 29 4 i:70");
+		m_Session.ServerInput("send 29 5");
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Bank + "Btn_Save") != null, 3));
+		Assert.Equal("70", GameSession.LabelText(Bank + "Label_BankGold"));
+		Assert.Equal(iGold.ToString(), GameSession.LabelText(Bank + "Label_Gold"));
+		m_Session.Run("type " + Bank + "Input_Money 30");
+		m_Session.Run("click " + Bank + "Btn_Save");
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=29 kind=1 bytes=1E 00 00 00", 3));
+		m_Session.ServerInput("send 26 2 i:30");
+		m_Session.ServerInput("send 29 1 i:30");
+		Assert.True(m_Session.StepUntil(() => GameSession.LabelText(Bank + "Label_BankGold") == "100" && GameSession.LabelText(Bank + "Label_Gold") == (iGold - 30).ToString(), 3));
+		m_Session.Run("click " + Bank + "Btn_Close");
+		Assert.Null(GameSession.Find(Bank));
+	}
+
+	// 主畫面的任務鈕開任務檢視：24-1 加任務時列出，24-2 減完後不再列出
+	[Fact]
+	public void TaskButtonListsMissions()
+	{
+		const string Task = "UI Root/Form_TaskView/";
+		m_Session.Run("click UI Root/Form_Main/Menu/Btn_Task");
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Task + "Label_TaskList") != null, 3));
+		m_Session.ServerInput("send 24 1 w:23456 b:3");
+		Assert.True(m_Session.StepUntil(() => GameSession.LabelText(Task + "Label_TaskList").Contains("任務 23456 : 3"), 3));
+		m_Session.ServerInput("send 24 2 w:23456 b:3");
+		Assert.True(m_Session.StepUntil(() => !GameSession.LabelText(Task + "Label_TaskList").Contains("任務 23456"), 3));
+		m_Session.Run("click " + Task + "Btn_Close");
+		Assert.Null(GameSession.Find(Task));
 	}
 
 	// 點背包格顯示物品資訊，主畫面的使用鈕 → 23-15 (格子 數量 對象 種類)

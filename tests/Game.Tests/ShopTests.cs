@@ -63,6 +63,7 @@ public class ShopTests
 		m_S.ServerInput("send 75 3 i:200 i:100 w:30001 b:2");
 		Assert.True(m_S.StepUntil(() => GameSession.LabelText(Shop + "Label_Shoppoint") == "200"));
 		Assert.False(Active(Shop + "ChildUI/Check_Form"));
+		Assert.Contains("[00FF00]購買 藥水2個 成功，扣除綠鑽:100[-]\n[00FF00]剩餘綠鑽:200[-]", GameSession.LabelText("UI Root/Form_Main/ChatMsg/Label_ChatMsg"));
 		// 綠鑽不足：開啟儲值視窗
 		m_S.Run("click " + Shop + "title_botton2/Toggle_shopTab_4");
 		m_S.Run("click " + Row + "ShopInfo4/Btn_Buy");
@@ -107,6 +108,36 @@ public class ShopTests
 		Assert.True(m_S.StepUntil(() => System.Array.Exists(Object.FindObjectsOfType<UILabel>(), l => l.text == "卡已用過")));
 	}
 
+	// 點數卡儲值 (MyCard)：儲值視窗的 MyCard 點數卡鈕 → 卡號密碼 → 1-1 (卡種 2、卡號、密碼)
+	[Fact]
+	public void MyCardTopUpSendsCard()
+	{
+		const string Card = "UI Root/Form_Exchange/Sub_MyCard/";
+		m_S.ServerInput("send 1 4 i:1001 s:" + GameSession.Account);
+		Assert.True(m_S.StepUntil(() => WL.InGamePlayer.Account == GameSession.Account));
+		m_S.Run("click " + Shop + "Btn_TopUp");
+		Assert.True(m_S.StepUntil(() => UIHandle.UI_ExchangeForm.Visible));
+		m_S.Run("click UI Root/Form_Exchange/Sub_ChoseKind/Btn_MycardCard");
+		m_S.Run("type " + Card + "Input_Field ABCDE12345");
+		m_S.Run("type " + Card + "Input_Pass 5432112345");
+		m_S.Run("click " + Card + "Btn_Model");
+		Assert.NotNull(m_S.WaitServerRecv("recv type=1 kind=1 bytes=02 00 0A 41 42 43 44 45 31 32 33 34 35 0A 35 34 33 32 31 31 32 33 34 35"));
+		Assert.True(m_S.StepUntil(() => UIHandle.UI_ShopForm.Visible && !UIHandle.UI_ExchangeForm.Visible));
+	}
+
+	// 75-13 商城有新消息：主畫面商城鈕上的提示出現，開商城後消失
+	[Fact]
+	public void ShopHintShownUntilMallOpens()
+	{
+		const string Hint = "UI Root/Form_Main/Menu/Btn_Shop/ShopHint";
+		m_S.Run("click " + Shop + "Btn_close_s");
+		m_S.ServerInput("send 75 13");
+		Assert.True(m_S.StepUntil(() => Active(Hint), 3));
+		m_S.Run("click UI Root/Form_Main/Menu/Btn_Shop");
+		Assert.True(m_S.StepUntil(() => UIHandle.UI_ShopForm.Visible, 3));
+		Assert.False(Active(Hint));
+	}
+
 	// 7. 主畫面的廣告鈕 → 商城廣告 → 前往商城；交易所鈕 → 交易所 → 物品交易
 	[Fact]
 	public void AdvertOpensMallAndTradeHubOpensTradeItem()
@@ -132,7 +163,8 @@ public class ShopTests
 	{
 		const string Try = Shop + "TryClothe/", Cloth = Try + "Role(Clone)/ShowBodyContainer/Equip_Body";
 		m_S.Run("click " + Shop + "title_botton2/Toggle_shopTab_2");
-		int iLines = m_S.ServerLines.Length;
+		// 只數伺服器收到的封包 (它送出的行可能晚到)
+		int iLines = System.Array.FindAll(m_S.ServerLines, l => l.StartsWith("recv")).Length;
 		Assert.False(Active(Cloth));
 		m_S.Run("click " + Row + "ShopInfo2/Icon_Item");
 		Assert.True(Active(Cloth));
@@ -140,7 +172,7 @@ public class ShopTests
 		m_S.Run("click " + Row + "ShopInfo2/Icon_Item");
 		Assert.False(Active(Cloth));
 		Assert.Equal("0", GameSession.LabelText(Try + "Ability_Labels/Label_Atk"));
-		Assert.Equal(iLines, m_S.ServerLines.Length);
+		Assert.Equal(iLines, System.Array.FindAll(m_S.ServerLines, l => l.StartsWith("recv")).Length);
 	}
 
 	// 3. 鍛造：第 6 頁點身上的衣服 → 鍛造鈕 → 確認 → 75-6 (格子)；75-6 (成功) 更新鍛造等級

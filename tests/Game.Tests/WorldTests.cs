@@ -70,6 +70,40 @@ public class WorldTests
 		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_ClickForm) == null, 1));
 	}
 
+	// 點好友的密語鈕：點玩家視窗關閉，主畫面的聊天區切到密語並顯示對象
+	[Fact]
+	public void ClickPlayerSendMsgSetsPrivateTarget()
+	{
+		Send("send 14 3 i:2005 b:1", () => WL.GameManager.FriendManager.IsFriend(2005));
+		AddOther(2005, "密友", 40);
+		Assert.Null(m_cSession.Run("click Map/Role2005"));
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_ClickForm) != null, 3));
+		Assert.Null(m_cSession.Run("click " + C_ClickForm + "/Grid_BtnList/Btn_SendMsg"));
+		Assert.Equal("密友", GameSession.LabelText("UI Root/Form_Main/ChatMsg/Label_PrivateName"));
+		Assert.Equal(2, CUI_ChatMsgForm.instance.TabKind);
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_ClickForm) == null, 1));
+		Send("send 1 1 i:2005", () => !WL.GameManager.HumManage.OtherPlayers.ContainsKey(2005));
+	}
+
+	// 玩家清單：主畫面的清單鈕列出附近玩家，點一列開點玩家視窗 (有返回清單鈕)，返回清單再列出
+	[Fact]
+	public void PlayerListRowOpensClickPlayerAndBack()
+	{
+		const string List = "UI Root/Form_PlayerList/", Row = List + "List/Player_2006";
+		AddOther(2006, "路過", 50);
+		Assert.Null(m_cSession.Run("click UI Root/Form_Main/Menu/Btn_PlayerList"));
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(Row) != null, 3));
+		Assert.Equal("路過 Lv9", GameSession.LabelText(Row + "/Label_Name"));
+		Assert.Null(m_cSession.Run("click " + Row));
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_ClickForm + "/Btn_backtolist") != null, 3));
+		Assert.Equal("路過", GameSession.LabelText(C_ClickForm + "/Label_PlayerName"));
+		Assert.Null(GameSession.Find(List));
+		Assert.Null(m_cSession.Run("click " + C_ClickForm + "/Btn_backtolist"));
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(Row) != null && GameSession.Find(C_ClickForm) == null, 3));
+		Assert.Null(m_cSession.Run("click " + List + "Btn_Close"));
+		Send("send 1 1 i:2006", () => GameSession.Find(List) == null && !WL.GameManager.HumManage.OtherPlayers.ContainsKey(2006));
+	}
+
 	// 主畫面的動作鈕開動作表情視窗 : 動作送 32-2 (身體圖沒有坐姿時改站)，表情送 32-1 並在頭上播放
 	[Fact]
 	public void PoseAndEmotionButtons()

@@ -69,7 +69,7 @@ namespace Game.Type {
 
 	//購買後存放位置
 	public enum E_ItemSaveKind : byte {
-		ToHouse = 1,		//直接放到家裡
+		ToHouse = 0,		//直接放到家裡 (家具, 同 IsCanPutInHome 的 0)
 	}
 
 	//物品特殊能力 (物品資料 SpecialAbility 欄)

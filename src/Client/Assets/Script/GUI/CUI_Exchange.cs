@@ -110,6 +110,7 @@ public class CUI_Exchange : CBaseForm
             m_ChoseKind = cbChild.gameObject;
             Game.Utility.g_Func.CreateBtnClick(m_ChoseKind, "Btn_Mycard", 1.ToString(), this, "OnClickChoseKind");
             Game.Utility.g_Func.CreateBtnClick(m_ChoseKind, "Btn_9card", 2.ToString(), this, "Open9Card");
+            Game.Utility.g_Func.UIBtnAddClickMethod(m_ChoseKind, "Btn_MycardCard", this, "OpenMyCard");
             Game.Utility.g_Func.CreateBtnClick(m_ChoseKind, "Btn_Alipay", 3.ToString(), this, "OnClickChoseKind");
             Game.Utility.g_Func.CreateBtnClick(m_ChoseKind, "Btn_WeiXin", 4.ToString(), this, "OnClickChoseKind");
             Game.Utility.g_Func.UIBtnAddClickMethod(m_ChoseKind, "Btn_Close_s", this, "Disappear");
