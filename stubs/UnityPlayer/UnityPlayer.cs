@@ -1,13 +1,16 @@
-// Unity 播放器的替身：建立第一個場景的根物件並掛上 CGame，跑每一幀，
-// 把標準輸入上使用者打的指令交給遊戲。不是 Unity 播放器，也不畫圖。
+// Stands in for the Unity player: creates the first scene's root object with CGame on it, runs the
+// frames, and hands the commands typed on standard input to the game. It is not the Unity player and
+// draws nothing.
 //
-// 指令（一行一個）：
-//   click 路徑        點一下物件（例如 click UI Root/Form_Login/Btn_Connect）
-//   type 路徑 文字     在 UIInput 裡打字
-//   key 鍵名          按一個鍵（KeyCode 的名稱，例如 Return、F8）
-//   wait 幀數         讓幾幀過去（一秒 60 幀）
-//   show             印出畫面上作用中的元件與文字
-//   quit             結束
+// Commands (one a line):
+//   click PATH        click an object (e.g. click UI Root/Form_Login/Btn_Connect)
+//   type PATH TEXT    type TEXT into a UIInput (PATH is the longest leading part that names an input)
+//   drag FROM TO      drag the object FROM and drop it on the object TO (FROM is the longest leading
+//                     part that names an object while the rest names one too)
+//   key KEYCODE       press a key (a KeyCode name, e.g. Return, F8)
+//   wait FRAMES       let frames pass (60 a second)
+//   show              print the active widgets and their texts
+//   quit              stop
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -84,6 +87,20 @@ public class UnityPlayer
 				if (i <= 0) break;
 			}
 			return "找不到輸入框 " + strArg;
+		case "drag":
+			// 兩個路徑之間：最長的可以找到的來源，其後的部分也找得到
+			for (int i = strArg.LastIndexOf(' '); i > 0; i = strArg.LastIndexOf(' ', i - 1))
+			{
+				GameObject goFrom = FindTarget(strArg.Substring(0, i));
+				GameObject goTo = goFrom != null ? FindTarget(strArg.Substring(i + 1)) : null;
+				if (goTo != null)
+				{
+					Input.PressKey(KeyCode.Mouse0);
+					UICamera.Drag(goFrom, goTo);
+					return null;
+				}
+			}
+			return "找不到 " + strArg;
 		case "key":
 			KeyCode eKey;
 			if (!Enum.TryParse(strArg, true, out eKey)) return "沒有這個鍵 " + strArg;

@@ -12,6 +12,8 @@ public class HouseTests : System.IDisposable
 	const string C_MakeList = "UI Root/Form_House/Form_MakeList";
 	const string C_OwnFur = "UI Root/Form_House/Form_OwnFur";
 	const string C_Confirm = "UI Root/AC_ShorMsgForm";
+	// 放上的器具都叫 Furniture(Clone)：路徑找到的是最先放上、還在的那一個
+	const string C_Piece = C_House + "/Furniture(Clone)";
 
 	// 一個器具記錄 rdRE_Furniture (57 bytes)：ID X Y Z 方向 容器 內容[11] 次數 費用 樓層 狀態 毀損 保留[7]
 	static string Fur(ushort wID, int iX, int iY)
@@ -126,7 +128,7 @@ public class HouseTests : System.IDisposable
 		return WL.GameManager.ThingManage.FindIDX(iId, false);
 	}
 
-	// 自己的器具頁列出背包中的木桌；拖到地板上送出 62-1 (格子, X, Y, 層 1, 不掛牆)
+	// 自己的器具頁列出背包中的木桌；拖到地板上送出 62-1 (格子, X, Y, 層 1, 不掛牆)，伺服器的 62-1 把它放上地板
 	[Fact]
 	public void OwnFurDropsBagItemOnFloor()
 	{
@@ -134,8 +136,27 @@ public class HouseTests : System.IDisposable
 		int iSlot = GiveItem(cSession, 39001);
 		Assert.Null(cSession.Run("click UI Root/Form_House/Btn_OwnFur"));
 		Assert.Equal("1/1", GameSession.LabelText(C_OwnFur + "/Label"));
-		UICamera.Drag(GameSession.Find(C_OwnFur + "/Items/1"), GameSession.Find(C_House + "/Floor/Floor_38,42"));
+		Assert.Null(cSession.Run("drag " + C_OwnFur + "/Items/1 " + C_House + "/Floor/Floor_38,42"));
 		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=1 bytes=" + iSlot.ToString("X2") + " 26 00 00 00 2A 00 00 00 01 00 00 00 00", 3));
+		Assert.Equal(38, Place(cSession, 20, 39001, 38, 42).rdFur.X);
+	}
+
+	// 自己的器具頁把地板貼紙拖到地板送出 62-10 (格子)，伺服器的 62-14 換上地板；壁紙送出 62-11，62-15 換上牆
+	[Fact]
+	public void OwnFurDropsStickerAndWallpaper()
+	{
+		GameSession cSession = InHouse();
+		int iSticker = GiveItem(cSession, 39080);
+		int iPaper = GiveItem(cSession, 39090);
+		Assert.Null(cSession.Run("click UI Root/Form_House/Btn_OwnFur"));
+		Assert.Null(cSession.Run("drag " + C_OwnFur + "/Items/1 " + C_House + "/Floor/Floor_38,42"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=10 bytes=" + iSticker.ToString("X2"), 3));
+		cSession.ServerInput("send 62 14 w:39080");
+		Assert.True(cSession.StepUntil(() => GameSession.Find(C_House + "/Floor/Sprite(Clone)").GetComponent<UISprite>().spriteName == "39080", 3));
+		Assert.Null(cSession.Run("drag " + C_OwnFur + "/Items/2 " + C_House + "/Floor/Floor_38,42"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=11 bytes=" + iPaper.ToString("X2"), 3));
+		cSession.ServerInput("send 62 15 w:39090");
+		Assert.True(cSession.StepUntil(() => GameSession.Find(C_House + "/Wall/Wall_25,40").GetComponent<UISprite>().spriteName == "39090", 3));
 	}
 
 	// 製作：在工作台選木椅，零件表列出草藥 2/2；製作送出 64-1 (器具, 第 1 筆, 1 個, 草藥的格子與數量)；
@@ -202,33 +223,36 @@ public class HouseTests : System.IDisposable
 		Assert.True(cSession.StepUntil(() => WL.InGamePlayer.MakingThingIdx == 0 && GameSession.Find("UI Root/Form_House/TimeBar") == null, 3));
 		Assert.Equal(6u, WL.GameManager.ShoppingManager.SavePoint);
 	}
-	// 回收：自己的器具頁把背包的木桌拖到回收桶，確認後送出 62-5 (格子, 數量, 回收桶)；
-	// 把地上的木桌拖到回收桶，確認後送出 62-6 (器具, 回收桶)
+	// 回收：把地上的木桌 (進來時的器具 3) 拖到回收桶的地板，確認後送出 62-6 (器具, 回收桶)，伺服器的 62-2 收走木桌；
+	// 自己的器具頁把背包的木桌拖到回收桶，確認後送出 62-5 (格子, 數量, 回收桶)
 	[Fact]
 	public void RecycleBagItemAndFurniture()
 	{
 		GameSession cSession = InHouse();
 		int iSlot = GiveItem(cSession, 39001);
-		TGdUtensil cCan = Place(cSession, 13, 38055, 40, 44);
+		Place(cSession, 13, 38055, 40, 44);
+		Assert.Null(cSession.Run("drag " + C_Piece + " " + C_House + "/Floor/Floor_40,44"));
+		Assert.True(cSession.StepUntil(() => ("" + GameSession.LabelText(C_Confirm + "/Label_Msg")).Contains("直接銷毀"), 3));
+		Assert.Null(cSession.Run("click " + C_Confirm + "/Btn_Yes"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=6 bytes=03 00 0D 00", 3));
+		cSession.ServerInput("send 62 2 w:3");
+		Assert.True(cSession.StepUntil(() => Live(3) == null, 3));
 		Assert.Null(cSession.Run("click UI Root/Form_House/Btn_OwnFur"));
-		UICamera.Drag(GameSession.Find(C_OwnFur + "/Items/1"), cCan.gameObject);
+		Assert.Null(cSession.Run("drag " + C_OwnFur + "/Items/1 " + C_Piece));
 		Assert.True(cSession.StepUntil(() => ("" + GameSession.LabelText(C_Confirm + "/Label_Msg")).Contains("直接銷毀"), 3));
 		Assert.Null(cSession.Run("click " + C_Confirm + "/Btn_Yes"));
 		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=5 bytes=" + iSlot.ToString("X2") + " 01 0D 00", 3));
-		TGdUtensil cFur = Place(cSession, 8, 39001, 35, 45);
-		UICamera.Drag(cFur.gameObject, GameSession.Find(C_House + "/Floor/Floor_40,44"));
-		Assert.Null(cSession.Run("click " + C_Confirm + "/Btn_Yes"));
-		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=6 bytes=08 00 0D 00", 3));
 	}
 
-	// 主人拖曳器具到別的地板：送出 62-3 (器具, 新 X, 新 Y, 層 1, 方向)
+	// 主人把地上的木桌 (進來時的器具 3) 拖到別的地板：送出 62-3 (器具, 新 X, 新 Y, 層 1, 方向)，伺服器的 62-3 記下新位置
 	[Fact]
 	public void OwnerDragsFurnitureToMove()
 	{
 		GameSession cSession = InHouse();
-		TGdUtensil cFur = Place(cSession, 8, 39001, 35, 45);
-		UICamera.Drag(cFur.gameObject, GameSession.Find(C_House + "/Floor/Floor_38,42"));
-		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=3 bytes=08 00 26 00 00 00 2A 00 00 00 01 00 00 00 00", 3));
+		Assert.Null(cSession.Run("drag " + C_Piece + " " + C_House + "/Floor/Floor_38,42"));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=3 bytes=03 00 26 00 00 00 2A 00 00 00 01 00 00 00 00", 3));
+		cSession.ServerInput("send 62 3 w:3 i:38 i:42 i:1 b:0");
+		Assert.True(cSession.StepUntil(() => CUtensilManage.Instance.FurnitureAry[3].X == 38, 3));
 	}
 
 	// 訪客點器具就直接使用：點木椅送出 23-71，不出現器具選單

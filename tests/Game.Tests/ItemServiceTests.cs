@@ -65,6 +65,20 @@ public class ItemServiceTests
 		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_Close1"));
 	}
 
+	// 29-6 開錢莊，把身上的布衣 (不會疊上別的寄存物品) 拖到寄存第 3 格 → 30-4 (目標 來源)；伺服器回 30-4 後放進寄存格子
+	[Fact]
+	public void BankDepositsDraggedItem()
+	{
+		SetBag(20001, 1);
+		m_Session.ServerInput("send 29 6");
+		Assert.True(m_Session.StepUntil(() => GameSession.Find(Bank + "/Bg_Bank/Btn_ToBank") != null));
+		Assert.Null(m_Session.Run("drag " + Bank + "/BankAbove/1 " + Bank + "/BankDown/3"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=30 kind=4 bytes=03 01", 3));
+		m_Session.ServerInput("send 30 4 b:3 w:20001 b:1 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.BankThing[3].ID == 20001, 3));
+		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_Close1"));
+	}
+
 	// 27-3 開賣給商店，點物品 (總價更新)、確定 → 27-2 格子與商店種類；27-6 加金錢
 	[Fact]
 	public void SaleToNpcSellsSelectedItem()
@@ -102,7 +116,8 @@ public class ItemServiceTests
 		Assert.Null(m_Session.Run("click " + Compound + "Bg_Compound/Btn_Close1"));
 	}
 
-	// 使用針線包開視窗 (用後面的格子：關閉後格子的選取不會清掉)，拖造型 (確認) 與數值裝備到格子、確定 (確認) → 23-105；回 23-105 設定造型
+	// 使用針線包開視窗 (用後面的格子：關閉後格子的選取不會清掉)，拖造型 (確認) 與數值裝備到格子 (拖出格子就取消、再拖回)、
+	// 確定 (確認) → 23-105；回 23-105 設定造型
 	[Fact]
 	public void SewingKitSetsModeling()
 	{
@@ -110,9 +125,13 @@ public class ItemServiceTests
 		SetBag((41, 34167, 1), (42, 20002, 1), (43, 20002, 1));
 		UseItem(41);
 		Assert.True(m_Session.StepUntil(() => GameSession.Find(Sewing + "Btn_Confirm") != null, 3));
-		UICamera.Drag(GameSession.Find(Sewing + "SewingKit/42"), GameSession.Find(Sewing + "1"));
+		Assert.Null(m_Session.Run("drag " + Sewing + "SewingKit/42 " + Sewing + "1"));
 		Confirm();
-		UICamera.Drag(GameSession.Find(Sewing + "SewingKit/43"), GameSession.Find(Sewing + "2"));
+		Assert.Null(m_Session.Run("drag " + Sewing + "SewingKit/43 " + Sewing + "2"));
+		Assert.Equal("20002", GameSession.Find(Sewing + "2").GetComponent<UISprite>().spriteName);
+		Assert.Null(m_Session.Run("drag " + Sewing + "2 " + Sewing + "Label_NumericalItem"));
+		Assert.Equal("0", GameSession.Find(Sewing + "2").GetComponent<UISprite>().spriteName);
+		Assert.Null(m_Session.Run("drag " + Sewing + "SewingKit/43 " + Sewing + "2"));
 		Assert.Null(m_Session.Run("click " + Sewing + "Btn_Confirm"));
 		Confirm();
 		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=105 bytes=01 29 2B 2A", 3));

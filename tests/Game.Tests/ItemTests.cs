@@ -123,6 +123,37 @@ public class ItemTests
 		Assert.Equal(31001, UIHandle.UI_HotKeyForm.GetHotKeyAry(2).ID);
 	}
 
+	// 快捷列第 1 格拖到第 4 格 → 40-1 清掉兩格、放進第 4 格；物品視窗的快捷格 4 拖到背包 → 40-1 清掉第 4 格
+	[Fact]
+	public void HotKeyDragMovesAndClears()
+	{
+		const string Hot = "UI Root/Form_Main/Form_HotKey/Bg_HotKey/HotKeyGridParent/";
+		OpenItemForm();
+		GiveItem(30001, 3);
+		m_Session.ServerInput("send 40 1 b:1 w:30001 b:1 b:1");
+		Assert.True(m_Session.StepUntil(() => UIHandle.UI_HotKeyForm.GetHotKeyAry(1).ID == 30001, 3));
+		Assert.Null(m_Session.Run("drag " + Hot + "1 " + Hot + "4"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=40 kind=1 bytes=01 31 75 01 04", 3));
+		Assert.Equal(0, UIHandle.UI_HotKeyForm.GetHotKeyAry(1).ID);
+		Assert.Equal("30001", GameSession.Find(Hot + "4/PicPanel/Pic").GetComponent<UISprite>().spriteName);
+		Assert.Null(m_Session.Run("drag " + Form + "HotArea/ItemFormHotKey_4 " + Form + "Equip/7"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=40 kind=1 bytes=00 00 00 01 04", 3));
+		Assert.Equal(0, UIHandle.UI_HotKeyForm.GetHotKeyAry(4).ID);
+	}
+
+	// 背包格子拖到第 7 格 → 23-10 (來源 數量 目標)；伺服器的 23-10 把物品搬過去
+	[Fact]
+	public void BagDragMovesItemSends23_10()
+	{
+		OpenItemForm();
+		int iIdx = GiveItem(31001, 2);
+		Assert.Null(m_Session.Run("drag " + Form + "Equip/" + iIdx + " " + Form + "Equip/7"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=10 bytes=" + iIdx.ToString("X2") + " 02 07", 3));
+		m_Session.ServerInput("send 23 10 b:" + iIdx + " b:2 b:7");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.Thing[7].ID == 31001 && WL.InGamePlayer.Thing[iIdx].ID == 0, 3));
+		Assert.Equal("2", GameSession.LabelText(Form + "Equip/7/quant"));
+	}
+
 	// 有屬性點 (5-3 種類 38) 時開視窗：加點鈕開大加點介面, 力量 +1, 確定 → 8-1 (0 項數 種類 28 點數)
 	[Fact]
 	public void AddStrPointSends8_1()
