@@ -8,8 +8,6 @@ using Game.Connect;
 /// </summary>
 public class CActivityManage : CBaseManage
 {
-	//目前的PK撮合
-	public static E_PKSign PKSign { get; private set; }
 	//擂台賽前三名
 	private static List<string> m_tVsTop3 = new List<string>();
 
@@ -18,7 +16,6 @@ public class CActivityManage : CBaseManage
 	/// </summary>
 	public static void OnSetBitMissionSetPKSign(E_PKSign eSign)
 	{
-		PKSign = eSign;
 		bool bSearching = eSign != E_PKSign.None;
 		if (CMainForm.Instance != null)
 			CMainForm.Instance.SetSearchingPKTargetObjActive(bSearching);
@@ -63,7 +60,6 @@ public class CActivityManage : CBaseManage
 
 	public override void ResetOnLogout()
 	{
-		PKSign = E_PKSign.None;
 		m_tVsTop3.Clear();
 	}
 }

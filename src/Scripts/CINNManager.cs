@@ -10,7 +10,6 @@ public class CINNManager : CBaseManage
 	//旅店中的一隻寵物
 	private struct rInnFNpc
 	{
-		public ushort NpcID;
 		public byte Lv;
 		public string Name;
 	}
@@ -26,7 +25,7 @@ public class CINNManager : CBaseManage
 		while (iPos < strPacket.Length)
 		{
 			rInnFNpc rNpc = new rInnFNpc();
-			rNpc.NpcID = CBaseConnect.PacketReadOne<ushort>(strPacket, ref iPos);
+			CBaseConnect.PacketReadOne<ushort>(strPacket, ref iPos);	// NpcID
 			rNpc.Lv = CBaseConnect.PacketReadOne<byte>(strPacket, ref iPos);
 			rNpc.Name = CHumManage.PacketReadName(strPacket, ref iPos);
 			m_tInnFNpc.Add(rNpc);
@@ -83,7 +82,6 @@ public class CINNManager : CBaseManage
 		if (cMain == null || byFIdx < 1 || byFIdx >= cMain.Npc.Length || cMain.Npc[byFIdx] == null)
 			return;
 		rInnFNpc rNpc = new rInnFNpc();
-		rNpc.NpcID = (ushort)cMain.Npc[byFIdx].ID;
 		rNpc.Lv = cMain.Npc[byFIdx].Lv;
 		rNpc.Name = cMain.Npc[byFIdx].Name;
 		m_tInnFNpc.Add(rNpc);

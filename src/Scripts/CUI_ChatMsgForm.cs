@@ -33,11 +33,6 @@ public class CUI_ChatMsgForm : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// 密語的對象
-	/// </summary>
-	public string PrivateName { get; private set; }
-
 	void Awake()
 	{
 		instance = this;
@@ -81,7 +76,6 @@ public class CUI_ChatMsgForm : MonoBehaviour
 	{
 		if (string.IsNullOrEmpty(strName))
 			return;
-		PrivateName = strName;
 		g_Func.SetLabelShow(m_LabPrivateName, strName);
 		if (bSelect)
 			TabKind = C_PrivateTab;

@@ -1,14 +1,14 @@
-// 遊戲伺服器的替身：不是遊戲伺服器，只在 127.0.0.1 上說 GameSocket 的封包格式，
-// 印出收到的每個封包（大類、小類、位元組），送出輸入或腳本檔中寫的封包。
+// Stands in for the game server (it is not the game server): speaks GameSocket's packet framing on 127.0.0.1,
+// prints each packet it receives (type, kind, bytes) and sends the packets typed on its input or written in a script file.
 //
-// 用法：GameServer [--port N] [腳本檔]
-// 每一行（輸入或腳本）：
-//   send 大類 小類 欄位…   欄位：b:數字(1 byte) w:數字(2) i:數字(4) f:數字(float) s:文字(長度 1 byte + Big5) z:文字(Big5，無長度)
-//   on 大類 小類           等到收到這一類封包，再往下執行
-//   wait 毫秒
-//   close                  斷開這個用戶端 (之後等下一個連線)
+// Use: GameServer [--port N] [script file]
+// Each line (input or script):
+//   send TYPE KIND FIELDS…   fields: b:number (1 byte) w:number (2) i:number (4) f:number (float) s:text (length byte + Big5) z:text (Big5, no length)
+//   on TYPE KIND             wait until such a packet comes, then go on
+//   wait MS
+//   close                    drop this client (then wait for the next connection)
 //   quit
-// 腳本跑完後改讀標準輸入；用戶端離線後等下一個連線，對它從頭再跑一次腳本。
+// After the script it reads standard input; when the client leaves, it waits for the next connection and runs the script again for it.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -3,13 +3,8 @@ using UnityEngine;
 
 public class CWeixinPlugin : MonoBehaviour
 {
-	public string LastOrder { get; private set; }
-	public bool LastPaid { get; private set; }
-
 	public void doWeiXinBuyGold(string userId, string dbNo, string serverId, string account, string moneyCents, string subject)
 	{
-		LastOrder = "uid=" + userId + "&db=" + dbNo + "&server=" + serverId + "&account=" + account + "&total_fee=" + moneyCents + "&body=" + subject;
-		LastPaid = false;
 		Debug.Log("WeiXin: " + subject + " (" + moneyCents + ") not paid");
 	}
 }

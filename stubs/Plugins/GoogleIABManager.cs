@@ -38,12 +38,8 @@ public class GoogleIABManager : MonoBehaviour
 	}
 
 	internal static void PostBillingSupported() { Post(() => billingSupportedEvent?.Invoke()); }
-	internal static void PostBillingNotSupported(string error) { Post(() => billingNotSupportedEvent?.Invoke(error)); }
 	internal static void PostQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) { Post(() => queryInventorySucceededEvent?.Invoke(purchases, skus)); }
 	internal static void PostQueryInventoryFailed(string error) { Post(() => queryInventoryFailedEvent?.Invoke(error)); }
-	internal static void PostPurchaseAwaitingVerification(string data, string signature) { Post(() => purchaseCompleteAwaitingVerificationEvent?.Invoke(data, signature)); }
-	internal static void PostPurchaseSucceeded(GooglePurchase p) { Post(() => purchaseSucceededEvent?.Invoke(p)); }
 	internal static void PostPurchaseFailed(string error) { Post(() => purchaseFailedEvent?.Invoke(error)); }
-	internal static void PostConsumeSucceeded(GooglePurchase p) { Post(() => consumePurchaseSucceededEvent?.Invoke(p)); }
 	internal static void PostConsumeFailed(string error) { Post(() => consumePurchaseFailedEvent?.Invoke(error)); }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
@@ -83,7 +82,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { PlayerLoop.s_Invokes.RemoveAll(r => r.m_Target == this); }
 		public void CancelInvoke(string methodName) { PlayerLoop.s_Invokes.RemoveAll(r => r.m_Target == this && r.m_Method == methodName); }
-		public bool IsInvoking() { return PlayerLoop.s_Invokes.Exists(r => r.m_Target == this); }
 		public bool IsInvoking(string methodName) { return PlayerLoop.s_Invokes.Exists(r => r.m_Target == this && r.m_Method == methodName); }
 		#endregion
 

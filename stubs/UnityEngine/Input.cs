@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Input, Screen, SystemInfo, Event and KeyCode: the host presses keys and moves the mouse for the next frame.
+// Stands in for UnityEngine.Input, Screen, SystemInfo, Event and KeyCode: the host presses keys for the next frame.
 using System;
 using System.Collections.Generic;
 
@@ -11,9 +11,7 @@ namespace UnityEngine
 
 		// 由主程式送入：下一幀內這個鍵算是按下又放開
 		public static void PressKey(KeyCode key) { s_Queued.Add(key); }
-		public static Vector3 mousePosition { get; set; }
 
-		public static bool GetKey(KeyCode key) { return s_Frame.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Frame.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_Frame.Contains(key); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
@@ -46,7 +44,7 @@ namespace UnityEngine
 		public EventType type { get; set; }
 	}
 
-	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12 }
+	public enum EventType { Repaint = 7 }
 
 	public enum KeyCode
 	{

@@ -3,9 +3,7 @@
 // A host drives the engine:
 //   PlayerLoop.Step()            one frame of PlayerLoop.FrameTime seconds (default 1/60)
 //   PlayerLoop.Step(dt)          one frame of dt seconds
-//   PlayerLoop.RunFrames(n)      n frames
-//   PlayerLoop.RunSeconds(s)     frames until s seconds of game time have passed
-// Input for the next frame: Input.PressKey(KeyCode), Input.mousePosition.
+// Input for the next frame: Input.PressKey(KeyCode).
 // Settings: Resources.RootPath (layouts), Application.persistentDataPath (PlayerPrefs), Screen.width / height;
 // Application.isQuitting tells the host to stop.
 using System;
@@ -25,12 +23,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
 
 		public static void Step() { Step(FrameTime); }
-		public static void RunFrames(int n) { for (int i = 0; i < n; i++) Step(FrameTime); }
-		public static void RunSeconds(float seconds)
-		{
-			float end = Time.time + seconds;
-			while (Time.time < end - 0.0001f) Step(Math.Min(FrameTime, end - Time.time));
-		}
 
 		public static void Step(float deltaTime)
 		{
@@ -211,7 +203,6 @@ namespace UnityEngine
 	{
 		internal bool m_Done;
 		public bool isDone { get { return m_Done; } }
-		public float progress { get { return m_Done ? 1f : 0f; } }
 	}
 
 	// 時間：由 PlayerLoop 推進
@@ -219,12 +210,10 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
 
 		internal static void Advance(float dt)
 		{
-			realtimeSinceStartup += dt;
 			deltaTime = dt;
 			time += dt;
 			frameCount++;

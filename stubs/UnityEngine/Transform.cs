@@ -20,7 +20,6 @@ namespace UnityEngine
 		public Transform GetChild(int index) { return m_Children[index]; }
 		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays) { SetParent(p, worldPositionStays, true); }
 		internal void SetParent(Transform p, bool worldPositionStays, bool activate)
 		{

@@ -20,7 +20,6 @@ namespace UnityEngine
 		public WWW(string url) : this(url, null) { }
 		public WWW(string url, byte[] postData)
 		{
-			this.url = url;
 			Uri uri;
 			if (Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == "http" || uri.Scheme == "https"))
 				Fetch(uri, postData);
@@ -66,7 +65,6 @@ namespace UnityEngine
 			m_Done = true;
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
 		public string error { get { return m_Done ? m_Error : null; } }

@@ -9,7 +9,6 @@ namespace Game.Data
 	/// </summary>
 	public class CElmDataCtrl : ScriptableObject
 	{
-		public int Index;
 		public string ElmName = string.Empty;
 		private UISprite m_ShowSprite;
 
@@ -18,7 +17,6 @@ namespace Game.Data
 		/// </summary>
 		public void DoInit(CMap cMaster, int iIndex, short shLeft, short shTop, string strElmName)
 		{
-			Index = iIndex;
 			ElmName = strElmName;
 			if (cMaster == null)
 				return;

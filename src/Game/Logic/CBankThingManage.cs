@@ -63,7 +63,7 @@ namespace Game.Logic
 			{
 				if (aryThing[i].Quant <= 0 || aryThing[i].ID != iID)
 					continue;
-				if (bCheckSpace && aryThing[i].Quant >= CBaseThing.C_MaxQuant)
+				if (bCheckSpace && aryThing[i].Quant >= 50)
 					continue;
 				return (byte)i;
 			}

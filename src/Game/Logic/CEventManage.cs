@@ -15,7 +15,6 @@ namespace Game.Logic
 		private const byte C_EventType = 20;
 		private const byte C_LightGuessType = 16;
 		//事件種類 (20-1~6 的小類)
-		private const byte C_EveTalk = 1;
 		private const byte C_EveSelect = 2;
 		private const byte C_EveShortMsg = 3;
 		//睡覺各階段的秒數

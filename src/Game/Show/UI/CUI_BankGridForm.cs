@@ -13,9 +13,6 @@ namespace Game.Show.UI
 		// 選取要提領的格子
 		public bool[] BankVal = new bool[CConstanc.CS_MaxBankDepositNum + 1];
 
-		// 沒有自己的視窗物件
-		public override string MyObjName { get { return string.Empty; } }
-
 		protected override CBaseThing[] FRefThingAry
 		{
 			get { return (WL.InGamePlayer != null) ? WL.InGamePlayer.BankThing : null; }
@@ -25,16 +22,6 @@ namespace Game.Show.UI
 		{
 			OnBeforeAwake(E_Itemkind.Bank, CConstanc.CS_MaxBankDepositNum);
 			base.Awake();
-		}
-
-		public override void OnCreateDo()
-		{
-			UpdateItemImage();
-		}
-
-		public override void OnShowStateChange()
-		{
-			UpdateItemImage();
 		}
 
 		/// <summary>

@@ -46,6 +46,19 @@ namespace Game.Show.UI
 		/// </summary>
 		protected virtual E_Itemkind GridKind(E_Itemkind eKind) { return eKind; }
 
+		// 格子建立在別的視窗中時沒有自己的視窗物件, 建立與顯示時更新格子
+		public override string MyObjName { get { return string.Empty; } }
+
+		public override void OnCreateDo()
+		{
+			UpdateItemImage();
+		}
+
+		public override void OnShowStateChange()
+		{
+			UpdateItemImage();
+		}
+
 		protected virtual void Awake()
 		{
 			if (ItemImage == null)

@@ -12,9 +12,6 @@ namespace Game.Show.UI
 		// 選取要提領的格子
 		public bool[] StorageVal;
 
-		// 沒有自己的視窗物件
-		public override string MyObjName { get { return string.Empty; } }
-
 		protected abstract int C_GridNum { get; }
 		protected abstract E_Itemkind C_ItemKind { get; }
 
@@ -23,16 +20,6 @@ namespace Game.Show.UI
 			OnBeforeAwake(C_ItemKind, C_GridNum);
 			StorageVal = new bool[C_GridNum + 1];
 			base.Awake();
-		}
-
-		public override void OnCreateDo()
-		{
-			UpdateItemImage();
-		}
-
-		public override void OnShowStateChange()
-		{
-			UpdateItemImage();
 		}
 
 		/// <summary>

@@ -9,9 +9,6 @@ namespace Game.Type.Thing
 	/// </summary>
 	public class CBaseThing : ScriptableObject
 	{
-		// 一格可堆疊的最大數量
-		public const int C_MaxQuant = 50;
-
 		public ushort ID;				// 物品代號
 		public byte Quant;				// 數量
 		public byte Damage;				// 毀壞度
@@ -84,8 +81,8 @@ namespace Game.Type.Thing
 			if (Quant > 0 && ID != iId)
 				return 0;
 
-			// 不可堆疊的物品一格只放一個
-			int iMax = C_MaxQuant;
+			// 一格最多堆疊 50 個, 不可堆疊的物品一格只放一個
+			int iMax = 50;
 			if (DataMgrs.ItemData != null && !DataMgrs.ItemData.GetCanOverlap(iId))
 				iMax = 1;
 			int iAdd = Math.Min(iQuant, iMax - Quant);
