@@ -1,10 +1,9 @@
 using System;
-using PrisaVio_DLL.DebugLog;
 
 namespace QUARANIA
 {
 	/// <summary>
-	/// 除錯訊息: 寫到主控台, 開啟畫面訊息時也留在畫面上
+	/// 除錯訊息: 寫到主控台
 	/// </summary>
 	public class DebugLog
 	{
@@ -15,19 +14,16 @@ namespace QUARANIA
 		public static void AddLog(string strMsg)
 		{
 			UnityEngine.Debug.Log(strMsg);
-			G_ScreenLog.AddLine(strMsg);
 		}
 
 		public static void AddWarningLog(string strMsg)
 		{
 			UnityEngine.Debug.LogWarning(strMsg);
-			G_ScreenLog.AddLine("[W] " + strMsg);
 		}
 
 		public static void AddErrLog(string strMsg)
 		{
 			UnityEngine.Debug.LogError(strMsg);
-			G_ScreenLog.AddLine("[E] " + strMsg);
 		}
 
 		// 例外: 記下發生的物件類別

@@ -12,9 +12,5 @@ namespace PrisaVio_DLL.DebugLog
 		{
 			isShowOnScreen = bShowOnScreen;
 		}
-
-		public static void AddLine(string strLine)
-		{
-		}
 	}
 }
