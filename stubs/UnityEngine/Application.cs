@@ -3,6 +3,7 @@
 // persistentDataPath: set it, or env WL_DATA, else <temp>/wl-data. Quit() sets isQuitting; the host stops its loop then.
 // Loading a level (at the start of the next frame) destroys the objects not marked DontDestroyOnLoad, builds the
 // objects of <Resources.RootPath>/Scenes/<name>.prefab when that layout exists, then sends OnLevelWasLoaded(int).
+// As in Unity, the loaded objects get Start on the next frame, after the objects that were there have had that frame's Update.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,6 +70,7 @@ namespace UnityEngine
 			AsyncOperation op = s_PendingOp;
 			foreach (GameObject go in GameObject.s_Live.ToArray())
 				if (go.transform.m_Parent == null && !go.m_DontDestroy) go.DoDestroy();
+			HashSet<MonoBehaviour> before = new HashSet<MonoBehaviour>(PlayerLoop.s_Behaviours);
 			string scene = Path.Combine(Resources.RootPath, "Scenes", name + ".prefab");
 			if (File.Exists(scene))
 				foreach (GameObject root in Layout.Parse(File.ReadAllText(scene), scene))
@@ -79,6 +81,9 @@ namespace UnityEngine
 			s_PendingOp = null;
 			foreach (MonoBehaviour b in PlayerLoop.s_Behaviours.ToArray())
 				if (b.isActiveAndEnabled) PlayerLoop.CallWith(b, "OnLevelWasLoaded", loadedLevel);
+			// 場景的元件 (及 OnLevelWasLoaded 中產生的) 下一幀才 Start
+			foreach (MonoBehaviour b in PlayerLoop.s_Behaviours)
+				if (!before.Contains(b)) PlayerLoop.s_LoadedNow.Add(b);
 			op.m_Done = true;
 		}
 		#endregion

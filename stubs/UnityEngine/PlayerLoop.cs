@@ -21,6 +21,8 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		internal static readonly List<InvokeRec> s_Invokes = new List<InvokeRec>();
 		internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
+		// 這一幀換場景時產生的元件
+		internal static readonly HashSet<MonoBehaviour> s_LoadedNow = new HashSet<MonoBehaviour>();
 		static readonly List<Object> s_Destroys = new List<Object>();
 		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
 
@@ -54,15 +56,17 @@ namespace UnityEngine
 			s_Destroys.Clear();
 			foreach (Object o in dead) if (!Object.IsNull(o)) o.DoDestroy();
 			Input.EndFrame();
+			s_LoadedNow.Clear();
 			Application.SendQuit();
 		}
 
-		// 還沒 Start 的作用中元件先 Start (幀中送達的輸入也在這之後)；傳回這時的全部元件
+		// 還沒 Start 的作用中元件先 Start (幀中送達的輸入也在這之後)；傳回這時的全部元件。
+		// 這一幀換場景產生的元件下一幀才 Start：原有的元件 (如 CGame) 先跑完這一幀的 Update (同 Unity)
 		public static MonoBehaviour[] StartPending()
 		{
 			MonoBehaviour[] all = s_Behaviours.ToArray();
 			foreach (MonoBehaviour b in all)
-				if (!b.m_Started && b.isActiveAndEnabled) { b.m_Started = true; Call(b, "Start"); }
+				if (!b.m_Started && b.isActiveAndEnabled && !s_LoadedNow.Contains(b)) { b.m_Started = true; Call(b, "Start"); }
 			return all;
 		}
 

@@ -32,8 +32,9 @@ public class HouseTests : System.IDisposable
 			Assert.True(cSession.StepUntil(() => Game.Data.DataMgrs.ItemData.IsLoaded));
 			int iLines = cSession.ServerLines.Length;
 			cSession.ServerInput("send 7 0 i:1001 w:63501 w:5 w:5 b:2");
+			// 家具記錄在 7-0 之後：遊戲已開始換到住宅場景時才送到 (換場景中的封包先留著)
+			Assert.True(cSession.StepUntil(() => WL.GameManager.CurrGameStatus.LoadingStatus != Game.Type.E_LoadingStatus.Complete));
 			cSession.ServerInput("send 62 4 i:" + iOwner + " w:3 " + Fur(39001, 30, 40));
-			// 兩個封包都送出後才跑幀：像伺服器一起送來，住宅建好前已收到家具記錄
 			Assert.True(SpinWait.SpinUntil(() => cSession.ServerLines.Skip(iLines).Any(l => l.StartsWith("sent type=62 kind=4")), 3000));
 			Assert.True(cSession.StepUntil(() => GameSession.Find(C_House + "/Floor/Floor_30,40") != null && Live(3) != null));
 			cSession.Player.Step();
