@@ -67,6 +67,10 @@ public class CFightManager : CBaseManage
 	private List<ushort> m_tGoddessSkill = new List<ushort>();
 
 	private Queue<rFightAct> m_tActQueue = new Queue<rFightAct>();
+	//戰鬥狀態列與行動選單 (戰鬥中在視窗根下)
+	private GameObject m_goStatusUI = null;
+	//戰鬥中暫放在遊戲主物件下的視窗根物件
+	private GameObject m_goKeptRoot = null;
 	//播放中的行動數
 	private int m_iPlayingCount = 0;
 	//伺服器已通知戰鬥結束, 行動播完後離開
@@ -185,9 +189,35 @@ public class CFightManager : CBaseManage
 		if (WL.InGamePlayer != null)
 			WL.InGamePlayer.War_Style = PlayerWarType;
 		if (WL.GameManager.CurrGameStatus.SceneStatus != E_GameScene.Fight)
+		{
+			KeepFormRoot(true);
 			WL.GameManager.DoLoadLevel(E_GameScene.Fight);
+		}
 		else if (CFightUI.Instance != null)
 			SetFightNPC();
+	}
+
+	/// <summary>
+	/// 視窗根物件 (主畫面、快捷列) 跨過戰鬥場景的載入 : 戰鬥開始時放上戰鬥狀態列, 暫放在不刪除的遊戲主物件下;
+	/// 戰鬥結束時放回場景中, 隨下一次換場景刪除
+	/// </summary>
+	private void KeepFormRoot(bool bKeep)
+	{
+		if (bKeep)
+		{
+			m_goKeptRoot = WL.FormRoot;
+			if (m_goKeptRoot == null)
+				return;
+			if (m_goStatusUI == null)
+				m_goStatusUI = WL.InstanceGameObject("FightStatusUI", m_goKeptRoot);
+			m_goKeptRoot.transform.parent = WL.GameManager.transform;
+			return;
+		}
+		g_Func.DestroyAndGC(m_goStatusUI, false);
+		m_goStatusUI = null;
+		if (m_goKeptRoot != null)
+			m_goKeptRoot.transform.parent = null;
+		m_goKeptRoot = null;
 	}
 
 	private COneFighterInfo ReadOneFighter(string strPacket, ref int iPos)
@@ -227,6 +257,8 @@ public class CFightManager : CBaseManage
 	{
 		if (CFightUI.Instance == null)
 			return;
+		if (CFightUI.Instance.FightStausUI == null && m_goStatusUI != null)
+			CFightUI.Instance.FightStausUI = m_goStatusUI.GetComponent<CFightStatusUI>();
 		for (int iCol = 1; iCol <= C_MaxColm; iCol++)
 		{
 			for (int iRow = 1; iRow <= C_MaxRow; iRow++)
@@ -307,6 +339,7 @@ public class CFightManager : CBaseManage
 			Flags.AutoPlay.OnFightOverDo();
 		if (WL.GameManager.HumManage != null)
 			WL.GameManager.HumManage.ClearFightNPC();
+		KeepFormRoot(false);
 		if (WL.GameManager.CurrGameStatus.SceneStatus == E_GameScene.Fight)
 			WL.GameManager.DoLoadLevel(E_GameScene.GameScene);
 	}
@@ -342,6 +375,7 @@ public class CFightManager : CBaseManage
 
 	public void LogOutClear()
 	{
+		KeepFormRoot(false);
 		ClearFighters();
 		IsFighting = false;
 		CountDownTime = 0f;

@@ -27,7 +27,7 @@ public class CFightStatusUI : MonoBehaviour
 	/// </summary>
 	public void InFight(bool bFight)
 	{
-		if (!bFight || m_tStatusList.Count > 0)
+		if (!bFight)
 			ClearAll();
 		g_Func.SetGOActive(gameObject, bFight);
 		RefreshAutoPlay();
@@ -53,13 +53,38 @@ public class CFightStatusUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 加入寵物 (以戰鬥位置標示)
+	/// 加入同一邊的寵物 : 名字同戰鬥中的顯示 (主人出戰寵物的名字, 沒有主人時為Npc資料的名字)
 	/// </summary>
 	public void AddFNPC(byte byCol, byte byRow)
 	{
+		COneFighterInfo cFighter = WL.GameManager.FightManage.GetFighterInfo(byCol, byRow);
+		if (cFighter == null || !IsMySide(byCol))
+			return;
 		CStatusInfo cInfo = AddStatus();
-		if (cInfo != null)
-			g_Func.SetLabelShow(cInfo.PlayerName, byCol + "-" + byRow);
+		if (cInfo == null)
+			return;
+		CBasePlayer cMaster = WL.GameManager.HumManage.FindPlayer(cFighter.MasterID);
+		if (cMaster != null && cMaster.GoFightNpc != null)
+			g_Func.SetLabelShow(cInfo.PlayerName, cMaster.GoFightNpc.Name);
+		else
+			g_Func.SetLabelShow(cInfo.PlayerName, Game.Data.DataMgrs.NpcData.GetName(cFighter.NPCIdx));
+	}
+
+	/// <summary>
+	/// 和主角同一邊 (左右各兩格)
+	/// </summary>
+	private bool IsMySide(byte byCol)
+	{
+		for (byte byMyCol = 1; byMyCol <= 4; byMyCol++)
+		{
+			for (byte byRow = 1; byRow <= 4; byRow++)
+			{
+				COneFighterInfo cInfo = WL.GameManager.FightManage.GetFighterInfo(byMyCol, byRow);
+				if (cInfo != null && (cInfo.HumanKind == E_HumKind.Player || cInfo.HumanKind == E_HumKind.Players) && cInfo.PID == WL.InGamePlayer.ID)
+					return (byMyCol <= 2) == (byCol <= 2);
+			}
+		}
+		return false;
 	}
 
 	/// <summary>

@@ -148,7 +148,7 @@ public class CMainForm : CBaseForm
 	}
 
 	/// <summary>
-	/// 換場景後 : 遊戲場景顯示主畫面, 其他場景(登入)隱藏
+	/// 換場景後 : 遊戲場景顯示主畫面, 戰鬥中保留 (視窗根跨過戰鬥場景), 其他場景(登入)隱藏
 	/// </summary>
 	void OnLevelWasLoaded(int iLevel)
 	{
@@ -156,7 +156,7 @@ public class CMainForm : CBaseForm
 			return;
 		if (WL.GameManager.CurrGameStatus.SceneStatus == E_GameScene.GameScene && WL.InGamePlayer != null)
 			Appear();
-		else
+		else if (WL.GameManager.CurrGameStatus.SceneStatus != E_GameScene.Fight)
 			Disappear();
 	}
 	#endregion

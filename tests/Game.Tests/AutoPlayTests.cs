@@ -91,7 +91,7 @@ public class AutoPlayTests
 		}
 	}
 
-	// 7. 死亡回家：上限 1 次，戰鬥中主角倒下 (53-2)，戰鬥結束回到地圖後回家 (6-2)
+	// 7. 死亡回家：上限 1 次，戰鬥中顯示自動圖示，主角倒下 (53-2)，戰鬥結束回到地圖後回家 (6-2)
 	[Fact]
 	public void AutoPlayGoesHomeAfterDeaths()
 	{
@@ -100,6 +100,7 @@ public class AutoPlayTests
 		{
 			m_cSession.ServerInput("send 11 250 b:1 b:1 b:0 b:2 b:2 b:1 b:3 i:1001 w:0 i:0 b:5 b:3 b:1 b:0 i:80 i:100 w:30 w:40 b:3 b:1 b:6 i:9001 w:101 i:0 b:3 b:2 b:0 b:0 i:50 i:50 w:0 w:0");
 			Assert.True(m_cSession.StepUntil(() => CFightUI.Instance != null && CFightUI.Instance.GetFighter(2, 1) != null, 3));
+			Assert.NotNull(GameSession.Find("UI Root/FightStatusUI/Spr_AutoPlay"));
 			m_cSession.ServerInput("send 53 2 b:2 b:1");
 			Assert.True(m_cSession.StepUntil(() => Flags.AutoPlay.PlayerDieCnt == 1, 3));
 			m_cSession.ServerInput("send 11 0 b:0");

@@ -1,3 +1,4 @@
+using System.Linq;
 using Game.Logic;
 using Game.Type;
 using UnityEngine;
@@ -172,6 +173,61 @@ public class FightTests : System.IDisposable
 		{
 			cAuto.IsWorking = false;
 			cAuto.Reset();
+		}
+	}
+
+	// 戰鬥中用物品：行動選單的物品鈕開背包，點藥水、主畫面的物品資訊按使用，點自己 → 50-2 (格 列 目標格 列 背包格 物品ID)
+	[Fact]
+	public void PotionOnSelfSends50_2()
+	{
+		m_cSession.ServerInput("send 23 6 w:30001 w:3 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
+		Assert.True(m_cSession.StepUntil(() => WL.GameManager.ThingManage.FindIDX(30001, false) != 0, 3));
+		int iIdx = WL.GameManager.ThingManage.FindIDX(30001, false);
+		try
+		{
+			Assert.True(UIHandle.MainForm.Visible);
+			Click(C_Choose + "Btn_Item");
+			Assert.True(m_cSession.StepUntil(() => UIHandle.UI_ItemForm.Visible, 3));
+			Click("UI Root/Form_Equipment/Go_SetActive/Equip/" + iIdx);
+			Click("UI Root/Form_Main/PopItemInfo/Btn_Use");
+			Click(C_MyRole + "FightRole");
+			Assert.NotNull(WaitRecv("recv type=50 kind=2 bytes=02 01 02 01 " + iIdx.ToString("X2") + " 31 75"));
+		}
+		finally
+		{
+			if (UIHandle.UI_ItemForm.Visible)
+				Click("UI Root/Form_Equipment/Go_SetActive/Bg_Equipment/Btn_Close1");
+			m_cSession.ServerInput("send 23 5");
+			Assert.True(m_cSession.StepUntil(() => WL.GameManager.ThingManage.FindIDX(30001, false) == 0, 3));
+		}
+	}
+
+	// 隊友狀態列：出戰的寵物 (主人 1001) 以牠的名字列出，敵方的怪物不列；沒有自動練功時不顯示自動圖示
+	[Fact]
+	public void StatusRowsListPetByName()
+	{
+		m_cSession.ServerInput("send 11 0 b:1");
+		Assert.True(m_cSession.StepUntil(() => CFightUI.Instance == null && UIHandle.MainForm.Visible), "沒有回到地圖");
+		System.Text.StringBuilder sb = new System.Text.StringBuilder("send 15 8 b:1 w:301 i:100 b:3 i:50 w:20 w:5 w:6 w:7 w:8 w:9 b:0 b:80 b:1 w:0 s:阿福");
+		for (int i = 0; i < 3; i++) sb.Append(" b:0 i:0");
+		for (int i = 0; i < 6; i++) sb.Append(" w:0 b:0 b:0 b:0 w:0 f:0 b:0 b:0 w:0");
+		m_cSession.ServerInput(sb.Append(" b:0 b:0 b:0 b:0").ToString());
+		m_cSession.ServerInput("send 19 1 i:301");
+		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.GoFightNpc != null && WL.InGamePlayer.GoFightNpc.Name == "阿福"));
+		try
+		{
+			const string C_Pet = "b:1 b:1 b:4 i:0 w:301 i:1001 b:3 b:2 b:0 b:0 i:60 i:60 w:10 w:10";
+			m_cSession.ServerInput("send 11 250 b:1 b:1 b:0 b:3 " + C_Pet + " " + C_Player + " " + C_Monster);
+			Assert.True(m_cSession.StepUntil(() => CFightUI.Instance != null && CFightUI.Instance.GetFighter(3, 1) != null), "戰鬥畫面沒有出現");
+			Assert.NotNull(CFightUI.Instance.FightStausUI);
+			string[] aryNames = Object.FindObjectsOfType<UILabel>().Where(l => l.transform.parent.name == "StatusTemplate(Clone)" && l.name == "Label_Name").Select(l => l.text).ToArray();
+			Assert.Equal(new[] { "阿福" }, aryNames);
+			Assert.Null(GameSession.Find("UI Root/FightStatusUI/Spr_AutoPlay"));
+		}
+		finally
+		{
+			m_cSession.ServerInput("send 15 2 i:1001 b:1");
+			Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Npc[1] == null || WL.InGamePlayer.Npc[1].ID == 0, 3));
 		}
 	}
 }
