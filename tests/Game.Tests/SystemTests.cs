@@ -281,7 +281,7 @@ public class SystemTests
 	}
 
 	// 結束遊戲會結束整個程式：另開伺服器與播放器的程序 (下載區複製一份)，登入後系統視窗的離開鈕，
-	// 確定後播放器程序自己結束 (輸入仍開著)
+	// 確定後播放器程序自己結束 (輸入仍開著)。播放器以正式版 (WL_DEBUG_BUILD=0) 執行：進入遊戲後沒有除錯面板
 	[Fact]
 	public void QuitFromSystemFormEndsTheProgram()
 	{
@@ -302,6 +302,7 @@ public class SystemTests
 			ProcessStartInfo psi = StartInfo(Path.Combine(strBin, "UnityPlayer.dll"));
 			psi.Environment["WL_DOWNLOAD_URL"] = new System.Uri(strDown + "/").AbsoluteUri;
 			psi.Environment["WL_DATA"] = Path.Combine(strTemp, "Data");
+			psi.Environment["WL_DEBUG_BUILD"] = "0";
 			cPlayer = Process.Start(psi);
 			StringBuilder sbOut = new StringBuilder();
 			cPlayer.OutputDataReceived += (o, e) => { lock (sbOut) sbOut.AppendLine(e.Data); };
@@ -310,7 +311,9 @@ public class SystemTests
 			PlayerCommand(cPlayer, sbOut, Login + "AccountPart/Input_Account", "type " + Login + "AccountPart/Input_Account " + GameSession.Account);
 			PlayerCommand(cPlayer, sbOut, null, "type " + Login + "AccountPart/Input_Password " + GameSession.Password);
 			PlayerCommand(cPlayer, sbOut, null, "click " + Login + "AccountPart/Btn_Connect");
-			foreach (string strPath in new[] { Login + "RolePart/Btn_Enter", Root + "Form_Main/Menu/Btn_System", Root + "Form_System/Btn_Exit", Root + "Form_WarningMsg/Btn_Yes" })
+			PlayerCommand(cPlayer, sbOut, Login + "RolePart/Btn_Enter", "click " + Login + "RolePart/Btn_Enter");
+			Assert.DoesNotContain("DebugForm", PlayerCommand(cPlayer, sbOut, Root + "Form_Main/Menu/Btn_System", "click " + Root + "Form_Main/Menu/Btn_System"));
+			foreach (string strPath in new[] { Root + "Form_System/Btn_Exit", Root + "Form_WarningMsg/Btn_Yes" })
 				PlayerCommand(cPlayer, sbOut, strPath, "click " + strPath);
 			Assert.True(cPlayer.WaitForExit(5000), "播放器沒有結束");
 			Assert.Equal(0, cPlayer.ExitCode);
@@ -332,15 +335,17 @@ public class SystemTests
 
 	static Process Start(params string[] aryArgs) { return Process.Start(StartInfo(aryArgs)); }
 
-	// 等 show 列出 strPath (為 null 時不等)，再下指令
-	static void PlayerCommand(Process cPlayer, StringBuilder sbOut, string strPath, string strCommand)
+	// 等 show 列出 strPath (為 null 時不等)，再下指令；傳回那時 show 印出的
+	static string PlayerCommand(Process cPlayer, StringBuilder sbOut, string strPath, string strCommand)
 	{
+		string strShown = null;
 		Stopwatch sw = Stopwatch.StartNew();
 		while (strPath != null)
 		{
 			lock (sbOut)
 			{
-				if (sbOut.ToString().Contains(strPath + " ")) break;
+				strShown = sbOut.ToString();
+				if (strShown.Contains(strPath + " ")) break;
 				sbOut.Clear();
 			}
 			Assert.True(sw.Elapsed.TotalSeconds < 10, "沒有 " + strPath);
@@ -351,5 +356,6 @@ public class SystemTests
 		lock (sbOut) sbOut.Clear();
 		cPlayer.StandardInput.WriteLine(strCommand);
 		cPlayer.StandardInput.Flush();
+		return strShown;
 	}
 }
