@@ -111,6 +111,42 @@ public class AutoPlayTests
 		finally { Stop(); }
 	}
 
+	// 自動戰鬥的進階設定：玩家面板勾「HP/SP 低於」、我方、HP 90、物品 30020；寵物面板勾「我方陣亡」、技能 60021，
+	// 開始時存進 WLF_AutoPlay_1001；戰鬥中 (HP 80) 按自動 → 對自己用紅藥水 (50-2)
+	[Fact]
+	public void AdvSettingFromFormUsesPotionInFight()
+	{
+		const string C_Player = C_Form + "Adv_Player/", C_Pet = C_Form + "Adv_Pet/";
+		Open();
+		Click(C_Player + "Tog_OnHPSP");
+		Assert.True(GameSession.Find(C_Player + "Tog_SideMy").GetComponent<UIToggle>().value);
+		Assert.Null(m_cSession.Run("type " + C_Player + "Input_HP 90"));
+		Assert.Null(m_cSession.Run("type " + C_Player + "LessHP/Input_ID 30020"));
+		Click(C_Player + "LessHP/Tog_Item");
+		Click(C_Pet + "Tog_OnDie");
+		Assert.Null(m_cSession.Run("type " + C_Pet + "OnDie/Input_ID 60021"));
+		Click(C_Form + "Btn_Start");
+		try
+		{
+			string strSave = PlayerPrefs.GetString("WLF_AutoPlay_1001");
+			Assert.Contains(",True,1,90,1,30020,0,", strSave);
+			Assert.EndsWith(",True,2,60021,0,", strSave);
+			m_cSession.ServerInput("send 11 250 b:1 b:1 b:0 b:2 b:2 b:1 b:3 i:1001 w:0 i:0 b:5 b:3 b:1 b:0 i:80 i:100 w:30 w:40 b:3 b:1 b:6 i:9001 w:101 i:0 b:3 b:2 b:0 b:0 i:50 i:50 w:0 w:0");
+			Assert.True(m_cSession.StepUntil(() => CFightUI.Instance != null && CFightUI.Instance.GetFighter(3, 1) != null, 3));
+			m_cSession.ServerInput("send 52 1");
+			Assert.True(m_cSession.StepUntil(() => WL.GameManager.FightManage.CountDownTime > 0 && GameSession.Find("UI Root/FightStatusUI/Panel_FightChoose/Btn_Auto") != null, 3));
+			Click("UI Root/FightStatusUI/Panel_FightChoose/Btn_Auto");
+			Assert.NotNull(m_cSession.WaitServerRecv("recv type=50 kind=2 bytes=02 01 02 01 02 44 75", 3));
+		}
+		finally
+		{
+			m_cSession.ServerInput("send 11 0 b:1");
+			Assert.True(m_cSession.StepUntil(() => CFightUI.Instance == null && UIHandle.MainForm.Visible, 3));
+			Stop();
+			Flags.AutoPlay.Reset();
+		}
+	}
+
 	// 7. 卸下損壞裝備：身上布衣毀壞度 200 (23-27) → 脫到空格 (23-12)
 	[Fact]
 	public void AutoPlayTakesOffBrokenEquip()
