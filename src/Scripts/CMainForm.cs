@@ -129,6 +129,7 @@ public class CMainForm : CBaseForm
 		LinkBtn("Btn_HotKey", "OnClickHotKey");
 		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_ADtoShop", UIHandle.UI_ADToShopForm, "TriggerAppear", true);
 		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_Gold", UIHandle.UI_GoldForm, "TriggerAppear", true);
+		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_MiniMap", UIHandle.UI_MiniMapForm, "TriggerAppear", true);
 		// 觀戰、參戰、PK : 先選模式再點玩家
 		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_Watch", WL.GameManager.JoinFightMnager, "SetGuest", true);
 		g_Func.UIBtnAddClickMethod(m_oShow, "Btn_JoinFight", WL.GameManager.JoinFightMnager, "SetJoin", true);

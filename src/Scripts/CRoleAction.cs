@@ -35,6 +35,8 @@ public class CRoleAction : CBaseRoleAction
 	private const string C_WaitPKLabel = "Label_WaitPK";
 	private const string C_GuildLabel = "Label_Guild";
 	private const string C_NoColor = "444444444444444444444444444444444444";
+	// 身體圖號 = 1000 + 性別 (圖集下載完成時圖號取檔名中的四位數)
+	public const ushort C_BodyPicBase = 1000;
 	private const float C_FollowDistance = 40f;		// 跟隨隊長的距離
 	private const float C_RideNameAddY = 30f;		// 騎乘時名字上移
 	private const float C_SeenMargin = 64f;
@@ -356,7 +358,7 @@ public class CRoleAction : CBaseRoleAction
 		m_bySex = bySex;
 		if (m_wBodyOffID != 0)
 			return;
-		SetPartPic((int)E_RoleSprite.Body, bySex, string.Empty, E_PrefabUseType.RoleAtlas);
+		SetPartPic((int)E_RoleSprite.Body, (ushort)(C_BodyPicBase + bySex), string.Empty, E_PrefabUseType.RoleAtlas);
 	}
 
 	/// <summary>

@@ -29,6 +29,13 @@ public class CUI_Login : MonoBehaviour
 	private const string C_SaveServer = "LoginServer";
 	// 等待伺服器回應的讀取畫面
 	private const string C_WaitKey = "WaitingCharacterSelect";
+	// 建立角色的調色滑桿與 CChangeMaterial 的方法
+	private static readonly string[,] C_ColourSliders =
+	{
+		{ "Slider_SkinR", "OnSkinRChanged" }, { "Slider_SkinG", "OnSkinGChanged" }, { "Slider_SkinB", "OnSkinBCjanged" },
+		{ "Slider_EyeR", "OnEyeRChanged" }, { "Slider_EyeG", "OnEyeGChanged" }, { "Slider_EyeB", "OnEyeBChanged" },
+		{ "Slider_HairR", "OnHairRChanged" }, { "Slider_HairG", "OnHairGChanged" }, { "Slider_HairB", "OnHairBChanged" },
+	};
 	#endregion
 
 	/// <summary>
@@ -143,6 +150,7 @@ public class CUI_Login : MonoBehaviour
 		g_Func.UIBtnAddClickMethod(m_goLogin, "Btn_CreateRole", this, "DoCreateRole", true);
 		g_Func.UIBtnAddClickMethod(m_goLogin, "Btn_DeleteRole", this, "DoDeleteRole", true);
 		g_Func.UIBtnAddClickMethod(m_goLogin, "Btn_Back", this, "RevConfirmNoAccountExist", true);
+		LinkChangeMaterial();
 
 		// 帶入上次的帳號 (登入頁B 不帶入)
 		if (m_InputAccount != null)
@@ -153,6 +161,29 @@ public class CUI_Login : MonoBehaviour
 
 		BuildServerList();
 		ShowPart(m_goAccountPart);
+	}
+
+	/// <summary>
+	/// 建立角色的調色 : 角色圖 (身體與頭髮都用男生的身體圖集) 與皮膚、眼睛、頭髮的滑桿
+	/// </summary>
+	private void LinkChangeMaterial()
+	{
+		GameObject goChange = g_Func.FindObjChild(m_goLogin, "ChangeMaterial");
+		CChangeMaterial cChange = g_Func.GetComponent<CChangeMaterial>(goChange);
+		if (cChange == null)
+			return;
+		cChange.MainPanel = g_Func.GetComponent<UIPanel>(goChange);
+		cChange.MainSprite = g_Func.GetComponent<UISprite>(g_Func.FindObjChild(goChange, "MainSprite"));
+		cChange.HairSprite = g_Func.GetComponent<UISprite>(g_Func.FindObjChild(goChange, "HairSprite"));
+		ushort wBodyPic = (ushort)(CRoleAction.C_BodyPicBase + (byte)RoleSex.Role_Boy);
+		CBaseRoleAction.DoAtlasDownload(cChange.MainSprite, wBodyPic, string.Empty, E_PrefabUseType.RoleAtlas);
+		CBaseRoleAction.DoAtlasDownload(cChange.HairSprite, wBodyPic, string.Empty, E_PrefabUseType.RoleAtlas);
+		for (int i = 0; i < C_ColourSliders.GetLength(0); i++)
+		{
+			UISlider cSlider = g_Func.GetComponent<UISlider>(g_Func.FindObjChild(goChange, C_ColourSliders[i, 0]));
+			if (cSlider != null)
+				cSlider.onChange.Add(new EventDelegate(cChange, C_ColourSliders[i, 1]));
+		}
 	}
 
 	/// <summary>

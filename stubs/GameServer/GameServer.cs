@@ -4,7 +4,7 @@
 // 用法：GameServer [--port N] [腳本檔]
 // 每一行（輸入或腳本）：
 //   send 大類 小類 欄位…   欄位：b:數字(1 byte) w:數字(2) i:數字(4) f:數字(float) s:文字(長度 1 byte + Big5) z:文字(Big5，無長度)
-//   on 大類 小類           等到收到這一類封包，再往下執行
+//   on 大類 小類           等到收到這一類封包，再往下執行 (等待時也執行輸入的行)
 //   wait 毫秒
 //   close                  斷開這個用戶端 (之後等下一個連線)
 //   quit
@@ -144,15 +144,18 @@ public static class GameServer
 			return true;
 		case "on":
 			string strWant = int.Parse(words[1]) + " " + int.Parse(words[2]);
-			lock (s_oLock)
+			while (true)
 			{
-				while (!s_RevList.Remove(strWant))
+				string strInput = null;
+				lock (s_oLock)
 				{
+					if (s_RevList.Remove(strWant)) return true;
 					if (s_RevList.Contains("closed")) return false;
-					Monitor.Wait(s_oLock);
+					if (s_InputList.Count > 0) strInput = s_InputList.Dequeue();
+					else Monitor.Wait(s_oLock);
 				}
+				if (strInput != null && !RunLine(strInput)) return false;
 			}
-			return true;
 		case "send":
 			try { Send(words); }
 			catch (IOException) { return false; }

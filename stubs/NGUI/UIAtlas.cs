@@ -1,4 +1,4 @@
-// Stands in for NGUI's UIAtlas: the sprite data list and material of an atlas, sprite lookup by name.
+// Stands in for NGUI's UIAtlas: the sprite data list and material (a blank one unless set) of an atlas, sprite lookup by name.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,10 +7,15 @@ public class UIAtlas : MonoBehaviour
 	[SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
 	[SerializeField] Material mMaterial;
 
-	/// <summary>圖集使用的材質（換色時設定其參數）</summary>
+	/// <summary>圖集使用的材質（換色時設定其參數）；沒有設定時是空白的材質</summary>
 	public Material spriteMaterial
 	{
-		get { return mMaterial; }
+		get
+		{
+			if (mMaterial == null)
+				mMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
+			return mMaterial;
+		}
 		set { mMaterial = value; }
 	}
 

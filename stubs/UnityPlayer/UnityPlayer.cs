@@ -4,6 +4,7 @@
 // 指令（一行一個）：
 //   click 路徑        點一下物件（例如 click UI Root/Form_Login/Btn_Connect）
 //   type 路徑 文字     在 UIInput 裡打字
+//   slide 路徑 值      把 UISlider 拉到 0 到 1 之間的值
 //   key 鍵名          按一個鍵（KeyCode 的名稱，例如 Return、F8）
 //   wait 幀數         讓幾幀過去（一秒 60 幀）
 //   show             印出畫面上作用中的元件與文字
@@ -84,6 +85,15 @@ public class UnityPlayer
 				if (i <= 0) break;
 			}
 			return "找不到輸入框 " + strArg;
+		case "slide":
+			// 路徑與 0 到 1 的值：把滑桿拉到那個位置
+			int iLast = strArg.LastIndexOf(' ');
+			float fValue;
+			UISlider cSlider = iLast > 0 ? FindTarget(strArg.Substring(0, iLast))?.GetComponent<UISlider>() : null;
+			if (cSlider == null || !float.TryParse(strArg.Substring(iLast + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fValue))
+				return "找不到滑桿 " + strArg;
+			cSlider.value = fValue;
+			return null;
 		case "key":
 			KeyCode eKey;
 			if (!Enum.TryParse(strArg, true, out eKey)) return "沒有這個鍵 " + strArg;

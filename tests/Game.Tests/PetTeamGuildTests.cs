@@ -228,7 +228,7 @@ public class PetTeamGuildTests
 		Assert.False(UIHandle.UI_CreateGuildForm.Visible);
 	}
 
-	// 8. 世界PK：主畫面的 PK 鈕開 PK 視窗；活力、報名與取消配對 (183-1、183-2)、排行、領寶箱
+	// 8. 世界PK：主畫面的 PK 鈕開 PK 視窗；活力、報名與取消配對 (183-1、183-2，配對中頭上顯示等待)、排行、領寶箱
 	[Fact]
 	public void WorldPk()
 	{
@@ -244,11 +244,13 @@ public class PetTeamGuildTests
 		Assert.NotNull(s.WaitServerRecv("recv type=183 kind=1 bytes=E9 03 00 00"));
 		s.ServerInput("send 183 1 i:1001");
 		Assert.True(s.StepUntil(() => WL.GameManager.PkManager.IsInPkQueue && GameSession.Find("UI Root/Form_Main/Menu/Btn_PK/SearchingPK") != null));
+		Assert.Equal("等待PK中...", GameSession.LabelText("Map/Role1001/Label_WaitPK"));
 		s.Run("click " + Form + "Btn_Quit");
 		Assert.NotNull(s.WaitServerRecv("recv type=183 kind=2 bytes=E9 03 00 00"));
 		s.ServerInput("send 183 2 i:1001");
 		Assert.True(s.StepUntil(() => GameSession.Find(Form + "Btn_Join") != null));
 		Assert.False(WL.GameManager.PkManager.IsInPkQueue);
+		Assert.Null(GameSession.Find("Map/Role1001/Label_WaitPK"));
 		s.ServerInput("send 183 7 b:1 i:1001 i:5 w:1 i:2005 i:30 b:1 b:1 i:0 i:0 b:4 b:12 z:阿強");
 		Assert.True(s.StepUntil(() => GameSession.LabelText(Form + "Top10Info/Top100Item_0") == "1. 阿強 Lv12 勝 30"));
 		Assert.Equal("5", GameSession.LabelText(Form + "Label_MyRank"));

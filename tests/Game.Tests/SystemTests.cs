@@ -98,8 +98,8 @@ public class SystemTests
 		Assert.Equal(101, WL.GameManager.ServerID);
 	}
 
-	// 105-4 問要不要練功，確定送 105-2 並先關 PK (記在 PlayerPrefs)；105-2 開始練功擺出姿勢；
-	// 105-1 開視窗顯示經驗；解除送 105-3；105-3 解除後 PK 打開回來
+	// 105-4 問要不要練功，確定送 105-2 並先關 PK (記在 PlayerPrefs)；105-2 開始練功擺出姿勢、頭上顯示練功中；
+	// 105-1 開視窗顯示經驗；解除送 105-3；105-3 解除後 PK 打開回來、頭上的字拿掉
 	[Fact]
 	public void OfflineTrainingStartsShowsAndReleases()
 	{
@@ -116,6 +116,7 @@ public class SystemTests
 
 		m_cSession.ServerInput("send 105 2 i:1001 w:5 w:9");
 		Assert.True(m_cSession.StepUntil(() => cPlayer.mbUseHangingNet && cPlayer.Role.CurrPose == Game.Type.E_Pose.Magic, 3));
+		Assert.Equal("自動練功中", GameSession.LabelText("Map/Role1001/Lab_HangingNet"));
 		m_cSession.ServerInput("send 105 1 b:1 b:20 w:75 b:1 i:300 b:0 i:0 i:0 w:0");
 		Assert.True(m_cSession.StepUntil(() => Shown("Form_OutLineExercise/Btn_Release")));
 		Assert.Equal("[000000]自動練功累計[0000FF]01時15分", GameSession.LabelText(Root + "Form_OutLineExercise/Label_Time"));
@@ -128,6 +129,7 @@ public class SystemTests
 		Assert.NotNull(m_cSession.WaitServerRecv("recv type=33 kind=2 bytes=01 01"));
 		Assert.False(cPlayer.mbUseHangingNet);
 		Assert.Equal(0, PlayerPrefs.GetInt("Hanging_1001_PKStatuc"));
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find("Map/Role1001/Lab_HangingNet") == null, 1));
 	}
 
 	static bool OnScreen(string strText)
@@ -228,46 +230,39 @@ public class SystemTests
 		Assert.True(cMemory.AutoCheck && cMemory.CanDownloadRoleAtlas());
 	}
 
-	// 角色調色 (場景上的調色面板)：滑桿改變皮膚、眼睛、頭髮材質的顏色參數，頭髮跟著身體的圖
+	// 角色調色：踢下線回到登入，連線後伺服器要建立角色 (1-3)，建立角色的部份有角色圖與調色滑桿；
+	// 拉滑桿改變皮膚、眼睛、頭髮材質的顏色參數；建立角色送 9-3，成功後重新要角色清單 (1-12) 再進入遊戲
 	[Fact]
 	public void ColourSlidersSetMaterialColours()
 	{
-		GameObject go = new GameObject("ChangeMaterial");
-		CChangeMaterial cChange = go.AddComponent<CChangeMaterial>();
-		cChange.MainSprite = ColourSprite(go, "Main");
-		cChange.HairSprite = ColourSprite(go, "Hair");
-		UISlider cSkin = ColourSlider(go, cChange, "OnSkinRChanged"), cEye = ColourSlider(go, cChange, "OnEyeGChanged"), cHair = ColourSlider(go, cChange, "OnHairBChanged");
-		cChange.MainSprite.spriteName = "Stand_1";
-		m_cSession.Player.Step();
-		cSkin.value = 0.8f;
-		cEye.value = 0.5f;
-		cHair.value = 0.2f;
-		Material cMain = cChange.MainSprite.atlas.spriteMaterial;
-		Assert.Equal(0.3f, cMain.GetFloat("_SkinColorR"), 3);
-		Assert.Equal(0f, cMain.GetFloat("_EyeColorG"), 3);
-		Assert.Equal(-0.3f, cChange.HairSprite.atlas.spriteMaterial.GetFloat("_HairColorB"), 3);
-		Assert.Equal(0f, cMain.GetFloat("_HairColorB"));
-		Assert.Equal("Stand_1", cChange.HairSprite.spriteName);
-		Object.Destroy(go);
-	}
+		const string Login = GameSession.LoginForm + "/", Change = Login + "CreatePart/ChangeMaterial/";
+		m_cSession.ServerInput("send 0 4");
+		Assert.True(m_cSession.StepUntil(() => GameSession.LabelText(Root + "Form_WarningMsg/Label_Msg") == "被Server踢下線"));
+		Click("Form_WarningMsg/Btn_Yes");
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(Login + "AccountPart/Btn_Connect") != null));
+		Assert.Null(m_cSession.Run("type " + Login + "AccountPart/Input_Account " + GameSession.Account));
+		Assert.Null(m_cSession.Run("type " + Login + "AccountPart/Input_Password " + GameSession.Password));
+		Assert.Null(m_cSession.Run("click " + Login + "AccountPart/Btn_Connect"));
+		Assert.NotNull(m_cSession.WaitServerRecv("recv type=1 kind=12"));
+		m_cSession.ServerInput("send 1 3");
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(Change + "Slider_SkinR") != null));
+		CChangeMaterial cChange = GameSession.Find(Change).GetComponent<CChangeMaterial>();
+		Assert.Null(m_cSession.Run("slide " + Change + "Slider_SkinR 0.8"));
+		Assert.Null(m_cSession.Run("slide " + Change + "Slider_EyeG 0.2"));
+		Assert.Null(m_cSession.Run("slide " + Change + "Slider_HairB 1"));
+		Assert.Equal(0.3f, cChange.MainSprite.atlas.spriteMaterial.GetFloat("_SkinColorR"), 3);
+		Assert.Equal(-0.3f, cChange.MainSprite.atlas.spriteMaterial.GetFloat("_EyeColorG"), 3);
+		Assert.Equal(0.5f, cChange.HairSprite.atlas.spriteMaterial.GetFloat("_HairColorB"), 3);
+		Assert.Equal("10-1", cChange.HairSprite.spriteName);
 
-	static UISprite ColourSprite(GameObject goParent, string strName)
-	{
-		GameObject go = new GameObject(strName);
-		go.transform.parent = goParent.transform;
-		UISprite cSprite = go.AddComponent<UISprite>();
-		cSprite.atlas = go.AddComponent<UIAtlas>();
-		cSprite.atlas.spriteMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
-		return cSprite;
-	}
-
-	static UISlider ColourSlider(GameObject goParent, CChangeMaterial cChange, string strMethod)
-	{
-		GameObject go = new GameObject(strMethod);
-		go.transform.parent = goParent.transform;
-		UISlider cSlider = go.AddComponent<UISlider>();
-		cSlider.onChange.Add(new EventDelegate(cChange, strMethod));
-		return cSlider;
+		Assert.Null(m_cSession.Run("type " + Login + "CreatePart/Input_RoleName 勇者"));
+		Assert.Null(m_cSession.Run("click " + Login + "CreatePart/Btn_CreateRole"));
+		Assert.NotNull(m_cSession.WaitServerRecv("recv type=9 kind=3 bytes=04 AB 69 AA CC"));
+		m_cSession.ServerInput("send 9 3 b:0");
+		Assert.NotNull(m_cSession.WaitServerRecv("recv type=1 kind=12"));
+		m_cSession.ServerInput("send 1 12 b:0 b:1 i:1001 s:勇者 b:5");
+		Click("UI_Login/Form_Login/RolePart/Btn_Enter");
+		Assert.True(m_cSession.StepUntil(() => UIHandle.MainForm != null && UIHandle.MainForm.Visible));
 	}
 
 	// 主畫面的活動鈕開活動視窗，X 關閉

@@ -70,7 +70,7 @@ public class WorldTests
 		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_ClickForm) == null, 1));
 	}
 
-	// 主畫面的動作鈕開動作表情視窗 : 動作送 32-2 (身體圖沒有坐姿時改站)，表情送 32-1 並在頭上播放
+	// 主畫面的動作鈕開動作表情視窗 : 動作送 32-2 並擺出 (身體圖集有坐姿的圖)，表情送 32-1 並在頭上播放
 	[Fact]
 	public void PoseAndEmotionButtons()
 	{
@@ -78,13 +78,29 @@ public class WorldTests
 		Assert.Null(m_cSession.Run("click UI Root/Form_Main/Menu/Btn_Action"));
 		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_Form + "Action/Btn_Action_13") != null, 3));
 		Assert.Null(m_cSession.Run("click " + C_Form + "Action/Btn_Action_13"));
-		Assert.Equal(E_Pose.Stand, WL.InGamePlayer.Role.CurrPose);
-		Assert.True(Recv("recv type=32 kind=2 bytes=08"));
+		Assert.Equal(E_Pose.Sit, WL.InGamePlayer.Role.CurrPose);
+		Assert.True(Recv("recv type=32 kind=2 bytes=2E"));
 		Assert.Null(m_cSession.Run("click " + C_Form + "parent_SelectList/Tog_EmotionSelect"));
-		Assert.Null(m_cSession.Run("click " + C_Form + "Emotion/Btn_mood_5"));
-		Assert.True(Recv("recv type=32 kind=1 bytes=69"));
-		Assert.Equal("E105", GameSession.Find("Map/Role1001/Emotion").GetComponent<UISpriteAnimation>().namePrefix);
+		Assert.Null(m_cSession.Run("click " + C_Form + "Emotion/Btn_mood_24"));
+		Assert.True(Recv("recv type=32 kind=1 bytes=7C"));
+		Assert.Equal("E124", GameSession.Find("Map/Role1001/Emotion").GetComponent<UISpriteAnimation>().namePrefix);
+		Assert.True(GameSession.Find("Map/Role1001/Emotion").activeSelf);
 		Assert.True(m_cSession.StepUntil(() => GameSession.Find("Map/Role1001/Emotion") == null, 3));
+	}
+
+	// 主畫面的小地圖鈕開小地圖 : 目前場景的地圖圖集與場景編號，關閉鈕關上
+	[Fact]
+	public void MiniMapShowsCurrentScene()
+	{
+		const string C_Form = "UI Root/Form_MiniMap/";
+		Assert.Null(m_cSession.Run("click UI Root/Form_Main/Menu/Btn_MiniMap"));
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_Form + "Spr_Map") != null, 3));
+		UISprite cMap = GameSession.Find(C_Form + "Spr_Map").GetComponent<UISprite>();
+		Assert.True(m_cSession.StepUntil(() => cMap.atlas != null, 3));
+		Assert.Equal("MiniMap_1", cMap.spriteName);
+		Assert.Equal("1", GameSession.LabelText(C_Form + "Label_Scene"));
+		Assert.Null(m_cSession.Run("click " + C_Form + "Btn_Close"));
+		Assert.False(UIHandle.UI_MiniMapForm.Visible);
 	}
 
 	// 地上物品 : 23-4 場景物品與 23-3 丟出的物品出現，點一下送 23-2 撿取，伺服器 23-2 移除
@@ -102,7 +118,7 @@ public class WorldTests
 		Assert.Equal(0, cGood.GdThing[1].ID);
 	}
 
-	// 地圖 Npc : 22-4 放上地圖，點一下送 20-1 要求該 Npc 的事件
+	// 地圖 Npc : 22-4 放上地圖 (身體圖集下載後)，滑過時變亮，點一下送 20-1 要求該 Npc 的事件
 	[Fact]
 	public void MapNpcShownAndClickRunsEvent()
 	{
@@ -110,7 +126,9 @@ public class WorldTests
 		CNpcAction cNpc = NowScene.MapNpc(3).CurrentShowObj;
 		Assert.Equal(301, cNpc.NpcID);
 		Assert.Equal(new Vector3(60, -40, 0), cNpc.transform.localPosition);
+		Assert.True(m_cSession.StepUntil(() => cNpc.BodySprite.atlas != null, 3));
 		Assert.Null(m_cSession.Run("click Map/MapNpc_3"));
+		Assert.Equal(1.5f, cNpc.BodySprite.atlas.spriteMaterial.GetFloat("_Bright"));
 		Assert.True(Recv("recv type=20 kind=1 bytes=03 00"));
 		Assert.True(WL.GameManager.EventManage.DoingEvent);
 		Send("send 20 8", () => !WL.GameManager.EventManage.DoingEvent);

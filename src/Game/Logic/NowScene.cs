@@ -128,6 +128,9 @@ namespace Game.Logic
 					mNpc.CurrentShowObj.ShowStatus = (byShow != 0) ? E_ShowState.Visible : E_ShowState.Hide;
 				}
 			}
+			// 已在地圖上時 : 在可視範圍內的載入身體圖
+			if (CurrMap != null)
+				CheckMapNpcShow(CMap.PlayerSeenRect);
 		}
 
 		/// <summary>
