@@ -4,7 +4,7 @@
 // Use: GameServer [--port N] [script file]
 // Each line (input or script):
 //   send TYPE KIND FIELDS…   fields: b:number (1 byte) w:number (2) i:number (4) f:number (float) s:text (length byte + Big5) z:text (Big5, no length)
-//   on TYPE KIND             wait until such a packet comes, then go on
+//   on TYPE KIND             wait until such a packet comes, then go on (lines typed meanwhile run at once)
 //   wait MS
 //   close                    drop this client (then wait for the next connection)
 //   quit
@@ -144,15 +144,18 @@ public static class GameServer
 			return true;
 		case "on":
 			string strWant = int.Parse(words[1]) + " " + int.Parse(words[2]);
-			lock (s_oLock)
+			while (true)
 			{
-				while (!s_RevList.Remove(strWant))
+				string strInput = null;
+				lock (s_oLock)
 				{
+					if (s_RevList.Remove(strWant)) return true;
 					if (s_RevList.Contains("closed")) return false;
-					Monitor.Wait(s_oLock);
+					if (s_InputList.Count > 0) strInput = s_InputList.Dequeue();
+					else Monitor.Wait(s_oLock);
 				}
+				if (strInput != null && !RunLine(strInput)) return false;
 			}
-			return true;
 		case "send":
 			try { Send(words); }
 			catch (IOException) { return false; }

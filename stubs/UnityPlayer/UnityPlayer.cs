@@ -7,6 +7,7 @@
 //   type PATH TEXT    type TEXT into a UIInput (PATH is the longest leading part that names an input)
 //   drag FROM TO      drag the object FROM and drop it on the object TO (FROM is the longest leading
 //                     part that names an object while the rest names one too)
+//   slide PATH VALUE  set a UISlider to VALUE (0 to 1)
 //   key KEYCODE       press a key (a KeyCode name, e.g. Return, F8)
 //   wait FRAMES       let frames pass (60 a second)
 //   show              print the active widgets and their texts
@@ -101,6 +102,15 @@ public class UnityPlayer
 				}
 			}
 			return "找不到 " + strArg;
+		case "slide":
+			// 路徑與 0 到 1 的值：把滑桿拉到那個位置
+			int iLast = strArg.LastIndexOf(' ');
+			float fValue;
+			UISlider cSlider = iLast > 0 ? FindTarget(strArg.Substring(0, iLast))?.GetComponent<UISlider>() : null;
+			if (cSlider == null || !float.TryParse(strArg.Substring(iLast + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fValue))
+				return "找不到滑桿 " + strArg;
+			cSlider.value = fValue;
+			return null;
 		case "key":
 			KeyCode eKey;
 			if (!Enum.TryParse(strArg, true, out eKey)) return "沒有這個鍵 " + strArg;
