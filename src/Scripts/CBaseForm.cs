@@ -17,7 +17,7 @@ public abstract class CBaseForm : MonoBehaviour
 
 	// 視窗的顯示物件
 	protected GameObject m_oShow = null;
-	// 關閉時保留顯示物件(不刪除)
+	// 關閉時刪除顯示物件 (下次顯示時重新建立連結)
 	protected bool m_bCloseDestroyed = false;
 	// 點到時移到最上層(一般視窗), false 為常駐的介面
 	protected internal bool mbShowOnTopOnTouch = true;
@@ -90,7 +90,7 @@ public abstract class CBaseForm : MonoBehaviour
 			return;
 
 		Visible = false;
-		if (!m_bCloseDestroyed)
+		if (m_bCloseDestroyed)
 		{
 			g_Func.DestroyAndGC(m_oShow, false);
 			m_oShow = null;

@@ -14,7 +14,6 @@ public class CBlackMaskForm : CBaseForm
 	public override void OnCreateDo()
 	{
 		mbShowOnTopOnTouch = false;
-		m_bCloseDestroyed = true;
 	}
 
 	public override void OnShowStateChange()

@@ -22,7 +22,6 @@ public class CFollowNpc : TBaseNpc
 	public byte PosOrder;					// 排列順序
 	public bool Used = false;				// 欄位使用中
 	public int MasterID;
-	public string Name = string.Empty;
 	public byte Lv;
 	public int Exp;
 	public byte Degree;						// 轉生
@@ -61,6 +60,7 @@ public class CFollowNpc : TBaseNpc
 	public TEquip[] Equips;					// 裝備 1~6
 	public bool bIsAdjPosHourse = false;	// 騎乘時主人名字要上移
 
+	private string m_strName = string.Empty;
 	private CBasePlayer m_cMaster;
 	private CBasePlayer m_cRidingMaster;
 	private bool m_bVisible = false;
@@ -72,6 +72,18 @@ public class CFollowNpc : TBaseNpc
 	public CBasePlayer MyMaster
 	{
 		get { return m_cMaster; }
+	}
+
+	/// <summary> 名字 (改名時地圖上的名字跟著改) </summary>
+	public string Name
+	{
+		get { return m_strName; }
+		set
+		{
+			m_strName = value;
+			if (m_cShowObj != null)
+				m_cShowObj.SetRoleName(value, E_HumKind.MapNpc);
+		}
 	}
 
 	/// <summary> 騎乘中的主人 </summary>
@@ -487,16 +499,15 @@ public class CFollowNpc : TBaseNpc
 	}
 
 	/// <summary>
-	/// 走回主人身邊, 回傳目的地
+	/// 回到主人身邊休息, 回傳目的地 (地圖上只顯示出戰與騎乘的隨從, 同 CBasePlayer.SetFNpcUnVisible)
 	/// </summary>
 	public TPoint WalkBackToMaster()
 	{
 		if (m_cMaster == null)
 			return TPoint.zero;
-		TPoint tBack = GetBackPos();
-		if (m_cShowObj != null && m_cRidingMaster == null)
-			m_cShowObj.Movement(tBack.x, tBack.y, C_FollowSpeedLv);
-		return tBack;
+		if (m_cRidingMaster == null)
+			Visible = false;
+		return GetBackPos();
 	}
 
 	/// <summary>

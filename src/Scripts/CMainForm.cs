@@ -55,7 +55,6 @@ public class CMainForm : CBaseForm
 	public override void OnCreateDo()
 	{
 		mbShowOnTopOnTouch = false;
-		m_bCloseDestroyed = true;
 
 		m_LabName = FindShowComp<UILabel>("Label_Name");
 		m_LabLv = FindShowComp<UILabel>("Label_Lv");

@@ -25,7 +25,6 @@ public class CUI_FightBottom : CBaseForm
 	public override void OnCreateDo()
 	{
 		mbShowOnTopOnTouch = false;
-		m_bCloseDestroyed = true;
 	}
 
 	public override void OnShowStateChange()

@@ -202,7 +202,7 @@ public class CUI_GuildForm : CBaseForm
 		g_Func.SetLabelShow(g_Func.GetChildComponent<UILabel>(goRow, "Label_Lv"), tMember.Lv.ToString());
 		g_Func.SetLabelShow(g_Func.GetChildComponent<UILabel>(goRow, "Label_Donate"), tMember.DonateValue.ToString());
 		g_Func.SetLabelShow(g_Func.GetChildComponent<UILabel>(goRow, "Label_WinNum"), WL.GameManager.PkManager.GetTotalWinNum(tMember.ID).ToString());
-		g_Func.SetLabelShow(g_Func.GetChildComponent<UILabel>(goRow, "Label_State"), (tMember.OnState_Kind != 0) ? "上線" : "離線");
+		g_Func.SetLabelShow(g_Func.GetChildComponent<UILabel>(goRow, "Label_State"), (tMember.OnState_Kind == (byte)E_OnState.E_Online) ? "上線" : "離線");
 		g_Func.SetGOActive(g_Func.FindObjChild(goRow, "Select"), bSelect || tMember.ID == m_iSelectPID);
 		int iPID = tMember.ID;
 		UIButton cBtn = goRow.GetComponent<UIButton>();

@@ -401,8 +401,9 @@ public class CUI_Login : MonoBehaviour
 		List<string> tTexts = new List<string>();
 		for (int i = 0; i < m_tRoleList.Count; i++)
 			tTexts.Add(m_tRoleList[i].Name + " Lv" + m_tRoleList[i].Lv);
-		BuildButtons(m_goRoleItem, m_tRoleObjs, tTexts, "OnClickRole");
+		// 先顯示角色部份 : 隱藏中的按鈕找不到名字的標籤
 		ShowPart(m_goRolePart);
+		BuildButtons(m_goRoleItem, m_tRoleObjs, tTexts, "OnClickRole");
 		SelectRole(0);
 	}
 

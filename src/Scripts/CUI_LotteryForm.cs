@@ -1,15 +1,21 @@
+using UnityEngine;
 using Game.Data;
 using Game.Logic;
 using Game.PacketType;
 using Game.Utility;
 
 /// <summary>
-/// 線上抽獎 : 剩餘次數、下次可抽的時間、抽中的獎品
+/// 線上抽獎 : 剩餘次數、下次可抽的時間、可抽到的獎品、抽中的獎品
 /// </summary>
 public class CUI_LotteryForm : CBaseForm
 {
+	private const float C_RollTime = 0.5f;		// 輪流顯示獎品的間隔
+
 	private UISprite[] m_aryRemainPic = new UISprite[COnlineLotteryManager.C_MaxRemainNum + 1];
-	private UILabel m_LabRemainTime, m_LabReward;
+	private UILabel m_LabRemainTime, m_LabReward, m_LabRewardItem;
+	// 輪流顯示到第幾個可抽到的獎品
+	private int m_iRewardIdx = 0;
+	private float m_fRollTime = 0f;
 
 	public override string MyObjName { get { return "Form_Lottery"; } }
 
@@ -21,6 +27,7 @@ public class CUI_LotteryForm : CBaseForm
 			m_aryRemainPic[i] = FindShowComp<UISprite>("Spr_Remain" + i);
 		m_LabRemainTime = FindShowComp<UILabel>("Label_RemainTime");
 		m_LabReward = FindShowComp<UILabel>("Label_Reward");
+		m_LabRewardItem = FindShowComp<UILabel>("Label_RewardItem");
 		LinkBtn("Btn_Close", "Disappear");
 		LinkBtn("Btn_Use", "DoUse");
 	}
@@ -37,6 +44,23 @@ public class CUI_LotteryForm : CBaseForm
 	public bool GetVisible()
 	{
 		return Visible;
+	}
+
+	/// <summary>
+	/// 可抽到的獎品 (122-3 的清單) 輪流顯示
+	/// </summary>
+	void Update()
+	{
+		if (!Visible || FMgr == null)
+			return;
+		m_fRollTime -= Time.deltaTime;
+		if (m_fRollTime > 0f)
+			return;
+		m_fRollTime = C_RollTime;
+		ushort wItemID = FMgr.GetRewardID(ref m_iRewardIdx);
+		if (wItemID != 0)
+			g_Func.SetLabelShow(m_LabRewardItem, DataMgrs.ItemData.GetName(wItemID));
+		m_iRewardIdx++;
 	}
 
 	/// <summary>

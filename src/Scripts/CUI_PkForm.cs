@@ -19,7 +19,7 @@ public class CUI_PkForm : CBaseForm
 	private GameObject m_goNoTreasureSpace, m_goNoTreasureSpace2, m_goResetTreasure, m_goRewardLight, m_goRank10UI, m_goTop10Info;
 	private GameObject m_goBtnPre4, m_goBtnNext4, m_goRank10Item, m_goTop100Item;
 	private UILabel m_LabMyRank, m_LabMyWinNum, m_LabEnergy, m_LabEnergyTime, m_LabResetTime, m_LabPageNum, m_LabReward;
-	private UIToggle m_TogOffLine;
+	private UIToggle m_TogOffLineOn, m_TogOffLineOff;
 	private UISprite[] m_arySprReward = new UISprite[C_RewardNum + 1];
 	private List<GameObject> m_tRank10Rows = new List<GameObject>();
 	private List<GameObject> m_tTop100Rows = new List<GameObject>();
@@ -63,7 +63,14 @@ public class CUI_PkForm : CBaseForm
 		m_LabResetTime = FindShowComp<UILabel>("Label_ResetTime");
 		m_LabPageNum = FindShowComp<UILabel>("Label_PageNum");
 		m_LabReward = FindShowComp<UILabel>("Label_Reward");
-		m_TogOffLine = FindShowComp<UIToggle>("Tog_OffLine");
+		m_TogOffLineOn = FindShowComp<UIToggle>("Tog_OffLineOn");
+		m_TogOffLineOff = FindShowComp<UIToggle>("Tog_OffLineOff");
+		// 離線對戰的開與關 : 同群組的兩個開關, 由 CPkManager 的開關事件送出
+		if (m_TogOffLineOn != null && m_TogOffLineOff != null)
+		{
+			EventDelegate.Set(m_TogOffLineOn.onChange, FMgr.ToggleOffineFightOn);
+			EventDelegate.Set(m_TogOffLineOff.onChange, FMgr.ToggleOffLineFightOff);
+		}
 		for (int i = 1; i <= C_RewardNum; i++)
 		{
 			m_arySprReward[i] = FindShowComp<UISprite>("Spr_Reward" + i);
@@ -79,7 +86,6 @@ public class CUI_PkForm : CBaseForm
 		LinkBtn("Btn_Close", "Disappear");
 		LinkBtn("Btn_Join", "DoJoin");
 		LinkBtn("Btn_Quit", "DoQuit");
-		LinkBtn("Btn_OffLine", "DoSwitchOffLine");
 		LinkBtn("Btn_GetReward", "DoGetReward");
 		LinkBtn("Btn_RegainEnergy", "DoRegainEnergy");
 		LinkBtn("Btn_Rank10", "DoRank10");
@@ -93,6 +99,10 @@ public class CUI_PkForm : CBaseForm
 	{
 		if (!Visible || FMgr == null)
 			return;
+		// 開啟時向伺服器要排行、我的勝場與配對中的玩家
+		FMgr.RequireTop10RankPlayersInfos();
+		FMgr.RequireWinNum();
+		FMgr.RequireQueueInfo();
 		FreshFormInfo();
 		SwitchMatchState(FMgr.IsInPkQueue);
 		SetEnergyShow();
@@ -169,10 +179,15 @@ public class CUI_PkForm : CBaseForm
 		UIHandle.AC_shortMsgForm.showMsg("與PK伺服器的連線中斷", 2f);
 	}
 
+	/// <summary>
+	/// 離線對戰 : 1 開, 2 關
+	/// </summary>
 	public void RefreshOffLineFlag()
 	{
-		if (m_TogOffLine != null && FMgr != null)
-			m_TogOffLine.value = FMgr.OfflineFightFlag != 0;
+		if (m_TogOffLineOn == null || m_TogOffLineOff == null || FMgr == null)
+			return;
+		m_TogOffLineOn.value = FMgr.OfflineFightFlag == 1;
+		m_TogOffLineOff.value = FMgr.OfflineFightFlag == 2;
 	}
 
 	private void DoJoin() { FMgr.JoinPkSequence(); }
@@ -183,14 +198,6 @@ public class CUI_PkForm : CBaseForm
 	private void DoGetReward() { FMgr.SendGetRewardorResetTreasureSpace(); }
 	private void DoRegainEnergy() { FMgr.SendGreenDimondRegainEnergy(); }
 	private void DoRank10() { FMgr.RequireGetReward_Pk_10RankToday(); }
-
-	private void DoSwitchOffLine()
-	{
-		if (FMgr.OfflineFightFlag != 0)
-			FMgr.ToggleOffLineFightOff();
-		else
-			FMgr.ToggleOffineFightOn();
-	}
 	#endregion
 
 	#region 活力

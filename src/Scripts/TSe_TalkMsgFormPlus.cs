@@ -244,17 +244,13 @@ public class TSe_TalkMsgFormPlus : CBaseForm
 	}
 
 	/// <summary>
-	/// 關閉目前的對話
+	/// 關閉目前的對話 (只呼叫關閉的委派 : 時間到的回答已由呼叫者送出)
 	/// </summary>
 	public void OnClickBtn_Close()
 	{
 		CTalkMsg cMsg = EndFirstTalk();
-		if (cMsg == null)
-			return;
-		if (cMsg.CloseDelg != null)
+		if (cMsg != null && cMsg.CloseDelg != null)
 			cMsg.CloseDelg();
-		else if (cMsg.NoDelg != null)
-			cMsg.NoDelg();
 	}
 
 	/// <summary>

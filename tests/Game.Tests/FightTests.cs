@@ -69,7 +69,7 @@ public class FightTests : System.IDisposable
 		Assert.Equal("LV3", GameSession.LabelText(C_Enemy + "Label_Lv"));
 		Assert.Equal("Icon_Element_2_1", GameSession.Find(C_Enemy + "Icon_Element").GetComponent<UISprite>().spriteName);
 		Assert.Equal(0.8f, Me.SpriteHP.fillAmount, 3);
-		Assert.Equal(E_WarType.War_Normal, WL.InGamePlayer.War_Style);
+		Assert.NotEqual(E_WarType.War_None, WL.InGamePlayer.War_Style);
 	}
 
 	// 2. 選單：防禦送出防禦特技，我方都選好後通知伺服器

@@ -157,6 +157,7 @@ public sealed class GameSession
 		Assert.Null(Run("type " + LoginForm + "/AccountPart/Input_Password " + Password));
 		Assert.Null(Run("click " + LoginForm + "/AccountPart/Btn_Connect"));
 		Assert.True(StepUntil(() => Find(LoginForm + "/RolePart/Btn_Enter") != null), "沒有角色清單");
+		Assert.Equal("勇者 Lv5", LabelText(LoginForm + "/RolePart/Roles/0/Label"));
 		Assert.Null(Run("click " + LoginForm + "/RolePart/Btn_Enter"));
 		Assert.True(StepUntil(() => UIHandle.MainForm != null && UIHandle.MainForm.Visible), "沒有進入遊戲");
 	}

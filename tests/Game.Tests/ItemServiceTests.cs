@@ -59,9 +59,24 @@ public class ItemServiceTests
 		Assert.Null(m_Session.Run("click " + Bank + "/BankAbove/1"));
 		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_ToBank"));
 		Assert.NotNull(m_Session.WaitServerRecv("recv type=30 kind=2 bytes=01"));
+		m_Session.ServerInput("send 23 9 b:1 b:3");
 		m_Session.ServerInput("send 30 2 w:31001 b:3 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
-		Assert.True(m_Session.StepUntil(() => GameSession.LabelText(Bank + "/BankDown/1/quant") == "3"));
+		m_Session.ServerInput("send 30 7");
+		Assert.True(m_Session.StepUntil(() => GameSession.LabelText(Bank + "/BankDown/1/quant") == "3" && WL.InGamePlayer.Thing[1].ID == 0 && !UIHandle.UI_BankForm.SaveBtnAnimated));
 		Assert.Equal(31001, WL.InGamePlayer.BankThing[1].ID);
+		// 存走的格子不再是選取的：再按存入只給訊息
+		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_ToBank"));
+		Assert.True(m_Session.StepUntil(() => Shown("請在上方選擇想要儲存的物品"), 3));
+		// 提領 (30-1)；伺服器 30-3 刪除寄存物品後，再按提領只給訊息
+		Assert.Null(m_Session.Run("click " + Bank + "/BankDown/1"));
+		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_ToBody"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=30 kind=1 bytes=01"));
+		m_Session.ServerInput("send 30 3 w:31001 b:3");
+		m_Session.ServerInput("send 30 6");
+		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.BankThing[1].ID == 0 && !UIHandle.UI_BankForm.DrawBtnAnimated));
+		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_ToBody"));
+		Assert.True(m_Session.StepUntil(() => Shown("請在下方選擇想要提領的物品"), 3));
+		Assert.Null(m_Session.WaitServerRecv("recv type=30", 0.5));
 		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_Close1"));
 	}
 

@@ -40,6 +40,11 @@ public class ItemTests
 		Assert.Equal("勇者", GameSession.LabelText(Stuff + "PlayerInfo/Label_PlayerName"));
 		Assert.Equal(WL.InGamePlayer.Gold.ToString(), GameSession.LabelText(Stuff + "Label_Gold"));
 		Assert.Equal("80 / 100", GameSession.LabelText(Stuff + "Hp_bar/Hp_label"));
+		// 5-3 改變生命：開著的視窗跟著更新
+		m_Session.ServerInput("send 5 3 b:25 i:90");
+		Assert.True(m_Session.StepUntil(() => GameSession.LabelText(Stuff + "Hp_bar/Hp_label") == "90 / 100", 3));
+		m_Session.ServerInput("send 5 3 b:25 i:80");
+		Assert.True(m_Session.StepUntil(() => GameSession.LabelText(Stuff + "Hp_bar/Hp_label") == "80 / 100", 3));
 	}
 
 	// 畫面上有這段文字的標籤

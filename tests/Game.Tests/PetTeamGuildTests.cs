@@ -35,6 +35,14 @@ public class PetTeamGuildTests
 		Assert.True(s.StepUntil(() => me.Npc[2].Name == "阿白"));
 		s.ServerInput("send 19 1 i:301");
 		Assert.True(s.StepUntil(() => me.GoFightNpc == me.Npc[2]));
+		// 出戰的寵物畫在地圖上：改名 (15-9) 後名字跟著改，休息 (19-2) 後不再顯示
+		UnityEngine.GameObject goPet = me.Npc[2].CurrentShowObj.gameObject;
+		Assert.True(goPet.activeSelf);
+		s.ServerInput("send 15 9 i:1001 b:2 z:小黑");
+		Assert.True(s.StepUntil(() => goPet.transform.Find("Label").GetComponent<UILabel>().text == "小黑"));
+		s.ServerInput("send 19 2");
+		Assert.True(s.StepUntil(() => me.GoFightNpc == null));
+		Assert.False(goPet.activeSelf);
 		s.ServerInput("send 15 16 b:2 i:1001 i:301");
 		Assert.True(s.StepUntil(() => me.FHorse == me.Npc[2]));
 		s.ServerInput("send 15 17 i:1001");
@@ -46,11 +54,13 @@ public class PetTeamGuildTests
 		Assert.Null(me.GoFightNpc);
 	}
 
-	// 1b. 資料檔 Formula.dat：伺服器送來的寵物 (等級 3、體質 7) 的最大生命照公式算出；物品視窗右箭頭切到牠時顯示 "生命 / 最大生命"
+	// 1b. 資料檔 Formula.dat：伺服器送來的寵物 (等級 3、體質 7) 的最大生命照公式算出；物品視窗右箭頭切到牠時顯示 "生命 / 最大生命"；
+	// 非戰鬥中對牠使用背包的衣服 → 23-17 (隨從 格子)
 	[Fact]
 	public void PetMaxHpFromFormula()
 	{
 		const string Stuff = "UI Root/Form_Equipment/Go_SetActive/StateStuffs/";
+		s.ServerInput("send 23 5 b:1 w:20001 b:1 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
 		s.ServerInput(InitPet(1, 302, "阿黑"));
 		Assert.True(s.StepUntil(() => me.Npc[1] != null && me.Npc[1].ID == 302));
 		Game.Data.COneFormulaData fm = Game.Data.DataMgrs.FormulaData.Current;
@@ -61,6 +71,10 @@ public class PetTeamGuildTests
 		s.Run("click " + Stuff + "Btn_ChangeCharacter/Btn_RightArrow");
 		Assert.Equal("阿黑", GameSession.LabelText(Stuff + "PlayerInfo/Label_PlayerName"));
 		Assert.Equal(me.Npc[1].HP + " / " + me.Npc[1].MaxHp, GameSession.LabelText(Stuff + "Hp_bar/Hp_label"));
+		Assert.True(s.StepUntil(() => me.Thing[1].ID == 20001));
+		s.Run("click UI Root/Form_Equipment/Go_SetActive/Equip/1");
+		s.Run("click UI Root/Form_Main/PopItemInfo/Btn_Use");
+		Assert.NotNull(s.WaitServerRecv("recv type=23 kind=17 bytes=01 01"));
 		UIHandle.UI_ItemForm.Disappear();
 		s.ServerInput("send 15 2 i:1001 b:1");
 		Assert.True(s.StepUntil(() => me.Npc[1] == null || me.Npc[1].ID == 0));
@@ -148,6 +162,13 @@ public class PetTeamGuildTests
 		s.ServerInput("send 14 4 i:2003");
 		Assert.True(s.StepUntil(() => GameSession.Find(Row + "Label_Name") == null));
 		Assert.Equal(0, WL.GameManager.FriendManager.CurrentFriendNum);
+		// 不回答：10 秒後只送忙碌 (3)，不再送拒絕 (2)
+		s.ServerInput("send 14 2 i:2003");
+		Assert.True(s.StepUntil(() => WL.GameManager.FriendManager.RequestID == 2003));
+		for (int i = 0; i < 11 * 60; i++) s.Player.Step();
+		Assert.NotNull(s.WaitServerRecv("recv type=14 kind=2 bytes=D3 07 00 00 03"));
+		Assert.Null(s.WaitServerRecv("recv type=14 kind=2 bytes=D3 07 00 00 02", 1));
+		Assert.Null(GameSession.Find("UI Root/Form_TalkMsg/Label_Msg"));
 	}
 
 	// 飄浮的短訊息中有這一句
@@ -170,7 +191,12 @@ public class PetTeamGuildTests
 		Assert.True(s.StepUntil(() => UIHandle.UI_GuildForm.Visible));
 		Assert.Equal("義勇軍", GameSession.LabelText(Form + "Label_OrgName"));
 		Assert.Equal("阿強", GameSession.LabelText(Row + "Label_Name"));
+		// 39-2 的成員先是離線 (3)；39-61 上線 (0) 後點選成員時更新
+		Assert.Equal("離線", GameSession.LabelText(Row + "Label_State"));
+		s.ServerInput("send 39 61 i:2005 b:0");
+		Assert.True(s.StepUntil(() => WL.GameManager.OrganManager.IsOnline(2005)));
 		s.Run("click " + Row.TrimEnd('/'));
+		Assert.Equal("上線", GameSession.LabelText(Row + "Label_State"));
 		s.Run("click " + Form + "Btn_Deputy");
 		Assert.NotNull(s.WaitServerRecv("recv type=39 kind=13 bytes=D5 07 00 00"));
 		s.Run("click " + Form + "Btn_Expel");
@@ -238,6 +264,16 @@ public class PetTeamGuildTests
 		if (UIHandle.UI_PkForm.Visible) UIHandle.UI_PkForm.Disappear();
 		s.Run("click UI Root/Form_Main/Menu/Btn_PK");
 		Assert.True(s.StepUntil(() => UIHandle.UI_PkForm.Visible));
+		// 開啟時要排行 (183-7)、我的勝場 (183-18) 與配對中的玩家 (183-3)
+		Assert.NotNull(s.WaitServerRecv("recv type=183 kind=7 bytes="));
+		Assert.NotNull(s.WaitServerRecv("recv type=183 kind=18 bytes="));
+		Assert.NotNull(s.WaitServerRecv("recv type=183 kind=3 bytes="));
+		// 離線對戰：點「關」送 183-17 (2)，伺服器回 2 後只有「關」勾選
+		s.Run("click " + Form + "Tog_OffLineOff");
+		Assert.NotNull(s.WaitServerRecv("recv type=183 kind=17 bytes=02"));
+		s.ServerInput("send 183 17 b:2");
+		Assert.True(s.StepUntil(() => WL.GameManager.PkManager.OfflineFightFlag == 2));
+		Assert.Equal(new[] { false, true }, new[] { GameSession.Find(Form + "Tog_OffLineOn").GetComponent<UIToggle>().value, GameSession.Find(Form + "Tog_OffLineOff").GetComponent<UIToggle>().value });
 		s.ServerInput("send 183 12 b:1 b:5");
 		Assert.True(s.StepUntil(() => GameSession.LabelText(Form + "Label_Energy") == "5"));
 		s.Run("click " + Form + "Btn_Join");

@@ -107,6 +107,23 @@ public class ShopTests
 		Assert.True(m_S.StepUntil(() => System.Array.Exists(Object.FindObjectsOfType<UILabel>(), l => l.text == "卡已用過")));
 	}
 
+	// 8. 愛心精靈盒 (30101)：商城開過後關閉 (視窗刪除)，使用物品 → 商城重新建立並開在第 6 頁
+	[Fact]
+	public void HeartBoxOpensMallOnTab6()
+	{
+		m_S.Run("click " + Shop + "Btn_close_s");
+		m_S.ServerInput("send 23 5 b:1 w:30101 b:1 b:0 b:0 b:0 i:0 w:0 w:0 i:0 i:0 b:0 b:0 w:0 w:0");
+		Assert.True(m_S.StepUntil(() => WL.InGamePlayer.Thing[1].ID == 30101));
+		if (!UIHandle.UI_ItemForm.Visible)
+			m_S.Run("click UI Root/Form_Main/Menu/Btn_Item");
+		Assert.True(m_S.StepUntil(() => UIHandle.UI_ItemForm.Visible));
+		m_S.Run("click UI Root/Form_Equipment/Go_SetActive/Equip/1");
+		m_S.Run("click UI Root/Form_Main/PopItemInfo/Btn_Use");
+		Assert.True(m_S.StepUntil(() => UIHandle.UI_ShopForm.Visible && GameSession.Find(Shop + "title_botton2/Toggle_shopTab_6").GetComponent<UIToggle>().value));
+		Assert.False(UIHandle.UI_ItemForm.Visible);
+		m_S.Run("click " + Shop + "title_botton2/Toggle_shopTab_5");
+	}
+
 	// 7. 主畫面的廣告鈕 → 商城廣告 → 前往商城；交易所鈕 → 交易所 → 物品交易
 	[Fact]
 	public void AdvertOpensMallAndTradeHubOpensTradeItem()

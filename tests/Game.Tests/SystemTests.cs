@@ -146,8 +146,8 @@ public class SystemTests
 		Assert.True(m_cSession.StepUntil(() => !OnScreen("組隊中，不可自動練功"), 5));
 	}
 
-	// 線上抽獎：任務 12051 完成後主畫面出現抽獎鈕；122-1 剩 2 次、已累積 60 分 (每 180 分一次)；
-	// 開視窗看次數與時間，抽一次送 122-2，122-2 回來顯示獎品
+	// 線上抽獎：任務 12051 完成後主畫面出現抽獎鈕；122-1 剩 2 次、已累積 60 分 (每 180 分一次)；122-3 獎品清單；
+	// 開視窗看次數、時間與輪流顯示的獎品，抽一次送 122-2，122-2 回來顯示獎品
 	[Fact]
 	public void OnlineLotteryShowsDrawsAndReward()
 	{
@@ -158,12 +158,16 @@ public class SystemTests
 		m_cSession.ServerInput("send 122 1 b:2 w:180 w:60");
 		Assert.True(m_cSession.StepUntil(() => GameSession.LabelText(Root + Btn + "/LotteryRedHint/Label_LotteryNum") == "2"));
 		Assert.Equal("Btn_Lottery_Light", GameSession.Find(Root + Btn).GetComponent<UISprite>().spriteName);
+		m_cSession.ServerInput("send 122 3 w:31001 b:3 w:30001 b:1");
 		Click(Btn);
 		Assert.True(m_cSession.StepUntil(() => Shown("Form_Lottery/Spr_Remain2")));
 		Assert.False(Shown("Form_Lottery/Spr_Remain3"));
 		string strStart = GameSession.LabelText(Root + "Form_Lottery/Label_RemainTime");
 		Assert.Matches("^01:59:5[89]$", strStart);
 		Assert.True(m_cSession.StepUntil(() => string.CompareOrdinal(GameSession.LabelText(Root + "Form_Lottery/Label_RemainTime"), strStart) < 0, 2));
+		// 122-3 的獎品清單輪流顯示
+		Assert.True(m_cSession.StepUntil(() => GameSession.LabelText(Root + "Form_Lottery/Label_RewardItem") == "草藥", 2));
+		Assert.True(m_cSession.StepUntil(() => GameSession.LabelText(Root + "Form_Lottery/Label_RewardItem") == "藥水", 2));
 		Click("Form_Lottery/Btn_Use");
 		Assert.NotNull(m_cSession.WaitServerRecv("recv type=122 kind=2"));
 		m_cSession.ServerInput("send 122 2 w:34443 b:3");

@@ -418,6 +418,8 @@ namespace Game.Logic
 			}
 			if (CMainForm.Instance != null)
 				CMainForm.Instance.RefreshAllPlayerInfo();
+			// 開著的物品視窗也更新 (CGame.InvokeRenewPlayerInfo)
+			WL.GameManager.Invoke("InvokeRenewPlayerInfo", 0f);
 		}
 		#endregion
 

@@ -69,7 +69,7 @@ namespace Game.Type {
 
 	//購買後存放位置
 	public enum E_ItemSaveKind : byte {
-		ToHouse = 1,		//直接放到家裡
+		ToHouse = 0,		//直接放到家裡 (傢俱, 同 CItemDataManager.IsCanPutInHome)
 	}
 
 	//物品特殊能力 (物品資料 SpecialAbility 欄)
@@ -252,7 +252,7 @@ namespace Game.Type {
 	//戰鬥狀態
 	public enum E_WarType : byte {
 		War_None = 0,
-		War_Normal = 1,			//一般戰鬥
+		War_Normal = 0,			//非戰鬥中 (同 War_None, 戰鬥中的值不為 0)
 		War_PkPlayers = 2,		//玩家 PK
 		War_Guest = 3,			//觀戰
 		War_Join = 4,			//參戰

@@ -186,7 +186,7 @@ namespace Game.Show.UI
 		}
 
 		/// <summary>
-		/// 關閉某一格的底圖與選取 (物品被移走時)
+		/// 關閉某一格的底圖與選取 (物品被移走時) : 連同選取狀態與錢莊要存入/提領的記錄
 		/// </summary>
 		public void ItemBgSprClose(int iIdx)
 		{
@@ -194,6 +194,12 @@ namespace Game.Show.UI
 				return;
 			ItemImage[iIdx].DoSwitchSelectionShow(false);
 			g_Func.SetGOActive(ItemImage[iIdx].BlueBigBGPic, false);
+			if (ItemImage[iIdx].SelectedKind == E_SelKind.SelectForm)
+				ItemImage[iIdx].SelectedKind = E_SelKind.Empty;
+			if (this is CUI_BankForm && iIdx < (this as CUI_BankForm).selectVal.Length)
+				(this as CUI_BankForm).selectVal[iIdx] = false;
+			else if (this is CUI_BankGridForm && iIdx < (this as CUI_BankGridForm).BankVal.Length)
+				(this as CUI_BankGridForm).BankVal[iIdx] = false;
 		}
 
 		/// <summary>
