@@ -252,7 +252,7 @@ namespace Game.Type {
 	//戰鬥狀態
 	public enum E_WarType : byte {
 		War_None = 0,
-		War_Normal = 1,			//一般戰鬥
+		War_Normal = 0,			//非戰鬥中 (同 War_None, 戰鬥中的值不為 0)
 		War_PkPlayers = 2,		//玩家 PK
 		War_Guest = 3,			//觀戰
 		War_Join = 4,			//參戰
