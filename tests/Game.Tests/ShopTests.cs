@@ -64,6 +64,7 @@ public class ShopTests
 		Assert.True(m_S.StepUntil(() => GameSession.LabelText(Shop + "Label_Shoppoint") == "200"));
 		Assert.False(Active(Shop + "ChildUI/Check_Form"));
 		Assert.Contains("[00FF00]購買 藥水2個 成功，扣除綠鑽:100[-]\n[00FF00]剩餘綠鑽:200[-]", GameSession.LabelText("UI Root/Form_Main/ChatMsg/Label_ChatMsg"));
+		Assert.DoesNotContain("傢俱已存放", GameSession.LabelText("UI Root/Form_Main/ChatMsg/Label_ChatMsg"));
 		// 綠鑽不足：開啟儲值視窗
 		m_S.Run("click " + Shop + "title_botton2/Toggle_shopTab_4");
 		m_S.Run("click " + Row + "ShopInfo4/Btn_Buy");
