@@ -89,20 +89,25 @@ public class ShopTests
 		Assert.False(Active(Inside));
 	}
 
-	// 6. 點數卡儲值：商城的儲值鈕 → 九易卡 → 卡號密碼 → 1-1 (卡種、卡號、密碼)；35-3 顯示伺服器的回答
-	[Fact]
-	public void NineCardTopUpSendsCardAndShowsAnswer()
+	// 伺服器告知主角的帳號 (1-4，儲值要用)；商城的儲值鈕 → 選卡種 → 打卡號密碼 → 確定
+	void EnterCard(string strKindBtn, string strSub, string strNo, string strPass)
 	{
-		const string Card = "UI Root/Form_Exchange/Sub_9Card/";
-		// 伺服器告知主角的帳號 (1-4)，儲值要用
+		string strCard = "UI Root/Form_Exchange/" + strSub + "/";
 		m_S.ServerInput("send 1 4 i:1001 s:" + GameSession.Account);
 		Assert.True(m_S.StepUntil(() => WL.InGamePlayer.Account == GameSession.Account));
 		m_S.Run("click " + Shop + "Btn_TopUp");
 		Assert.True(m_S.StepUntil(() => UIHandle.UI_ExchangeForm.Visible));
-		m_S.Run("click UI Root/Form_Exchange/Sub_ChoseKind/2");
-		m_S.Run("type " + Card + "Input_Field 1234567890");
-		m_S.Run("type " + Card + "Input_Pass 0987654321");
-		m_S.Run("click " + Card + "Btn_Model");
+		m_S.Run("click UI Root/Form_Exchange/Sub_ChoseKind/" + strKindBtn);
+		m_S.Run("type " + strCard + "Input_Field " + strNo);
+		m_S.Run("type " + strCard + "Input_Pass " + strPass);
+		m_S.Run("click " + strCard + "Btn_Model");
+	}
+
+	// 6. 點數卡儲值：商城的儲值鈕 → 九易卡 → 卡號密碼 → 1-1 (卡種、卡號、密碼)；35-3 顯示伺服器的回答
+	[Fact]
+	public void NineCardTopUpSendsCardAndShowsAnswer()
+	{
+		EnterCard("2", "Sub_9Card", "1234567890", "0987654321");
 		Assert.NotNull(m_S.WaitServerRecv("recv type=1 kind=1 bytes=03 00 0A 31 32 33 34 35 36 37 38 39 30 0A 30 39 38 37 36 35 34 33 32 31"));
 		Assert.True(m_S.StepUntil(() => UIHandle.UI_ShopForm.Visible && !UIHandle.UI_ExchangeForm.Visible));
 		m_S.ServerInput("send 35 3 b:3 i:0");
@@ -113,15 +118,7 @@ public class ShopTests
 	[Fact]
 	public void MyCardTopUpSendsCard()
 	{
-		const string Card = "UI Root/Form_Exchange/Sub_MyCard/";
-		m_S.ServerInput("send 1 4 i:1001 s:" + GameSession.Account);
-		Assert.True(m_S.StepUntil(() => WL.InGamePlayer.Account == GameSession.Account));
-		m_S.Run("click " + Shop + "Btn_TopUp");
-		Assert.True(m_S.StepUntil(() => UIHandle.UI_ExchangeForm.Visible));
-		m_S.Run("click UI Root/Form_Exchange/Sub_ChoseKind/Btn_MycardCard");
-		m_S.Run("type " + Card + "Input_Field ABCDE12345");
-		m_S.Run("type " + Card + "Input_Pass 5432112345");
-		m_S.Run("click " + Card + "Btn_Model");
+		EnterCard("Btn_MycardCard", "Sub_MyCard", "ABCDE12345", "5432112345");
 		Assert.NotNull(m_S.WaitServerRecv("recv type=1 kind=1 bytes=02 00 0A 41 42 43 44 45 31 32 33 34 35 0A 35 34 33 32 31 31 32 33 34 35"));
 		Assert.True(m_S.StepUntil(() => UIHandle.UI_ShopForm.Visible && !UIHandle.UI_ExchangeForm.Visible));
 	}
