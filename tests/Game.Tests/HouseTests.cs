@@ -82,20 +82,19 @@ public class HouseTests : System.IDisposable
 		return wIdx != 0 && CUtensilManage.Instance.UtensilAry[wIdx] != null ? CUtensilManage.Instance.UtensilAry[wIdx] : null;
 	}
 
-	// 主人點選器具：出現器具選單；旋轉送出 62-3 (新方向)，收回背包 (有空位) 送出 62-2
+	// 主人點選器具 (進住宅時 62-4 放上的木桌)：出現器具選單；旋轉送出 62-3 (新方向)，收回背包 (有空位) 送出 62-2
 	[Fact]
 	public void OwnerRotatesAndGathersFurniture()
 	{
 		GameSession cSession = InHouse();
-		TGdUtensil cFur = Place(cSession, 8, 39001, 35, 45);
-		UICamera.Click(cFur.gameObject);
+		Assert.Null(cSession.Run("click " + C_Piece));
 		Assert.Contains("木桌", GameSession.LabelText(C_FurForm + "/Label"));
 		Assert.Null(cSession.Run("click " + C_FurForm + "/Btn_Rotate"));
-		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=3 bytes=08 00 23 00 00 00 2D 00 00 00 01 00 00 00 01", 3));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=3 bytes=03 00 1E 00 00 00 28 00 00 00 01 00 00 00 01", 3));
 		Assert.Null(GameSession.Find(C_FurForm));
-		UICamera.Click(cFur.gameObject);
+		Assert.Null(cSession.Run("click " + C_Piece));
 		Assert.Null(cSession.Run("click " + C_FurForm + "/Btn_Gather"));
-		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=2 bytes=08 00", 3));
+		Assert.NotNull(cSession.WaitServerRecv("recv type=62 kind=2 bytes=03 00", 3));
 	}
 
 	// 點選器具後按「使用」

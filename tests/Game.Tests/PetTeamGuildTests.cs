@@ -309,7 +309,7 @@ public class PetTeamGuildTests
 		s.Run("click UI Root/Form_Main/Menu/Btn_MapPK");
 		Assert.Equal(E_WarType.War_PkMapNPC, WL.GameManager.JoinFightMnager.JoinType);
 		Assert.True(s.StepUntil(() => FlyMsg("請選擇PK對象")));
-		UICamera.Click(WL.GameManager.HumManage.FindPlayer(2007).Role.gameObject);
+		Assert.Null(s.Run("click Map/Role2007"));
 		Assert.NotNull(s.WaitServerRecv("recv type=11 kind=2 bytes=02 D7 07 00 00 00 00"));
 		s.Run("click UI Root/Form_Main/Menu/Btn_MapPK");
 		Assert.Equal(E_WarType.War_None, WL.GameManager.JoinFightMnager.JoinType);
