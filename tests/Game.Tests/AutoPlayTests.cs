@@ -20,14 +20,20 @@ public class AutoPlayTests
 
 	void Click(string strPath) { Assert.Null(m_cSession.Run("click " + strPath)); }
 
-	// 使用遙控器 (23-76) 開自動練功視窗
-	void Open()
+	// 主畫面的物品鈕開背包，點格子、再點物品資訊的使用鈕
+	void UseBagItem(int iIdx)
 	{
 		if (!UIHandle.UI_ItemForm.Visible)
 			Click("UI Root/Form_Main/Menu/Btn_Item");
 		Assert.True(m_cSession.StepUntil(() => UIHandle.UI_ItemForm.Visible));
-		Click("UI Root/Form_Equipment/Go_SetActive/Equip/1");
+		Click("UI Root/Form_Equipment/Go_SetActive/Equip/" + iIdx);
 		Click("UI Root/Form_Main/PopItemInfo/Btn_Use");
+	}
+
+	// 使用遙控器 (23-76) 開自動練功視窗
+	void Open()
+	{
+		UseBagItem(1);
 		Assert.NotNull(m_cSession.WaitServerRecv("recv type=23 kind=76 bytes=01", 3));
 		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_Form + "Btn_Start") != null), "自動練功視窗沒有出現");
 	}
@@ -173,11 +179,7 @@ public class AutoPlayTests
 		m_cSession.ServerInput("send 22 4 w:4 w:19052 w:60 w:40 b:2 b:8 b:1");
 		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Thing[3].ID == 29001 && GameSession.Find("Map/MapNpc_4") != null, 3));
 		Assert.Equal("採集點", GameSession.LabelText("Map/MapNpc_4/Label"));
-		if (!UIHandle.UI_ItemForm.Visible)
-			Click("UI Root/Form_Main/Menu/Btn_Item");
-		Assert.True(m_cSession.StepUntil(() => UIHandle.UI_ItemForm.Visible));
-		Click("UI Root/Form_Equipment/Go_SetActive/Equip/3");
-		Click("UI Root/Form_Main/PopItemInfo/Btn_Use");
+		UseBagItem(3);
 		Assert.NotNull(m_cSession.WaitServerRecv("recv type=23 kind=11 bytes=03", 3));
 		m_cSession.ServerInput("send 23 17 b:3 b:6");
 		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Equip[6].ID == 29001, 3));

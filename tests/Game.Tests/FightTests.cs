@@ -60,6 +60,19 @@ public class FightTests : System.IDisposable
 
 	void Click(string strPath) { Assert.Null(m_cSession.Run("click " + strPath)); }
 
+	// 結束戰鬥回到地圖，伺服器給主角第 1 隻寵物 (NpcID 301、名字、第 3 件裝備，15-8) 並讓牠出戰 (19-1)
+	void SendOutPet(string strName, ushort wEquip3)
+	{
+		m_cSession.ServerInput("send 11 0 b:1");
+		Assert.True(m_cSession.StepUntil(() => CFightUI.Instance == null && UIHandle.MainForm.Visible), "沒有回到地圖");
+		System.Text.StringBuilder sb = new System.Text.StringBuilder("send 15 8 b:1 w:301 i:100 b:3 i:50 w:20 w:5 w:6 w:7 w:8 w:9 b:0 b:80 b:1 w:0 s:" + strName);
+		for (int i = 0; i < 3; i++) sb.Append(" b:0 i:0");
+		for (int i = 1; i <= 6; i++) sb.Append(" w:" + (i == 3 ? wEquip3 : 0) + " b:0 b:0 b:0 w:0 f:0 b:0 b:0 w:0");
+		m_cSession.ServerInput(sb.Append(" b:0 b:0 b:0 b:0").ToString());
+		m_cSession.ServerInput("send 19 1 i:301");
+		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.GoFightNpc != null && WL.InGamePlayer.GoFightNpc.ID == 301 && WL.InGamePlayer.GoFightNpc.Name == strName));
+	}
+
 	// 1. 戰鬥開始：11-250 換到戰鬥場景，每個戰士一個戰鬥單位 (HP、等級、五行)
 	[Fact]
 	public void FightPacketBuildsBattleScreen()
@@ -124,14 +137,7 @@ public class FightTests : System.IDisposable
 	[Fact]
 	public void PetSkillPickerListsNpcSkills()
 	{
-		m_cSession.ServerInput("send 11 0 b:1");
-		Assert.True(m_cSession.StepUntil(() => CFightUI.Instance == null && UIHandle.MainForm.Visible), "沒有回到地圖");
-		System.Text.StringBuilder sb = new System.Text.StringBuilder("send 15 8 b:1 w:301 i:100 b:3 i:50 w:20 w:5 w:6 w:7 w:8 w:9 b:0 b:80 b:1 w:0 s:小白");
-		for (int i = 0; i < 3; i++) sb.Append(" b:0 i:0");
-		for (int i = 1; i <= 6; i++) sb.Append(" w:" + (i == 3 ? 20002 : 0) + " b:0 b:0 b:0 w:0 f:0 b:0 b:0 w:0");
-		m_cSession.ServerInput(sb.Append(" b:0 b:0 b:0 b:0").ToString());
-		m_cSession.ServerInput("send 19 1 i:301");
-		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.GoFightNpc != null && WL.InGamePlayer.GoFightNpc.ID == 301));
+		SendOutPet("小白", 20002);
 		try
 		{
 			// 寵物 (2,2)：種類 4、NpcID 301、主人 1001
@@ -244,14 +250,7 @@ public class FightTests : System.IDisposable
 	[Fact]
 	public void StatusRowsListPetByName()
 	{
-		m_cSession.ServerInput("send 11 0 b:1");
-		Assert.True(m_cSession.StepUntil(() => CFightUI.Instance == null && UIHandle.MainForm.Visible), "沒有回到地圖");
-		System.Text.StringBuilder sb = new System.Text.StringBuilder("send 15 8 b:1 w:301 i:100 b:3 i:50 w:20 w:5 w:6 w:7 w:8 w:9 b:0 b:80 b:1 w:0 s:阿福");
-		for (int i = 0; i < 3; i++) sb.Append(" b:0 i:0");
-		for (int i = 0; i < 6; i++) sb.Append(" w:0 b:0 b:0 b:0 w:0 f:0 b:0 b:0 w:0");
-		m_cSession.ServerInput(sb.Append(" b:0 b:0 b:0 b:0").ToString());
-		m_cSession.ServerInput("send 19 1 i:301");
-		Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.GoFightNpc != null && WL.InGamePlayer.GoFightNpc.Name == "阿福"));
+		SendOutPet("阿福", 0);
 		try
 		{
 			const string C_Pet = "b:1 b:1 b:4 i:0 w:301 i:1001 b:3 b:2 b:0 b:0 i:60 i:60 w:10 w:10";
