@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Game.Connect;
 using Game.Utility;
 
 /// <summary>
@@ -40,6 +41,28 @@ public class CUI_ChatMsgForm : MonoBehaviour
 		m_LabPrivateName = g_Func.GetChildComponent<UILabel>(gameObject, "Label_PrivateName");
 		GameObject goContent = g_Func.FindObjChild(gameObject, "Content");
 		m_goContent = (goContent != null) ? goContent : gameObject;
+	}
+
+	void Update()
+	{
+		// 取出收到的聊天與系統訊息 : [種類, 發話者ID, 文字], 種類 0 為系統訊息
+		List<string> tBuff = WL.GameManager.ChatListBuff;
+		if (tBuff.Count == 0)
+			return;
+		string[] aryMsg = tBuff.ToArray();
+		tBuff.Clear();
+		WL.GameManager.IsGetChatPack = false;
+		for (int i = 0; i < aryMsg.Length; i++)
+		{
+			int iPos = 0;
+			byte byKind = CBaseConnect.PacketReadOne<byte>(aryMsg[i], ref iPos);
+			int iID = CBaseConnect.PacketReadOne<int>(aryMsg[i], ref iPos);
+			string strMsg = GTransWordsFunc.ToString(aryMsg[i].Substring(iPos));
+			if (byKind == 0)
+				Add(iID, strMsg, 0, 255, 0);
+			else
+				Add(iID, strMsg, 255, 255, 255);
+		}
 	}
 
 	void OnDestroy()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Game.Logic;
 using Game.Type;
 using Game.Utility;
 
@@ -49,6 +50,17 @@ public class CUI_MiniMapForm : CBaseForm
 			AfterAtlasDownloadDo(m_strMapAtlas);
 		else if (WL.GameManager.CheckCanDownload(m_strMapAtlas))
 			WL.CallDownload(m_strMapAtlas, C_MiniMapSubDir, (int)E_PrefabUseType.MiniMap);
+		NowScene.CallAllMiniMapObj();
+	}
+
+	/// <summary>
+	/// 要求 Npc 在小地圖上的標記圖集, 下載完成時由 ShowMNpcObjOnMiniMap 加上標記
+	/// </summary>
+	public void CallMNpcObj(CNpcAction cNpc)
+	{
+		if (m_goMarkTemplate == null || cNpc == null)
+			return;
+		CBaseRoleAction.DoAtlasDownload(m_goMarkTemplate.GetComponent<UISprite>(), cNpc.BodyPicNum, cNpc.ColorTable, E_PrefabUseType.MiniMapObj);
 	}
 
 	/// <summary>

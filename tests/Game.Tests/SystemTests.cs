@@ -98,6 +98,17 @@ public class SystemTests
 		Assert.Equal(101, WL.GameManager.ServerID);
 	}
 
+	// 聊天區：2-1 別人說的話與 23-136 額外空間到期的系統訊息 (綠字) 都顯示在主畫面的聊天區
+	[Fact]
+	public void ChatAndSystemLinesShowInChatArea()
+	{
+		const string Chat = "Form_Main/ChatMsg/Label_ChatMsg";
+		m_cSession.ServerInput("send 2 1 i:2001 z:大家好");
+		m_cSession.ServerInput("send 23 136 b:6");
+		Assert.True(m_cSession.StepUntil(() => (GameSession.LabelText(Root + Chat) ?? "").Contains("[FFFFFF]大家好[-]\n[00FF00]加值空間使用期限已到,空間收回[-]")));
+		Assert.Empty(WL.GameManager.ChatListBuff);
+	}
+
 	// 105-4 問要不要練功，確定送 105-2 並先關 PK (記在 PlayerPrefs)；105-2 開始練功擺出姿勢、頭上顯示練功中；
 	// 105-1 開視窗顯示經驗；解除送 105-3；105-3 解除後 PK 打開回來、頭上的字拿掉
 	[Fact]

@@ -122,19 +122,42 @@ public class WorldTests
 		Assert.True(m_cSession.StepUntil(() => GameSession.Find("Map/Role1001/Emotion") == null, 3));
 	}
 
-	// 主畫面的小地圖鈕開小地圖 : 目前場景的地圖圖集與場景編號，關閉鈕關上
+	// 主畫面的小地圖鈕開小地圖 : 目前場景的地圖圖集與場景編號、地圖 Npc 的標記，關閉鈕關上；
+	// 換場景後，開之前已在的 Npc 與開著時 22-4 進來的 Npc 都有標記
 	[Fact]
 	public void MiniMapShowsCurrentScene()
 	{
-		const string C_Form = "UI Root/Form_MiniMap/";
-		Assert.Null(m_cSession.Run("click UI Root/Form_Main/Menu/Btn_MiniMap"));
-		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_Form + "Spr_Map") != null, 3));
+		const string C_Form = "UI Root/Form_MiniMap/", C_Mark = C_Form + "Spr_Map/Atlas_Role_3001";
+		Cplayer cMain = WL.InGamePlayer;
+		System.Action<int> fnScene = delegate(int iScene)
+		{
+			Send("send 7 0 i:1001 w:" + iScene + " w:6 w:5 b:2", () => cMain.SceneNum == iScene && !WL.GameManager.IsPreparingNextScene && WL.GameManager.InGame && NowScene.CurrMap != null && cMain.Role.transform.parent == NowScene.CurrMap.transform);
+		};
+		System.Action fnOpen = delegate
+		{
+			Assert.Null(m_cSession.Run("click UI Root/Form_Main/Menu/Btn_MiniMap"));
+			Assert.True(m_cSession.StepUntil(() => UIHandle.UI_MiniMapForm.Visible, 3));
+		};
+		fnOpen();
 		UISprite cMap = GameSession.Find(C_Form + "Spr_Map").GetComponent<UISprite>();
 		Assert.True(m_cSession.StepUntil(() => cMap.atlas != null, 3));
 		Assert.Equal("MiniMap_1", cMap.spriteName);
 		Assert.Equal("1", GameSession.LabelText(C_Form + "Label_Scene"));
 		Assert.Null(m_cSession.Run("click " + C_Form + "Btn_Close"));
 		Assert.False(UIHandle.UI_MiniMapForm.Visible);
+		fnScene(10110);
+		fnScene(1);
+		Assert.Null(GameSession.Find(C_Mark));
+		Send("send 22 4 w:6 w:301 w:80 w:40 b:2 b:8 b:1", () => NowScene.MapNpc(6) != null && NowScene.MapNpc(6).CurrentShowObj.BodySprite.atlas != null);
+		fnOpen();
+		Assert.True(m_cSession.StepUntil(() => GameSession.Find(C_Mark) != null, 3));
+		Assert.NotNull(GameSession.Find(C_Mark).GetComponent<UISprite>().atlas);
+		Assert.Null(m_cSession.Run("click " + C_Form + "Btn_Close"));
+		fnScene(10110);
+		fnScene(1);
+		fnOpen();
+		Send("send 22 4 w:6 w:301 w:80 w:40 b:2 b:8 b:1", () => GameSession.Find(C_Mark) != null);
+		Assert.Null(m_cSession.Run("click " + C_Form + "Btn_Close"));
 	}
 
 	// 地上物品 : 23-4 場景物品與 23-3 丟出的物品出現，點一下送 23-2 撿取，伺服器 23-2 移除

@@ -69,6 +69,18 @@ namespace Game.Logic
 			}
 		}
 
+		/// <summary>
+		/// 小地圖要求每個地圖 Npc 的標記
+		/// </summary>
+		public static void CallAllMiniMapObj()
+		{
+			foreach (TMapNpc mNpc in m_tMapNpcs.Values)
+			{
+				if (mNpc != null)
+					UIHandle.UI_MiniMapForm.CallMNpcObj(mNpc.CurrentShowObj);
+			}
+		}
+
 		private static void CreateShowObj(TMapNpc mNpc)
 		{
 			if (CurrMap == null)
@@ -131,6 +143,9 @@ namespace Game.Logic
 			// 已在地圖上時 : 在可視範圍內的載入身體圖
 			if (CurrMap != null)
 				CheckMapNpcShow(CMap.PlayerSeenRect);
+			// 小地圖開著時 : 加上 Npc 標記
+			if (UIHandle.UI_MiniMapForm.Visible)
+				CallAllMiniMapObj();
 		}
 
 		/// <summary>
