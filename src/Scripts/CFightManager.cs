@@ -259,11 +259,23 @@ public class CFightManager : CBaseManage
 			return;
 		if (CFightUI.Instance.FightStausUI == null && m_goStatusUI != null)
 			CFightUI.Instance.FightStausUI = m_goStatusUI.GetComponent<CFightStatusUI>();
-		for (int iCol = 1; iCol <= C_MaxColm; iCol++)
+		// 先放主角 : 隊友依主角在哪一邊列進狀態列
+		for (int iPass = 0; iPass < 2; iPass++)
 		{
-			for (int iRow = 1; iRow <= C_MaxRow; iRow++)
-				ShowFighter(m_aryFighter[iCol, iRow]);
+			for (int iCol = 1; iCol <= C_MaxColm; iCol++)
+			{
+				for (int iRow = 1; iRow <= C_MaxRow; iRow++)
+				{
+					if (iPass == 1 || IsMyPlayer(m_aryFighter[iCol, iRow]))
+						ShowFighter(m_aryFighter[iCol, iRow]);
+				}
+			}
 		}
+	}
+
+	private bool IsMyPlayer(COneFighterInfo cInfo)
+	{
+		return cInfo != null && WL.InGamePlayer != null && cInfo.PID == WL.InGamePlayer.ID && (cInfo.HumanKind == E_HumKind.Player || cInfo.HumanKind == E_HumKind.Players);
 	}
 
 	private void ShowFighter(COneFighterInfo cInfo)

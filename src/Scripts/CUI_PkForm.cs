@@ -157,8 +157,8 @@ public class CUI_PkForm : CBaseForm
 	public void FreshFormInfo()
 	{
 		ShowMyRank();
-		if (WL.InGamePlayer != null && FMgr != null)
-			g_Func.SetLabelShow(m_LabMyWinNum, FMgr.GetTotalWinNum(WL.InGamePlayer.ID).ToString());
+		if (WL.InGamePlayer != null)
+			g_Func.SetLabelShow(m_LabMyWinNum, WL.InGamePlayer.PKWinNum_Total.ToString());
 	}
 
 	public void ShowMyRank()

@@ -246,23 +246,28 @@ public class FightTests : System.IDisposable
 		}
 	}
 
-	// 隊友狀態列：出戰的寵物 (主人 1001) 以牠的名字列出，敵方的怪物不列；沒有自動練功時不顯示自動圖示
+	// 隊友狀態列：站在主角前面幾格的隊友 (5-1 進來的玩家 2005) 與出戰的寵物 (主人 1001，以牠的名字) 都列出，
+	// 敵方的怪物不列；沒有自動練功時不顯示自動圖示
 	[Fact]
-	public void StatusRowsListPetByName()
+	public void StatusRowsListTeamMateAndPet()
 	{
 		SendOutPet("阿福", 0);
+		m_cSession.ServerInput("send 5 1 i:2005 s:阿明 b:1 b:1 b:9 w:" + WL.InGamePlayer.SceneNum + " w:30 w:10 b:2");
+		Assert.True(m_cSession.StepUntil(() => WL.GameManager.HumManage.OtherPlayers.ContainsKey(2005)));
 		try
 		{
 			const string C_Pet = "b:1 b:1 b:4 i:0 w:301 i:1001 b:3 b:2 b:0 b:0 i:60 i:60 w:10 w:10";
-			m_cSession.ServerInput("send 11 250 b:1 b:1 b:0 b:3 " + C_Pet + " " + C_Player + " " + C_Monster);
+			const string C_Mate = "b:1 b:2 b:3 i:2005 w:0 i:0 b:9 b:1 b:1 b:0 i:90 i:90 w:20 w:20";
+			m_cSession.ServerInput("send 11 250 b:1 b:1 b:0 b:4 " + C_Pet + " " + C_Mate + " " + C_Player + " " + C_Monster);
 			Assert.True(m_cSession.StepUntil(() => CFightUI.Instance != null && CFightUI.Instance.GetFighter(3, 1) != null), "戰鬥畫面沒有出現");
 			Assert.NotNull(CFightUI.Instance.FightStausUI);
 			string[] aryNames = Object.FindObjectsOfType<UILabel>().Where(l => l.transform.parent.name == "StatusTemplate(Clone)" && l.name == "Label_Name").Select(l => l.text).ToArray();
-			Assert.Equal(new[] { "阿福" }, aryNames);
+			Assert.Equal(new[] { "阿福", "阿明" }, aryNames);
 			Assert.Null(GameSession.Find("UI Root/FightStatusUI/Spr_AutoPlay"));
 		}
 		finally
 		{
+			m_cSession.ServerInput("send 1 1 i:2005");
 			m_cSession.ServerInput("send 15 2 i:1001 b:1");
 			Assert.True(m_cSession.StepUntil(() => WL.InGamePlayer.Npc[1] == null || WL.InGamePlayer.Npc[1].ID == 0, 3));
 		}

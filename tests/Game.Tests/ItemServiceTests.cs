@@ -49,9 +49,12 @@ public class ItemServiceTests
 		return UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.text == strText);
 	}
 
-	// 29-6 開錢莊，點身上物品、存入 → 30-2；伺服器回 30-2 後寄存格子顯示
-	[Fact]
-	public void BankDepositsSelectedItem()
+	// 29-6 開錢莊，點身上物品、存入 → 30-2；伺服器回 30-2 後寄存格子顯示；
+	// 提領 (30-1) 後伺服器以 30-3 (物品 數量) 或 30-5 (格子 數量) 刪除寄存物品
+	[Theory]
+	[InlineData("send 30 3 w:31001 b:3")]
+	[InlineData("send 30 5 b:1 b:3")]
+	public void BankDepositsAndWithdrawsSelectedItem(string strDelete)
 	{
 		SetBag(31001, 3);
 		m_Session.ServerInput("send 29 6");
@@ -67,11 +70,11 @@ public class ItemServiceTests
 		// 存走的格子不再是選取的：再按存入只給訊息
 		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_ToBank"));
 		Assert.True(m_Session.StepUntil(() => Shown("請在上方選擇想要儲存的物品"), 3));
-		// 提領 (30-1)；伺服器 30-3 刪除寄存物品後，再按提領只給訊息
+		// 提領 (30-1)；伺服器刪除寄存物品後，再按提領只給訊息
 		Assert.Null(m_Session.Run("click " + Bank + "/BankDown/1"));
 		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_ToBody"));
 		Assert.NotNull(m_Session.WaitServerRecv("recv type=30 kind=1 bytes=01"));
-		m_Session.ServerInput("send 30 3 w:31001 b:3");
+		m_Session.ServerInput(strDelete);
 		m_Session.ServerInput("send 30 6");
 		Assert.True(m_Session.StepUntil(() => WL.InGamePlayer.BankThing[1].ID == 0 && !UIHandle.UI_BankForm.DrawBtnAnimated));
 		Assert.Null(m_Session.Run("click " + Bank + "/Bg_Bank/Btn_ToBody"));
@@ -281,20 +284,24 @@ public class ItemServiceTests
 		Assert.Equal(0, UIHandle.UI_ItemForm.mbyPortableWarehouseIdx);
 	}
 
-	// 使用武器針線包 (34170) 開武器造型的針線包視窗，確定時問要不要用武器針線包，取消後關閉
+	// 使用武器針線包 (34170) 開武器造型的針線包視窗，拖造型 (確認) 與數值武器到格子，確定時問要不要用武器針線包 → 23-105
 	[Fact]
-	public void WeaponSewingKitOpensWeaponMode()
+	public void WeaponSewingKitSewsWeapons()
 	{
 		const string Sewing = "UI Root/Form_SewingKit/Go_SetActive/";
-		SetBag((41, 34170, 1));
+		SetBag((41, 34170, 1), (42, 21001, 1), (43, 21002, 1));
 		UseItem(41);
 		Assert.True(m_Session.StepUntil(() => GameSession.Find(Sewing + "Btn_Confirm") != null, 3));
 		Assert.Equal("造型武器", GameSession.LabelText(Sewing + "Label_ModelingItem"));
 		Assert.Equal("數值武器", GameSession.LabelText(Sewing + "Label_NumericalItem"));
+		Assert.Null(m_Session.Run("drag " + Sewing + "SewingKit/42 " + Sewing + "1"));
+		Confirm();
+		Assert.Null(m_Session.Run("drag " + Sewing + "SewingKit/43 " + Sewing + "2"));
+		Assert.Equal("21002", GameSession.Find(Sewing + "2").GetComponent<UISprite>().spriteName);
 		Assert.Null(m_Session.Run("click " + Sewing + "Btn_Confirm"));
 		Assert.True(m_Session.StepUntil(() => (GameSession.LabelText("UI Root/Form_WarningMsg/Label_Msg") ?? "").EndsWith("確定使用武器針線包?"), 3));
-		Assert.Null(m_Session.Run("click UI Root/Form_WarningMsg/Btn_No"));
-		Assert.Null(m_Session.Run("click " + Sewing + "Btn_Close"));
+		Assert.Null(m_Session.Run("click UI Root/Form_WarningMsg/Btn_Yes"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=23 kind=105 bytes=01 29 2B 2A", 3));
 		Assert.False(UIHandle.SewingKitForm.Visible);
 	}
 

@@ -128,7 +128,8 @@ public class ItemTests
 		Assert.Equal(31001, UIHandle.UI_HotKeyForm.GetHotKeyAry(2).ID);
 	}
 
-	// 快捷列第 1 格拖到第 4 格 → 40-1 清掉兩格、放進第 4 格；物品視窗的快捷格 4 拖到背包 → 40-1 清掉第 4 格
+	// 快捷列第 1 格拖到第 4 格 → 40-1 清掉兩格、放進第 4 格；物品視窗的快捷格 4 拖到背包 → 40-1 清掉第 4 格；
+	// 背包的物品拖到快捷格 → 40-1 放進那一格
 	[Fact]
 	public void HotKeyDragMovesAndClears()
 	{
@@ -144,6 +145,13 @@ public class ItemTests
 		Assert.Null(m_Session.Run("drag " + Form + "HotArea/ItemFormHotKey_4 " + Form + "Equip/7"));
 		Assert.NotNull(m_Session.WaitServerRecv("recv type=40 kind=1 bytes=00 00 00 01 04", 3));
 		Assert.Equal(0, UIHandle.UI_HotKeyForm.GetHotKeyAry(4).ID);
+		// 背包的物品拖到主畫面快捷列第 2 格、物品視窗的快捷格 5 → 40-1 放進那一格
+		int iIdx = WL.GameManager.ThingManage.FindIDX(30001, false);
+		Assert.Null(m_Session.Run("drag " + Form + "Equip/" + iIdx + " " + Hot + "2"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=40 kind=1 bytes=01 31 75 01 02", 3));
+		Assert.Null(m_Session.Run("drag " + Form + "Equip/" + iIdx + " " + Form + "HotArea/ItemFormHotKey_5"));
+		Assert.NotNull(m_Session.WaitServerRecv("recv type=40 kind=1 bytes=01 31 75 01 05", 3));
+		Assert.Equal(30001, UIHandle.UI_HotKeyForm.GetHotKeyAry(5).ID);
 	}
 
 	// 背包格子拖到第 7 格 → 23-10 (來源 數量 目標)；伺服器的 23-10 把物品搬過去

@@ -254,7 +254,7 @@ public class PetTeamGuildTests
 		Assert.False(UIHandle.UI_CreateGuildForm.Visible);
 	}
 
-	// 8. 世界PK：主畫面的 PK 鈕開 PK 視窗；活力、報名與取消配對 (183-1、183-2，配對中頭上顯示等待)、排行、領寶箱
+	// 8. 世界PK：主畫面的 PK 鈕開 PK 視窗；活力、我的勝場、報名與取消配對 (183-1、183-2，配對中頭上顯示等待)、排行、領寶箱
 	[Fact]
 	public void WorldPk()
 	{
@@ -276,6 +276,9 @@ public class PetTeamGuildTests
 		Assert.Equal(new[] { false, true }, new[] { GameSession.Find(Form + "Tog_OffLineOn").GetComponent<UIToggle>().value, GameSession.Find(Form + "Tog_OffLineOff").GetComponent<UIToggle>().value });
 		s.ServerInput("send 183 12 b:1 b:5");
 		Assert.True(s.StepUntil(() => GameSession.LabelText(Form + "Label_Energy") == "5"));
+		// 183-5 我的勝場 12、排名 5
+		s.ServerInput("send 183 5 i:1001 i:12 w:3 i:5");
+		Assert.True(s.StepUntil(() => GameSession.LabelText(Form + "Label_MyWinNum") == "12"));
 		s.Run("click " + Form + "Btn_Join");
 		Assert.NotNull(s.WaitServerRecv("recv type=183 kind=1 bytes=E9 03 00 00"));
 		s.ServerInput("send 183 1 i:1001");

@@ -210,7 +210,10 @@ namespace Game.Logic
 			ushort wID = BankThing[byIdx].ID;
 			BankThing[byIdx].DelItem(byQuant);
 			if (BankThing[byIdx].Quant == 0)
+			{
 				SetAreaHead(byIdx, wID, 0);
+				UIHandle.UI_BankForm.BankGrid.ItemBgSprClose(byIdx);
+			}
 			RefreshBankForm();
 		}
 

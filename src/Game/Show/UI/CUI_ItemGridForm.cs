@@ -259,7 +259,7 @@ namespace Game.Show.UI
 		}
 
 		/// <summary>
-		/// 拖曳結束 : 放在背包格子上為移動物品, 放在錢莊格子上為存入錢莊
+		/// 拖曳結束 : 放在背包格子上為移動物品, 放在錢莊格子上為存入錢莊, 放在快捷格上為設定快捷鍵
 		/// </summary>
 		protected virtual void onDragEnd(GameObject go, CustomDragDropItem TargetItem = null)
 		{
@@ -291,6 +291,11 @@ namespace Game.Show.UI
 					break;
 				case E_Itemkind.SewingItem:
 					UIHandle.SewingKitForm.DropToSewingKitForm(bySrc, TargetItem.iTag);
+					break;
+				case E_Itemkind.HotKey:
+					// 快捷格的編號在名字最後 (主畫面 "1"~"6", 背包 "ItemFormHotKey_1"~)
+					string strHot = TargetItem.gameObject.name;
+					UIHandle.UI_HotKeyForm.SetHotKey(E_HotKeyKind.HotKey_Item, WL.InGamePlayer.Thing[bySrc].ID, int.Parse(strHot.Substring(strHot.LastIndexOf('_') + 1)));
 					break;
 			}
 		}
