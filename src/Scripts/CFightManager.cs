@@ -273,7 +273,8 @@ public class CFightManager : CBaseManage
 		}
 	}
 
-	private bool IsMyPlayer(COneFighterInfo cInfo)
+	// 是不是主角自己
+	public bool IsMyPlayer(COneFighterInfo cInfo)
 	{
 		return cInfo != null && WL.InGamePlayer != null && cInfo.PID == WL.InGamePlayer.ID && (cInfo.HumanKind == E_HumKind.Player || cInfo.HumanKind == E_HumKind.Players);
 	}
@@ -308,7 +309,7 @@ public class CFightManager : CBaseManage
 		COneFighterInfo cInfo = GetFighterInfo(byCol, byRow);
 		if (cInfo == null)
 			return;
-		if (WL.InGamePlayer != null && cInfo.PID == WL.InGamePlayer.ID && (cInfo.HumanKind == E_HumKind.Player || cInfo.HumanKind == E_HumKind.Players))
+		if (IsMyPlayer(cInfo))
 		{
 			if (CFightUI.Instance != null)
 				CFightUI.Instance.RevFlee(byCol);
@@ -807,7 +808,7 @@ public class CFightManager : CBaseManage
 		CAutoPlayManager cAuto = Flags.AutoPlay;
 		if (cInfo == null || WL.InGamePlayer == null || cAuto == null || !cAuto.IsWorking)
 			return;
-		if (cInfo.PID == WL.InGamePlayer.ID && (cInfo.HumanKind == E_HumKind.Player || cInfo.HumanKind == E_HumKind.Players))
+		if (IsMyPlayer(cInfo))
 			cAuto.PlayerDieCnt++;
 		else if (cInfo.MasterID == WL.InGamePlayer.ID && cInfo.HumanKind == E_HumKind.FNPC)
 			cAuto.FNpcDieCnt++;

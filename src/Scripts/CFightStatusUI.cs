@@ -80,7 +80,7 @@ public class CFightStatusUI : MonoBehaviour
 			for (byte byRow = 1; byRow <= 4; byRow++)
 			{
 				COneFighterInfo cInfo = WL.GameManager.FightManage.GetFighterInfo(byMyCol, byRow);
-				if (cInfo != null && (cInfo.HumanKind == E_HumKind.Player || cInfo.HumanKind == E_HumKind.Players) && cInfo.PID == WL.InGamePlayer.ID)
+				if (WL.GameManager.FightManage.IsMyPlayer(cInfo))
 					return (byMyCol <= 2) == (byCol <= 2);
 			}
 		}
