@@ -1586,6 +1586,7 @@ public partial class CUtensilManage : MonoBehaviour
             MsgIdx2 = makingIdx;
             if (compoundData.BluePrint != 0)
             {
+                BluePrintKind = 0;
                 BluePrintIdx = InGamePlayer.FindItem(compoundData.BluePrint, 0);
                 if (BluePrintIdx != 0)
                 {
@@ -1848,7 +1849,9 @@ public partial class CUtensilManage : MonoBehaviour
         FurnitureAry[furIdx].Direction = CBaseConnect.PacketReadOne<byte>(strPacket, ref iPos);
         FurnitureAry[furIdx].FloorIdx = CBaseConnect.PacketReadOne<byte>(strPacket, ref iPos);
         FurnitureAry[furIdx].UseStatus = 0;
+        rdRE_Furniture furRd = FurnitureAry[furIdx];
         DelUtensil(furIdx);
+        FurnitureAry[furIdx] = furRd;
         ushort utensilIdx = AddUtensil(FurnitureAry[furIdx], furIdx);
         if (utensilIdx > 0)
         {
