@@ -146,10 +146,10 @@ public class CUI_HotKeyForm : CBaseForm
                         CTCY_EquipImage.HandleCreate(ref Go_HotKeyDragControl[i],
                             E_FormType.HotKey, Go_HotKeys[i], i,
                             E_Itemkind.HotKey, true, true);
-                        cddi = go_HotKeyGrid.GetComponent<CustomDragDropItem>();
+                        cddi = Go_HotKeys[i].GetComponent<CustomDragDropItem>();
                         if (cddi == null)
                         {
-                            cddi = go_HotKeyGrid.AddComponent<CustomDragDropItem>();
+                            cddi = Go_HotKeys[i].AddComponent<CustomDragDropItem>();
                         }
                         cddi.cloneOnDrag = true;
                         cddi.SetItemInfo(i, Go_HotKeyDragControl[i], E_FormType.HotKey);
@@ -780,6 +780,7 @@ public class CUI_HotKeyForm : CBaseForm
                         if (OneItem.Kind == (int)E_Itemkind.FightItem)
                         {
                             Game.Logic.UIHandle.AC_shortMsgForm.showMsg("[ " + OneItem.Name.ToString() + " ]僅能在戰鬥中使用", 1.5f);
+                            return bFightCaller;
                         }
                         #region 非戰鬥中使用道具
                         if (DataMgrs.ItemData.IsTrafficExchangeItem(SkillID))
@@ -1428,6 +1429,7 @@ public class CUI_HotKeyForm : CBaseForm
                         else
                         {
                             HotSprits[byIdx].spriteName = "icon_sk" + i.ToString() + "s";
+                            HotKeyAry[m_iCurrentPage, byIdx].IsCanUse = true;
                         }
                         if (Game.Logic.UIHandle.UI_ItemForm.HotSprits[byIdx] != null)
                         {
