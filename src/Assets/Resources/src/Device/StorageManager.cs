@@ -303,6 +303,8 @@ CBaseConnect.WordToChar(FurIdx)
     /// <param name="ii"></param>
     public void ClearEmptyCBoardItem(int ii)
     {
+        if (CupBoardItem[ii] == null)
+            return;
         CupBoardItem[ii].Clear();
         CupBoardItem[ii].ID = 0;
         CupBoardItem[ii].Quant = 0;
@@ -574,6 +576,7 @@ CBaseConnect.WordToChar(FurIdx)
         {
             if (SelectedVal[i] == true)
             {
+                iNIdx = 0;
                 for (int k = iPtFromIdx; k <= 10; ++k)
                 {
                     if (!isPut[k])
@@ -583,6 +586,7 @@ CBaseConnect.WordToChar(FurIdx)
                     }
                 }
 
+                if (iNIdx == 0) return;
                 if (!DoSaveItem(i, iNIdx)) return;
                 isPut[iNIdx] = true;
                 iPtFromIdx = iNIdx + 1;
