@@ -1711,7 +1711,7 @@ public class CFightUnit : CBaseClientObj
 		}
 
 
-		if(FightRoleAct != null)
+		if(FightRoleAct != null && (wSkillID != 0 || StatusColorID == 0))
 		{
 			FightRoleAct.ChangeSpriteColor(clrColor); //  change color
 		}
