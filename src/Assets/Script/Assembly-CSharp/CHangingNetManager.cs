@@ -218,6 +218,7 @@ public class CHangingNetManager : CBaseManage {
             StartHangingNetPose(iPID, wAtk, wMAtk);
         }
         else {
+            mUseHangingNetPIDList2.Remove(iPID);
             ReleaseHangingNetPose(iPID);
         }
     }
