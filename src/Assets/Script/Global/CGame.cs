@@ -272,7 +272,7 @@ public class CGame : MonoBehaviour
 				m_AtlasManager = obj.GetComponent<CAtlasManager>();
 				if (!m_AtlasManager)
 				{
-					obj.AddComponent<CAtlasManager>();
+					m_AtlasManager = obj.AddComponent<CAtlasManager>();
 				}
 			}
 			return m_AtlasManager;
