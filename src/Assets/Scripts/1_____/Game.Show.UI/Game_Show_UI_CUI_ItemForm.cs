@@ -2000,6 +2000,7 @@ namespace Game.Show.UI
         /// </summary>
         private void DoOpenPotenialForm()
         { 
+            byte byWhoPotential = currentPlayer;
             this.Disappear();
             Cplayer mPlayer = WL.InGamePlayer;
             if (mPlayer != null && UIHandle.PotentialEnergyForm != null)
@@ -2021,7 +2022,7 @@ namespace Game.Show.UI
                     WL.GameManager.PotentialEnergyManager.mwQuant = mPlayer.Thing[byThingGridIdx].Quant;
                 }
 
-                UIHandle.PotentialEnergyForm.miWhoPotential = currentPlayer;
+                UIHandle.PotentialEnergyForm.miWhoPotential = byWhoPotential;
                 UIHandle.PotentialEnergyForm.Appear();
             }
         }
