@@ -656,7 +656,7 @@ namespace Game.Type
                 if (m_NoRoleFightSmoke != null)
                 {
                     tXY.y = tXY.y > 0 ? -tXY.y : tXY.y;
-                    m_NoRoleFightSmoke.transform.localPosition = new Vector3(tXY.x, tXY.y, Role.transform.localPosition.z);
+                    m_NoRoleFightSmoke.transform.localPosition = new Vector3(tXY.x, tXY.y, m_NoRoleFightSmoke.transform.localPosition.z);
                 }
                 if (!this.Role || !this.Role.transform)
                 {
@@ -1401,7 +1401,7 @@ namespace Game.Type
                             if (Team.Partner[i].ID > 0)    //伙伴有值
                             {
                                 CBasePlayer hum = WL.GameManager.HumManage.FindPlayer(Team.Partner[i].ID);
-                                if (hum.Role == null)
+                                if (hum == null || hum.Role == null)
                                 {
                                     continue;
                                 }
