@@ -433,6 +433,8 @@ public class CUI_RepairForm : CBaseForm
             
             //舊裝備取消框
             SetGridFocusActive(bySelectRepairIdx, false);
+            mRepairManager.mbyRepairItemIdx = 0;
+            mRepairManager.mwRepairID = 0;
 
             if (CMainForm.Instance != null)
             {
@@ -472,6 +474,8 @@ public class CUI_RepairForm : CBaseForm
         SetSpriteObjActive(m_EquipPic, false);
         //舊裝備取消框
         SetGridFocusActive(bySelectRepairIdx, false);
+        mRepairManager.mbyRepairItemIdx = 0;
+        mRepairManager.mwRepairID = 0;
 
 
         //鎖死物是否閒置
