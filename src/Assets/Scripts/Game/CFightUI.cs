@@ -2560,7 +2560,10 @@ public class CFightUI : MonoBehaviour
                 g_Func.SetGOActive(m_Btn_CancelAutoFight.gameObject, false);
             }
         }
-        AutoSetSkill();
+        if (IsAutoFight)
+        {
+            AutoSetSkill();
+        }
     }
 
     private void ExitGuest()
