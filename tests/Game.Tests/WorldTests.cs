@@ -208,7 +208,7 @@ public class WorldTests
 		Send("send 7 0 i:1001 w:1 w:6 w:5 b:2", () => cMain.SceneNum == 1 && GameSession.Find("Map/Role1001") != null && GameSession.Find("UI Root/Form_Main/Menu/Btn_Item") != null);
 	}
 
-	// 交通工具 : 背包的機車按使用送 15-18，伺服器 15-18 丟出後送 15-10，15-10 騎上並在主畫面顯示，15-14 耐久度；再按使用送 15-13，伺服器 15-13 收回；23-115 騎上、15-11 下來
+	// 交通工具 : 背包的機車按使用送 15-18，伺服器 15-18 丟出後送 15-10，15-10 騎上並在主畫面顯示 (騎著時別人丟出的也放上)，15-14 耐久度；再按使用送 15-13，伺服器 15-13 收回；23-115 騎上、15-11 下來
 	[Fact]
 	public void VehicleFromBagRideAndRecycle()
 	{
@@ -232,6 +232,10 @@ public class WorldTests
 		Assert.Equal(E_Pose.Riding, cMain.Role.CurrPose);
 		Assert.NotNull(GameSession.Find("Map/Role1001/" + CRoleAction.C_ShowTraffic));
 		Assert.True(GameSession.Find(C_Status).activeSelf);
+		// 騎著時別的玩家 (2009) 丟出的機車也放上地圖
+		AddOther(2009, "阿福", 30);
+		Send("send 15 18 b:2 i:2009 w:48007 i:0 i:0", () => CTrafficManage.instance.FindIndex(2009, 48007) > 0);
+		Send("send 1 1 i:2009", () => !WL.GameManager.HumManage.OtherPlayers.ContainsKey(2009));
 		UISlider cBar = GameSession.Find(C_Status + "/Bar_Duration").GetComponent<UISlider>();
 		Send("send 15 14 b:" + iIdx + " i:1001 i:900 w:0", () => cBar.value == 0.5f);
 		fnUse();

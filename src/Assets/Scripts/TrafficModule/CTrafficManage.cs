@@ -957,7 +957,8 @@ public class CTrafficManage : CBaseManage
                 return;
             if (!ItemData.IsTrafficTool(wTrafficID))
                 return;
-            if (WL.InGamePlayer.isTrafficTool != E_TrafficUse.None)
+            CBasePlayer cThrowPPL = WL.GameManager.HumManage.FindPlayer(iPlayerID);
+            if (cThrowPPL != null && cThrowPPL.isTrafficTool != E_TrafficUse.None)
                 return;
 
             TPoint tPntFM = new TPoint();
