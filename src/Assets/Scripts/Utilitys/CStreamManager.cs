@@ -317,7 +317,7 @@ public class CStreamManager : MonoBehaviour {
 
                 if (!string.Equals(FNewSearchName, strObjectName)) {
 
-                    FRetA = GetTObjInStream<T>(FNewSearchName, eCheckType , false );
+                    FRetA = GetTObjInStream<T>(FNewSearchName, eCheckType , bSetDel );
 
                 }
             }
