@@ -608,7 +608,7 @@ public class CHouseForm : MonoBehaviour
         }
         else
         {
-            TGdUtensil component = hoveredObject.GetComponent<TGdUtensil>();
+            TGdUtensil component = (hoveredObject != null) ? hoveredObject.GetComponent<TGdUtensil>() : null;
             if ((component != null) && (this.OriItem != null))
             {
                 CUtensilManage.Instance.DropItemToUtensil(this.OriItem, component.Index);
