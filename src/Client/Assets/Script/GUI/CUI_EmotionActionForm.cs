@@ -288,11 +288,12 @@ public class CUI_EmotionActionForm : CBaseForm
 
         if (mainRole.GoFightNpc != null && mainRole.GoFightNpc.CurrentShowObj != null)
         {
-            if (mainRole.GoFightNpc.CurrentShowObj.CheckCanChangePose(Action, 0) == false)
+            E_Pose npcAction = Action;
+            if (mainRole.GoFightNpc.CurrentShowObj.CheckCanChangePose(npcAction, 0) == false)
             {
-                Action = E_Pose.Stand;
+                npcAction = E_Pose.Stand;
             }
-            mainRole.GoFightNpc.CurrentShowObj.SetPose(Action);
+            mainRole.GoFightNpc.CurrentShowObj.SetPose(npcAction);
             mainRole.GoFightNpc.CurrentShowObj.SetShowDirection((int)mainRole.Role.Direction, null);
         }
 
