@@ -181,7 +181,9 @@ public class CShoppingManager : MonoBehaviour {
 	        }
 		}
 
-        UIHandle.UI_ShopForm.RefreshPoint();
+		if( UIHandle.UI_ShopForm != null ){
+			UIHandle.UI_ShopForm.RefreshPoint();
+		}
 	}
 	/// <summary>
 	///  商店鍛造物品
