@@ -1369,6 +1369,7 @@ public class CAutoPlayManager : CBaseManage
             IsWorking = false;
 
             FCurrSaveVer = 0;
+            FMySaveStr = String.Empty;
 
             for (int iFlag = 1; iFlag <= 7; ++iFlag)
             {
