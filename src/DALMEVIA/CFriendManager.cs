@@ -56,6 +56,7 @@ public class CFriendManager : MonoBehaviour {
         }
 
         this.iNewFriendID = iPID;
+        this.m_fWaitTime = 0.0f;
         UIHandle.Se_TalkMsgFormPlus.SetTalkingHuman(player, true);
         UIHandle.Se_TalkMsgFormPlus.showMsg(DoYesButtonDown, DoNOButtonDown, "我有這個榮幸,可以與你結交好友嗎?", true);
     }
@@ -355,7 +356,7 @@ public class CFriendManager : MonoBehaviour {
 
     public bool IsFriendLeader(int iPID) {
         for (int i = 1; i <= CurrentFriendNum; i++) {
-            CBasePlayer player = WL.GameManager.HumManage.FindPlayer(iPID);
+            CBasePlayer player = WL.GameManager.HumManage.FindPlayer(this.FriendList[i].ID);
             if (player == null) {
                 continue;
             }
