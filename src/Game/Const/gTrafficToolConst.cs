@@ -66,7 +66,9 @@ public static class gTrafficToolConst
     public static readonly int[,] YachtXB = XTable(12, 8);
     public static readonly int[,] YachtYB = YTable(8, 10);
     public static readonly int[,] YachtXB2 = XTable(10, 6);
+    public static readonly int[,] YachtYB2 = YTable(9, 11);
     public static readonly int[,] YachtXB3 = XTable(8, 4);
+    public static readonly int[,] YachtYB3 = YTable(7, 9);
 
     //[E_TrafficKind] >0:放在原位, 0:放在飛行高度
     public static readonly byte[] TrafficAdjust = { 0, 0, 0, 1, 0, 1, 1, 1, 1, 1, 1, 1, 1, 0, 1, 1, 0, 1, 0 };

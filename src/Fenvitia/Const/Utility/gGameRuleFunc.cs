@@ -934,11 +934,11 @@ namespace Game.Utility
                             break;
                         case 3:
                             tResult.x = gTrafficToolConst.YachtXB2[aSex, i];
-                            tResult.y = gTrafficToolConst.YachtXB2[aSex, i];
+                            tResult.y = gTrafficToolConst.YachtYB2[aSex, i];
                             break;
                         case 4:
                             tResult.x = gTrafficToolConst.YachtXB3[aSex, i];
-                            tResult.y = gTrafficToolConst.YachtXB3[aSex, i];
+                            tResult.y = gTrafficToolConst.YachtYB3[aSex, i];
                             break;
                     }
 
@@ -1038,6 +1038,8 @@ namespace Game.Utility
         public static ArrayList GetBlockPassList(E_TrafficWay eTrafWay)
         {
             ArrayList lstResult = null;
+            if (FCheckBlockMap == null)
+                CheckBlockPass(E_TrafficWay.None, E_Block.None);
             bool bResult = FCheckBlockMap.TryGetValue(eTrafWay, out lstResult);
 
             return lstResult;
@@ -1126,7 +1128,7 @@ namespace Game.Utility
                 values.Add("onstart", strStratCallBack);
 
             if (!string.IsNullOrEmpty(strOnUpdateCallBack))
-                values.Add("onMoveupdate", strOnUpdateCallBack);
+                values.Add("onupdate", strOnUpdateCallBack);
 
             if (!string.IsNullOrEmpty(strFinishCallBack))
                 values.Add("oncomplete", strFinishCallBack);
@@ -2221,7 +2223,7 @@ namespace Game.Utility
                 char[] aryChars = str.ToCharArray();
                 while (i < str.Length)
                 {
-                    if (System.Text.Encoding.Unicode.GetBytes(aryChars, i, 1).Length == 1)//如果是單位元計算
+                    if (System.Text.Encoding.UTF8.GetBytes(aryChars, i, 1).Length == 1)//如果是單位元計算
                     {
                         j += 1;
                         strRet += str[i];
