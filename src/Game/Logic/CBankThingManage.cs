@@ -212,7 +212,8 @@ namespace Game.Logic
 			if (BankThing[byIdx].Quant == 0)
 			{
 				SetAreaHead(byIdx, wID, 0);
-				UIHandle.UI_BankForm.BankGrid.ItemBgSprClose(byIdx);
+				if (UIHandle.UI_BankForm != null)
+					UIHandle.UI_BankForm.BankGrid.ItemBgSprClose(byIdx);
 			}
 			RefreshBankForm();
 		}
