@@ -233,6 +233,8 @@ public class CBaseRoleAction : MonoBehaviour
                 return;
             FDownloadingMap.Add(cSp, strName);
         }
+        else
+            FDownloadingMap[cSp] = strName;
         WL.CallDownload(strName, "Role/", (int)eType);
     }
 
