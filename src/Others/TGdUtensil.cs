@@ -450,6 +450,7 @@ public class TGdUtensil : MonoBehaviour
 			SetIdxToFloor(0);
 			if(bCheckPlace(tGrid, byDirection) == false)
 			{
+				SetIdxToFloor(Index);
 				return false;
 			}
 		}
