@@ -614,7 +614,7 @@ public class COrganManager : MonoBehaviour
                     WL.InGamePlayer.GeneralID = iNewChiefID;
                 }
                 // replace New Chief ID into General ID
-                for (int j = 2; j < 5; j++)
+                for (int j = 2; j <= 5; j++)
                 {
                     if (m_GeneralID[j] == iNewChiefID)
                     {
@@ -916,7 +916,7 @@ public class COrganManager : MonoBehaviour
                             break;
                     }
                 }
-                if (WL.InGamePlayer != null && WL.InGamePlayer.ID == iPID)
+                if (WL.InGamePlayer != null && WL.InGamePlayer.ID == iPID && UI_GuildForm != null)
                 {
                     UI_GuildForm.RefreshPlayerAuthority();
                 }
@@ -1138,7 +1138,7 @@ public class COrganManager : MonoBehaviour
             iPall5 = CBaseConnect.PacketReadOne<int>(strPacket, ref iPos);
             if (dic_NJ_ApplyJoinOrgInfo.ContainsKey(iApplyPID))
             {
-                return;
+                continue;
             }
 
             nj_AJOInof.ID = iApplyPID;
@@ -1176,7 +1176,10 @@ public class COrganManager : MonoBehaviour
     public void RevClearAllApplyInfo(string strPacket, ref int iPos)
     {
         dic_NJ_ApplyJoinOrgInfo.Clear();
-        UI_GuildForm.DelAllApplyInfo();
+        if (UI_GuildForm != null)
+        {
+            UI_GuildForm.DelAllApplyInfo();
+        }
     }
 
     private byte FindSuggestOrgIdx(uint dwSerialNo)
