@@ -191,6 +191,27 @@ public class ItemTests
 		Assert.Null(GameSession.Find(Points + "LargePoints"));
 	}
 
+	// 5-18 升級：等級換成新的，最大生命依新的實際等級算出；之後 5-18、5-3 (205、206) 還原等級與最大生命、法力
+	[Fact]
+	public void LevelUpRaisesMaxHpByNewLevel()
+	{
+		Cplayer me = WL.InGamePlayer;
+		byte byLv = me.Lv;
+		int iMaxHp = me.MaxHp, iMaxSp = me.MaxSp;
+		try
+		{
+			m_Session.ServerInput("send 5 18 i:1001 b:" + (byLv + 1));
+			Assert.True(m_Session.StepUntil(() => me.Lv == byLv + 1, 3));
+			Assert.Equal(Game.Utility.gGameRuleFunc.CalcMaxHp(me.GetAttr(Game.Type.E_AttrKind.TrueLv), me.Con, me.EMHpEx, me.SpringHp, me.RideMHpEx), me.MaxHp);
+		}
+		finally
+		{
+			m_Session.ServerInput("send 5 18 i:1001 b:" + byLv);
+			m_Session.ServerInput("send 5 3 b:205 i:" + iMaxHp + " b:206 i:" + iMaxSp);
+			Assert.True(m_Session.StepUntil(() => me.Lv == byLv && me.MaxHp == iMaxHp && me.MaxSp == iMaxSp, 3));
+		}
+	}
+
 	// 金錢 (26-1 加、26-2 減)、錢莊金錢 (29-4 設定、29-1 存、29-2 領)、任務 (24-1 加、24-2 減)
 	[Fact]
 	public void ServerGoldBankGoldAndMissionsUpdatePlayer()

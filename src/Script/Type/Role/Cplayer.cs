@@ -1331,6 +1331,7 @@ public partial class Cplayer : CBasePlayer
 					UIHandle.UI_ItemForm.RedHintShow = true;
 
 				this.Lv = Convert.ToByte(Num);
+				iLv = GetAttr(E_AttrKind.TrueLv);
 				//更改等級後
 				this.MaxHp = gGameRuleFunc.CalcMaxHp(iLv, this.Con, this.EMHpEx, this.SpringHp, this.RideMHpEx);
 				this.MaxSp = gGameRuleFunc.CalcMaxSp(iLv, this.Wis, this.EMSpEx, this.SpringSp, 0);
