@@ -101,14 +101,17 @@ public class CHouseManager: MonoBehaviour {
                     continue;
                 }
 
-                if(Floor[i, j] == null)
+                bool bNewFloor = Floor[i, j] == null;
+                if(bNewFloor)
                     Floor[i, j] =  CDupFunc.CloneGameObject<UISprite>(HouseFloor.gameObject,new Vector3(-680 + i * 30 + (50 - j) * 30, -182 + (50 - j) * 15 - i * 15));
                 
                 Floor[i, j].transform.name = "Floor_" + i + "," + j;
 
-                trigger = Floor[i, j].gameObject.AddComponent<UIEventTrigger>();
-                trigger.onPress.Add(new EventDelegate(GameManager.MapManage, "InHousePressDo"));
-                trigger.onRelease.Add(new EventDelegate(GameManager.MapManage, "ReleaseDo"));
+                if (bNewFloor) {
+                    trigger = Floor[i, j].gameObject.AddComponent<UIEventTrigger>();
+                    trigger.onPress.Add(new EventDelegate(GameManager.MapManage, "InHousePressDo"));
+                    trigger.onRelease.Add(new EventDelegate(GameManager.MapManage, "ReleaseDo"));
+                }
             }
         }
         
