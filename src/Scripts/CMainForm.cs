@@ -45,6 +45,7 @@ public class CMainForm : CBaseForm
 	private GameObject m_goRedHint, m_goOrganRedHint;
 	private UISprite m_SprAuto;
 	private bool m_bInFight = false;
+	private bool m_bTrafficShowBeforeFight = false;
 
 	public GameObject ShopHint;
 	public GameObject TrafficStatusContainer;
@@ -412,8 +413,10 @@ public class CMainForm : CBaseForm
 
 	public void InFight(bool bFight)
 	{
+		if (!m_bInFight)
+			m_bTrafficShowBeforeFight = TrafficStatusContainer != null && TrafficStatusContainer.activeSelf;
 		m_bInFight = bFight;
-		g_Func.SetGOActive(TrafficStatusContainer, !bFight && TrafficStatusContainer != null && TrafficStatusContainer.activeSelf);
+		g_Func.SetGOActive(TrafficStatusContainer, !bFight && m_bTrafficShowBeforeFight);
 		OnAutoSpriteStateChange();
 	}
 
