@@ -763,7 +763,7 @@ public class CRoleAction : CBaseRoleAction
 		Vector3 v3Leader = FollowTarget.transform.localPosition;
 		Vector3 v3Dir = (transform.localPosition - v3Leader).normalized;
 		Vector3 v3Local = v3Leader + v3Dir * (C_FollowDistance * 0.5f);
-		FollowTargetWalkTo(transform.parent.TransformVector(new Vector3(v3Local.x, v3Local.y)));
+		FollowTargetWalkTo(transform.parent.TransformPoint(new Vector3(v3Local.x, v3Local.y)));
 	}
 
 	/// <summary>
