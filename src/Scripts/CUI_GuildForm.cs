@@ -268,6 +268,10 @@ public class CUI_GuildForm : CBaseForm
 		{
 			g_Func.DestroyAndGC(goRow, false);
 			m_tApplyRows.Remove(iPID);
+			int iRow = 0;
+			foreach (GameObject goApply in m_tApplyRows.Values)
+				if (goApply != null && m_goApplyItem != null)
+					goApply.transform.localPosition = m_goApplyItem.transform.localPosition + new Vector3(0f, -C_RowGap * iRow++, 0f);
 		}
 	}
 
