@@ -543,11 +543,13 @@ namespace Game.Download
             if(PauseNewDownload){ return; }
             if(MaxDownloadPerOnceUpdate > 0 && NowDownloadingCount >= MaxDownloadPerOnceUpdate){ return;  }
             if(NowWaitingManager == null || NowWaitingManager.WaitingCount <= 0){ return; }
-            for(int i = 0; i < NowWaitingManager.WaitingCount; i++){
+            int iWaitCount = NowWaitingManager.WaitingCount;
+            for(int i = 0; i < iWaitCount; i++){
                 if(MaxDownloadPerOnceUpdate > 0 && NowDownloadingCount >= MaxDownloadPerOnceUpdate){ break;  }
                 CDownloadWaitingObj cNowNum = NowWaitingManager.GetZeroWait();
                 if(cNowNum == null){ continue; }
-                if(DoDownloadOne(cNowNum.MainFileName, cNowNum.UrlSubDirName, cNowNum.DownType, cNowNum.IsDownPacked, cNowNum.OutsideUseType, cNowNum.IsUseCacheSave, cNowNum.IsFullPath) != null){ NowWaitingManager.DoRemove(cNowNum.MainFileName); }                      
+                DoDownloadOne(cNowNum.MainFileName, cNowNum.UrlSubDirName, cNowNum.DownType, cNowNum.IsDownPacked, cNowNum.OutsideUseType, cNowNum.IsUseCacheSave, cNowNum.IsFullPath);
+                NowWaitingManager.DoRemove(cNowNum.MainFileName);
             };
         }
 
