@@ -31,7 +31,7 @@ public class CustomDragDropItem : UIDragDropItem
 	/// <summary>
 	/// 開始拖曳, 複本依視窗大小縮放
 	/// </summary>
-	public new void StartDragging()
+	public override void StartDragging()
 	{
 		base.StartDragging();
 		UICamera.MouseOrTouch cTouch = UICamera.currentTouch;

@@ -10,7 +10,7 @@ public class UIDragDropItem : MonoBehaviour
 	[SerializeField] bool mIsClone;
 
 	/// <summary>開始拖曳：cloneOnDrag 時建立複本（名稱加 (Clone)），之後的拖曳事件送給複本</summary>
-	public void StartDragging()
+	public virtual void StartDragging()
 	{
 		UICamera.MouseOrTouch touch = UICamera.currentTouch;
 		if (!enabled || mDragging || (touch != null && touch.dragged != gameObject))
