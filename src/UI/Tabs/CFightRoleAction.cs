@@ -201,7 +201,7 @@ public class CFightRoleAction : CRoleAction
         for (int i = (int)E_RoleSprite.Decorative1; i <= (int)E_RoleSprite.Weapon; ++i)
         {
             string strFrameName = CBaseRoleAction.GetActionPicName(CurrPose, Direction) + "-" + iStep;
-            if (RoleSprite[i].atlas == null || RoleSprite[i].atlas.GetSprite(strFrameName) == null)
+            if (RoleSprite[i] == null || RoleSprite[i].atlas == null || RoleSprite[i].atlas.GetSprite(strFrameName) == null)
                 continue;
 
             RoleSprite[i].spriteName = strFrameName;
