@@ -535,6 +535,7 @@ public class CUI_SewingKitForm : CUI_ItemGridForm
 	}
 	private void DoCancleSettingSewing()
 	{
+		this.ClearSewingItem(1);
 	}
 	private void FirstSewingGridInitDelg()
 	{
@@ -748,7 +749,7 @@ public class CUI_SewingKitForm : CUI_ItemGridForm
 		}
 		if (customDragDropItem == null)
 		{
-			customDragDropItem = hoveredObject.GetComponent<CustomDragDropItem>();
+			customDragDropItem = (hoveredObject != null) ? hoveredObject.GetComponent<CustomDragDropItem>() : null;
 			if (customDragDropItem != null)
 			{
 				if (customDragDropItem.WhichForm != E_FormType.SewingKit)
