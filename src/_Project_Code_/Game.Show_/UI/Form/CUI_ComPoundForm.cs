@@ -148,8 +148,12 @@ namespace Game.Show.UI
         private void ConformToMixThing()
         {
             WL.GameManager.FConnect.SedMessage(0x17, this.SendStr);
+            this.SprAnimation.framesPerSecond = 4;
+            this.SprAnimation.ResetToBeginning();
             this.ClearMixItem();
             this.ClearAllSelectItem();
+            this.SetMatSprShow();
+            CMainForm.Instance.ShowPopItemInfo(false, null, Game.Type.E_PopInfoShowkind.None, true);
         }
 
         private void Deny()
