@@ -173,8 +173,8 @@ public class CFurnitureForm : MonoBehaviour
             {
                 if (CHouseManager.Instance.SelectFurniture.rdFur.ContentIdxAry[i] > 0)
                 {
-                    itemData = DataMgrs.ItemData.GetOneItem(CUtensilManage.Instance.FurnitureAry[CHouseManager.Instance.SelectFurniture.rdFur.ContentIdxAry[i]].ID);
-                    DataMgrs.Compound2Data.FindUtensil(itemData.ID, ref CHouseForm.Instance.CompoundList);
+                    COneItemData contentData = DataMgrs.ItemData.GetOneItem(CUtensilManage.Instance.FurnitureAry[CHouseManager.Instance.SelectFurniture.rdFur.ContentIdxAry[i]].ID);
+                    DataMgrs.Compound2Data.FindUtensil(contentData.ID, ref CHouseForm.Instance.CompoundList);
                 }
             }
         }
