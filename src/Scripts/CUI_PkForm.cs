@@ -10,6 +10,8 @@ using Game.Utility;
 /// </summary>
 public class CUI_PkForm : CBaseForm
 {
+	// UIHandle 的 視窗.Instance : 即視窗本身
+	public CUI_PkForm Instance { get { return this; } }
 	private const int C_RewardNum = 3;
 	private const int C_Rank10Num = 10;
 	private const float C_RowGap = 40f;

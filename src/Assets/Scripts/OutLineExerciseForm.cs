@@ -430,6 +430,8 @@ namespace Game.Show.UI
     //訊息更新相關-------------------------------------------------
     public class CShortMsgForm : TSe_TalkMsgFormPlus
     {
+        // UIHandle 的 視窗.Instance : 即視窗本身
+        public CShortMsgForm Instance { get { return this; } }
         private const int C_MaxOnceShortMsgNum = 5;
 
         //上方快訊相關------------------------------------

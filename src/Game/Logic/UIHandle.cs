@@ -141,14 +141,6 @@ namespace Game.Logic
 		public static CUI_ActivityForm UI_ActivityForm { get { return GetForm(ref m_UI_ActivityForm); } }
 
 		/// <summary>
-		/// 以 視窗.Instance 取用的呼叫, 即視窗本身
-		/// </summary>
-		extension<T>(T cForm) where T : CBaseForm
-		{
-			public T Instance { get { return cForm; } }
-		}
-
-		/// <summary>
 		/// 取得視窗, 還沒有時產生
 		/// </summary>
 		private static T GetForm<T>(ref T cForm) where T : CBaseForm

@@ -16,6 +16,8 @@ using System.Linq;
 
 public class CUI_GroupForm : CBaseForm
 {
+    // UIHandle 的 視窗.Instance : 即視窗本身
+    public CUI_GroupForm Instance { get { return this; } }
     private const string C_OneFNpcCtrlPnlNameFmt = "FNpc_CtrlState_{0:D}";
     private byte FHandlingNpcIdx;
 

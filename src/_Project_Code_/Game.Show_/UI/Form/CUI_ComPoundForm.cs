@@ -7,6 +7,8 @@ namespace Game.Show.UI
 {
     public class CUI_ComPoundForm : Game.Show.UI.CUI_ItemGridForm
     {
+        // UIHandle 的 視窗.Instance : 即視窗本身
+        public CUI_ComPoundForm Instance { get { return this; } }
         private string SendStr;
         private ushort MixThingId;
         private byte MixThingIdx;

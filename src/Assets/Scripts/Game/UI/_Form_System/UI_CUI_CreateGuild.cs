@@ -5,6 +5,8 @@ using static Game.Logic.UIHandle;
 
 public class CUI_CreateGuildForm : CBaseForm 
 {
+    // UIHandle 的 視窗.Instance : 即視窗本身
+    public CUI_CreateGuildForm Instance { get { return this; } }
     #region 建構
     
     public CUI_CreateGuildForm()
