@@ -1,4 +1,4 @@
-// 議題 9：寵物與隊伍視窗、隊伍、好友、公會、PK 與加入戰鬥
+// 寵物與隊伍視窗、隊伍、好友、公會、PK 與加入戰鬥
 using System.Linq;
 using System.Text;
 using Game.Logic;

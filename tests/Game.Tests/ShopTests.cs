@@ -2,7 +2,7 @@ using Game.Logic;
 using UnityEngine;
 using Xunit;
 
-// 商城、福袋、儲值、商城廣告與交易所 (issue 7)
+// 商城、福袋、儲值、商城廣告與交易所
 public class ShopTests
 {
 	const string Shop = "UI Root/Form_Shop/", Row = Shop + "shopping_2_shoppoint/Grid_ShopList/";

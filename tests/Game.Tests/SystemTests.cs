@@ -6,7 +6,7 @@ using Game.Logic;
 using UnityEngine;
 using Xunit;
 
-// 議題 12：系統視窗、伺服器通知、離線修練、快訊、線上抽獎、除錯面板與小元件
+// 系統視窗、伺服器通知、離線修練、快訊、線上抽獎、除錯面板與小元件
 public class SystemTests
 {
 	const string Root = "UI Root/";
