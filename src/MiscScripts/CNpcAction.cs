@@ -218,7 +218,13 @@ public class CNpcAction : CBaseRoleAction
     public float NeedWaitTime
     {
         get { return m_fNeedWaitTime; }
-        set { m_fNeedWaitTime = value; }
+        set
+        {
+            m_fNeedWaitTime = value;
+            CancelInvoke("EndTimeHide");
+            if (m_fNeedWaitTime > 0 && m_eShowStatus == E_ShowState.TimeHide)//隱藏時物件關閉, LateUpdate 不跑, 改由 Invoke 計時
+                Invoke("EndTimeHide", m_fNeedWaitTime / 1000f);
+        }
     }
 
     public E_ShowState ShowStatus
@@ -957,6 +963,14 @@ public class CNpcAction : CBaseRoleAction
                 }
             }
         }
+    }
+
+    private void EndTimeHide()
+    {
+        if (m_eShowStatus != E_ShowState.TimeHide)
+            return;
+        NeedWaitTime = 0f;
+        MyObjSetActive(true);
     }
 
     private void UpdateVisible()

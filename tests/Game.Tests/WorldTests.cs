@@ -175,7 +175,7 @@ public class WorldTests
 		Assert.Equal(0, cGood.GdThing[1].ID);
 	}
 
-	// 地圖 Npc : 22-4 放上地圖 (身體圖集下載後)，滑過時變亮，點一下送 20-1 要求該 Npc 的事件
+	// 地圖 Npc : 22-4 放上地圖 (身體圖集下載後)，滑過時變亮，點一下送 20-1 要求該 Npc 的事件；22-3 隱藏一段時間後再出現
 	[Fact]
 	public void MapNpcShownAndClickRunsEvent()
 	{
@@ -189,6 +189,8 @@ public class WorldTests
 		Assert.True(Recv("recv type=20 kind=1 bytes=03 00"));
 		Assert.True(WL.GameManager.EventManage.DoingEvent);
 		Send("send 20 8", () => !WL.GameManager.EventManage.DoingEvent);
+		Send("send 22 3 w:3 i:500", () => !cNpc.gameObject.activeSelf);
+		Assert.True(m_cSession.StepUntil(() => cNpc.gameObject.activeSelf, 3));
 	}
 
 	// 溫泉 : 換到溫泉場景 (5-4)，走進溫泉水域送 23-51 與泡湯動作；121 結束泡湯送 23-52；離開水域不再泡湯
