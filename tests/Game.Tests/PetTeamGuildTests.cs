@@ -142,6 +142,25 @@ public class PetTeamGuildTests
 		s.ServerInput("send 13 4");
 		Assert.True(s.StepUntil(() => me.TeamStatus == E_TeamStatus.None));
 		Assert.Null(GameSession.Find(Team + "Btn_Leave"));
+		// 隊員跟著隊長走 (好友才顯示在地圖上)：隊長走遠後隊員走過去，遠路走得久
+		s.ServerInput("send 5 1 i:2008 s:阿強 b:1 b:1 b:8 w:1 w:7 w:5 b:2");
+		s.ServerInput("send 14 3 i:2008 b:1");
+		s.ServerInput("send 33 2 b:1 b:1");
+		Assert.True(s.StepUntil(() => WL.GameManager.HumManage.FindPlayer(2008) != null && WL.GameManager.HumManage.FindPlayer(2008).Role != null));
+		CRoleAction cMate = WL.GameManager.HumManage.FindPlayer(2008).Role;
+		s.ServerInput("send 13 13 i:1001 b:1 i:2008");
+		Assert.True(s.StepUntil(() => cMate.FollowTarget == me.Role.gameObject));
+		s.ServerInput("send 7 0 i:1001 w:1 w:200 w:5 b:2");
+		Assert.True(s.StepUntil(() => cMate.IsWalking));
+		for (int i = 0; i < 60; i++) s.Player.Step();
+		Assert.True(cMate.IsWalking);
+		Assert.True(s.StepUntil(() => !cMate.IsWalking, 5));
+		Assert.Equal(180f, cMate.transform.localPosition.x, 0);
+		s.ServerInput("send 13 4");
+		s.ServerInput("send 14 4 i:2008");
+		s.ServerInput("send 1 1 i:2008");
+		s.ServerInput("send 7 0 i:1001 w:1 w:6 w:5 b:2");
+		Assert.True(s.StepUntil(() => WL.GameManager.HumManage.FindPlayer(2008) == null && me.Role.transform.localPosition.x == 6));
 	}
 
 	// 4. 好友：14-2 詢問是否結交 → 同意送 14-2；14-3 加入清單、14-4 刪除，好友視窗跟著變

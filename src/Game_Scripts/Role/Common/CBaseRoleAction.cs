@@ -951,7 +951,7 @@ public class CBaseRoleAction : MonoBehaviour
         if (SprTweenPos == null)
             return;
         Direction = GetFace(mMyTrans.position, vPos);
-        SprTweenPos.duration = C_FollowMoveSpeed / GetDistance(mMyTrans.position, vPos);
+        SprTweenPos.duration = GetDistance(mMyTrans.position, vPos) / C_FollowMoveSpeed;
         SprTweenPos.from = mMyTrans.position;
         SprTweenPos.to = vPos;
         SprTweenPos.ResetToBeginning();
