@@ -209,7 +209,7 @@ namespace Game.Utility
         // <returns></returns>
         public static double SpeedLevelToReal(byte aSpeedLevel, double aBaseSpeed)
         {
-            return aBaseSpeed * (aSpeedLevel / 8);
+            return aBaseSpeed * (aSpeedLevel / 8.0);
         }
 
         // <summary>
