@@ -221,8 +221,10 @@ public class CNpcAction : CBaseRoleAction
         set
         {
             m_fNeedWaitTime = value;
+            if (m_eShowStatus != E_ShowState.TimeHide)
+                return;
             CancelInvoke("EndTimeHide");
-            if (m_fNeedWaitTime > 0 && m_eShowStatus == E_ShowState.TimeHide)//隱藏時物件關閉, LateUpdate 不跑, 改由 Invoke 計時
+            if (m_fNeedWaitTime > 0)//隱藏時物件關閉, LateUpdate 不跑, 改由 Invoke 計時
                 Invoke("EndTimeHide", m_fNeedWaitTime / 1000f);
         }
     }
